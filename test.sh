@@ -1,0 +1,8 @@
+#!/usr/bin/env bash
+# Builds the program and its tests, then runs every test under Mono and Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build tests/CakeApp.Tests/CakeApp.Tests.csproj -c Release -nologo -v q
+runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+cd tests/CakeApp.Tests/bin/Release/net48
+MONO_IOMAP=all xvfb-run -a mono "$runner" CakeApp.Tests.dll -noappdomain "$@"
