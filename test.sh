@@ -3,6 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build tests/CakeApp.Tests/CakeApp.Tests.csproj -c Release -nologo -v q
+gcc -shared -fPIC -o tests/CakeApp.Tests/bin/Release/net48/libwin32.so stubs/native/win32.c
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd tests/CakeApp.Tests/bin/Release/net48
 MONO_IOMAP=all xvfb-run -a mono "$runner" CakeApp.Tests.dll -noappdomain "$@"
