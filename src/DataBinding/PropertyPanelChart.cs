@@ -7,7 +7,6 @@ using System.Windows.Forms.DataVisualization.Charting;
 using Com.Norritor.Cake.CakeApp.Execution;
 using Com.Norritor.Cake.CakeApp.Model;
 using Com.Norritor.Cake.CakeApp.UI;
-using Com.Norritor.Cake.CakeApp.UI.Results;
 using Com.Norritor.Cake.CakeApp.Utilities;
 using Color = System.Drawing.Color;
 

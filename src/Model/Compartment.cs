@@ -1,558 +1,326 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
+using System.ComponentModel;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
-using Com.Norritor.Cake.CakeApp.Execution;
-using Com.Norritor.Cake.CakeApp.Model.Reports;
-using Com.Norritor.Cake.CakeApp.Utilities;
+using Com.Norritor.Cake.CakeApp.IO;
 
 namespace Com.Norritor.Cake.CakeApp.Model
 {
-    public class FitSequenceCompartmentSummaryData
+    /// <summary>
+    /// A node of the topology: a compartment with its kinetic model, the metabolites it forms and
+    /// the fraction of its outflow going to each of them. Whatever does not flow to a metabolite
+    /// goes to the sink; without a sink (real or pseudo) the fractions must sum to one, so the
+    /// last one is implied by the others.
+    /// </summary>
+    public class Compartment : IDrawableCompartment, INotifyPropertyChanged
     {
-        public string FitName { get; set; } = string.Empty;
-        public string ModelType { get; set; } = string.Empty;
-        public string ChiSq { get; set; } = string.Empty;
-        public string RateParametersEstimateAndProbability { get; set; } = string.Empty;
+        private const double DefaultFlowFraction = 0.5;
 
-        public string Dt50 { get; set; } = string.Empty;
-        public string Dt90 { get; set; } = string.Empty;
-        public string RepresentativeDt50 { get; set; } = string.Empty;
+        private string exportedName;
+        private bool hasSink;
 
-        public FitSequenceCompartmentSummaryData(string fitName, Compartment initialModelState, FitResults fitResults, ModelType compartmentModelType, string compartment)
+        public Compartment(string name, CompModel model)
+            : this(name, model, new SortedCompartmentsCollection(), new Dictionary<Compartment, ModelParam>())
         {
-            // Only SFO and DFOP are accepted for compartments other than Parent. The other model
-            // types are only valid for the parent.
-            if (compartment != "Parent" && !new List<ModelType> { Model.ModelType.SFO, Model.ModelType.DFOP }.Contains(compartmentModelType))
-                throw new ArgumentException($"The given model type {compartmentModelType} is not compatible with the given compartment {compartment}");
+        }
 
-            // A compartment with no data results is still reported. Its fit name is marked with †
-            // and its statistics are set to not applicable.
-            CompartmentMissingFromFitResults = !fitResults.DataResults.ContainsKey(compartment);
-            FitName = fitName + (CompartmentMissingFromFitResults ? "†" : string.Empty);
-            ModelType = compartmentModelType.ToString();
-            ExtraSolver = fitResults.UsedExtraSolver;
+        /// <summary>
+        /// The collections are taken as they are, not copied, so compartments built with the same
+        /// ones share their metabolites and flow fractions (as the parents of a Topology do).
+        /// </summary>
+        public Compartment(string name, CompModel model, SortedCompartmentsCollection metabolites, Dictionary<Compartment, ModelParam> flowFractions)
+        {
+            Name = name;
+            exportedName = name;
+            Model = model;
+            Metabolites = metabolites;
+            FlowFractions = flowFractions;
+            hasSink = true;
+        }
 
-            RateParametersEstimateAndProbability = GetRateParametersText(fitResults, compartmentModelType, compartment);
+        /// <summary>
+        /// Copies the whole subtree: every compartment below, its model parameters and flow
+        /// fractions are new objects, so changing the copy leaves the source tree as it was. A
+        /// compartment reached through several parents is copied once.
+        /// </summary>
+        public Compartment(Compartment source)
+            : this(source, new Dictionary<Compartment, Compartment>())
+        {
+        }
 
-            ImplicitFlowFractions = new List<string>();
-            FlowFractions = GetFlowFractions(fitResults, initialModelState, compartment, ImplicitFlowFractions);
-
-            if (CompartmentMissingFromFitResults)
+        private Compartment(Compartment source, IDictionary<Compartment, Compartment> copies)
+            : this(source.Name, new CompModel(source.Model))
+        {
+            copies[source] = this;
+            exportedName = source.ExportedName;
+            hasSink = source.HasSink;
+            HasPseudoSink = source.HasPseudoSink;
+            foreach (var metabolite in source.Metabolites)
             {
-                ChiSq = StringFormatter.ToReportString(MissingValueType.NotApplicable);
-                Dt50 = StringFormatter.ToReportString(MissingValueType.NotApplicable);
-                Dt90 = StringFormatter.ToReportString(MissingValueType.NotApplicable);
-                RepresentativeDt50 = StringFormatter.ToReportString(MissingValueType.NotApplicable);
-            }
-            else
-            {
-                // FitResults is only stored when the compartment has data results, so it stays
-                // null otherwise.
-                FitResults = fitResults;
-                var chi = fitResults.DataResults[compartment].Chi2;
-                ChiSq = FormatNumberAsString(chi.Error, chi.MissingValueType);
-                Dt50 = FormatNumberAsString(fitResults.DataResults[compartment].Dt50, MissingValueType.NotDetermined, isDecayTime: true);
-                Dt90 = FormatNumberAsString(fitResults.DataResults[compartment].Dt90, MissingValueType.NotDetermined, isDecayTime: true);
-                // The representative DT50 is computed only in this branch because
-                // GetRepresentativeDt50 indexes DataResults[compartment] for SFO.
-                RepresentativeDt50 = FormatNumberAsString(GetRepresentativeDt50(fitResults, compartmentModelType, compartment), MissingValueType.NotDetermined, isDecayTime: true);
-            }
-        }
-
-        public bool? ExtraSolver { get; set; }
-        public (string FlowFractionName1, string FlowFractionName2, string FlowFractionName3) FlowFractions { get; }
-        public IList<string> ImplicitFlowFractions { get; }
-        public bool CompartmentMissingFromFitResults { get; }
-
-        FitResults FitResults { get; }
-
-        protected static string DisplayPValue(double p, double threshold, MissingValueType missingValueType)
-        {
-            // Values below the threshold are shown as "< threshold", for example "< 0.01", instead
-            // of the exact p.
-            return p < threshold ? $"< {threshold}" : $"= {FormatNumberAsString(p, missingValueType)}";
-        }
-
-        protected static bool ParameterWasFixed(FitResults fitResults, string parameterName)
-        {
-            return fitResults.Initials.ContainsKey(parameterName) && fitResults.Initials[parameterName].IsFixed;
-        }
-
-        protected static string DisplayConfidenceInterval(string parameterName, string initialsParameterName, double singularValue, FitResults fitResults)
-        {
-            var lower90 = fitResults.FittedLower90CI.ContainsKey(parameterName) ? fitResults.FittedLower90CI[parameterName] : double.NaN;
-            var lower95 = fitResults.FittedLower95CI.ContainsKey(parameterName) ? fitResults.FittedLower95CI[parameterName] : double.NaN;
-            var upper90 = fitResults.FittedUpper90CI.ContainsKey(parameterName) ? fitResults.FittedUpper90CI[parameterName] : double.NaN;
-            var upper95 = fitResults.FittedUpper95CI.ContainsKey(parameterName) ? fitResults.FittedUpper95CI[parameterName] : double.NaN;
-
-            var ci = new[] { lower95, lower90, upper90, upper95 };
-            // Any missing bound, or bounds not ordered lower95 ≤ lower90 ≤ upper90 ≤ upper95,
-            // means no CI statement can be made.
-            if (ci.Any(x => double.IsNaN(x))
-                || !ci.SequenceEqual(ci.OrderBy(x => x)))
-            {
-                // A fixed parameter has no interval, so it is reported as not applicable rather
-                // than not determined.
-                if (ParameterWasFixed(fitResults, initialsParameterName))
-                    return "CIs " + StringFormatter.ToReportString(MissingValueType.NotApplicable);
-                return "CIs " + StringFormatter.ToReportString(MissingValueType.NotDetermined);
-            }
-            else if (singularValue > upper95 || singularValue < lower95)
-                return $"95th %ile CI does not contain {singularValue}";
-            else if (singularValue > upper90 || singularValue < lower90)
-                return $"95th %ile CI contains {singularValue}";
-
-            return $"90th %ile CI contains {singularValue}";
-        }
-
-        protected static string FormatNumberAsString(double value, MissingValueType missingValueType, bool isDecayTime = false)
-        {
-            // NaN marks a missing value and is shown as the given missing-value text instead of a
-            // number.
-            if (double.IsNaN(value))
-                return StringFormatter.ToReportString(missingValueType);
-
-            // Decay times strictly above 10000 are capped as ">10,000", using the current
-            // culture's group separator. Exactly 10000 falls through to general formatting.
-            if (isDecayTime && value > 10000d)
-                return ">10" + CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator + "000";
-
-            // Values in [1000, 10000) are shown as whole numbers, with midpoints rounded away from
-            // zero, so 1234.5 becomes 1235.
-            if (value >= 1000d && value < 10000d)
-                return Math.Round(value, 0, MidpointRounding.AwayFromZero).ToString(CultureInfo.CurrentCulture);
-
-            // Everything else, including negatives and values of 10000 or more that are not decay
-            // times, goes through StringFormatter.Num with 3 as the precision argument.
-            return StringFormatter.Num(value, CultureInfo.CurrentCulture, 3, MissingValueType.NotDetermined);
-        }
-
-        protected static double GetParameterValue(string fittedMeansParameterName, string initialsParameterName, FitResults fitResults)
-        {
-            // A fitted mean takes precedence. A fixed initial is the fallback, and NaN means
-            // neither exists.
-            if (fitResults.FittedMeans.ContainsKey(fittedMeansParameterName))
-                return fitResults.FittedMeans[fittedMeansParameterName];
-
-            if (fitResults.Initials.ContainsKey(initialsParameterName) && ParameterWasFixed(fitResults, initialsParameterName))
-                return fitResults.Initials[initialsParameterName].InitialValue;
-
-            return double.NaN;
-        }
-
-        protected static string GetFlowFractionRegexString(string compartment)
-        {
-            // flow fractions are named like: f_Soil_to_Thifensulfuron_methyl
-            return $"^f_(.+)_to_({compartment})$";
-        }
-
-        private static string GetRateParametersText(FitResults fitResults, ModelType modelType, string compartment)
-        {
-            var rateParameters = new StringBuilder();
-
-            Func<string, string, string> getPValue = (parameterName, parameterInitialsName) =>
-            {
-                // The p-value counts as not applicable when the parameter was fixed under either
-                // its fitted name or its initials name.
-                var missingValueType = ParameterWasFixed(fitResults, parameterName) || ParameterWasFixed(fitResults, parameterInitialsName)
-                                           ? MissingValueType.NotApplicable
-                                           : MissingValueType.NotDetermined;
-                return fitResults.FittedTTests.ContainsKey(parameterName)
-                           ? $"p {DisplayPValue(fitResults.FittedTTests[parameterName], 0.01, missingValueType)}"
-                           : $"p = {StringFormatter.ToReportString(missingValueType)}";
-            };
-
-            switch (modelType)
-            {
-                case Model.ModelType.SFO:
-                    var kName = $"k_{compartment}";
-                    rateParameters.Append($"k: {FormatNumberAsString(GetParameterValue(kName, kName, fitResults), MissingValueType.NotDetermined)}, ");
-                    rateParameters.Append(getPValue(kName, kName));
-                    break;
-
-                case Model.ModelType.DFOP:
-                    var k1Name = $"k1_{compartment}";
-                    var k2Name = $"k2_{compartment}";
-
-                    rateParameters.Append($"k1: {FormatNumberAsString(GetParameterValue(k1Name, k1Name, fitResults), MissingValueType.NotDetermined)}, ");
-                    rateParameters.AppendLine(getPValue(k1Name, k1Name));
-
-                    rateParameters.Append($"k2: {FormatNumberAsString(GetParameterValue(k2Name, k2Name, fitResults), MissingValueType.NotDetermined)}, ");
-                    rateParameters.Append(getPValue(k2Name, k2Name));
-                    break;
-
-                case Model.ModelType.HS:
-                    // The fitted names are bare ("k1"), while the initials names are suffixed
-                    // ("k1_<compartment>"). GetParameterValue needs both.
-                    rateParameters.Append($"k1: {FormatNumberAsString(GetParameterValue("k1", "k1_" + compartment, fitResults), MissingValueType.NotDetermined)}, ");
-                    rateParameters.AppendLine(getPValue("k1", "k1_" + compartment));
-
-                    rateParameters.Append($"k2: {FormatNumberAsString(GetParameterValue("k2", "k2_" + compartment, fitResults), MissingValueType.NotDetermined)}, ");
-                    rateParameters.Append(getPValue("k2", "k2_" + compartment));
-                    break;
-
-                case Model.ModelType.FOMC:
-                    rateParameters.Append($"α: {FormatNumberAsString(GetParameterValue("alpha", "alpha_" + compartment, fitResults), MissingValueType.NotDetermined)}, ");
-                    // For FOMC, the CI is tested against 0. For IORE, N is tested against 1 (the
-                    // first-order case).
-                    rateParameters.AppendLine(DisplayConfidenceInterval("alpha", "alpha_" + compartment, 0d, fitResults));
-
-                    rateParameters.Append($"β: {FormatNumberAsString(GetParameterValue("beta", "beta_" + compartment, fitResults), MissingValueType.NotDetermined)}, ");
-                    rateParameters.Append(DisplayConfidenceInterval("beta", "beta_" + compartment, 0d, fitResults));
-                    break;
-
-                case Model.ModelType.IORE:
-                    rateParameters.Append($"N: {FormatNumberAsString(GetParameterValue("N", "N_" + compartment, fitResults), MissingValueType.NotDetermined)}, ");
-                    rateParameters.AppendLine(DisplayConfidenceInterval("N", "N_" + compartment, 1d, fitResults));
-
-                    kName = $"k_{compartment}";
-                    rateParameters.Append($"k: {FormatNumberAsString(GetParameterValue(kName, kName, fitResults), MissingValueType.NotDetermined)}, ");
-                    rateParameters.Append(getPValue(kName, kName));
-                    break;
-
-                default:
-                    throw new ArgumentException("Argument modelType not a valid instance of ModelType");
-            }
-
-            return rateParameters.ToString();
-        }
-
-        private static double GetRepresentativeDt50(FitResults fitResults, ModelType modelType, string compartment)
-        {
-            switch (modelType)
-            {
-                case Model.ModelType.SFO:
-                    return fitResults.DataResults[compartment].Dt50;
-
-                case Model.ModelType.DFOP:
-                    // The half-life of the slower phase is ln 2 / min(k1, k2). For example, k1 =
-                    // 0.1 and k2 = 0.01 give about 69.3.
-                    return Math.Log(2d, Math.E) / Math.Min(GetParameterValue("k1_" + compartment, "k1_" + compartment, fitResults), GetParameterValue("k2_" + compartment, "k2_" + compartment, fitResults));
-
-                case Model.ModelType.HS:
-                    // HS rates are fitted under bare names "k1" and "k2", while their initials
-                    // carry the compartment suffix.
-                    return Math.Log(2d, Math.E) / Math.Min(GetParameterValue("k1", "k1_" + compartment, fitResults), GetParameterValue("k2", "k2_" + compartment, fitResults));
-
-                case Model.ModelType.FOMC:
-                    return fitResults.FomcRepresentativeHalfLife;
-
-                case Model.ModelType.IORE:
-                    return fitResults.IoreRepresentativeHalfLife;
-
-                default:
-                    throw new ArgumentException("Argument modelType not a valid instance of ModelType");
-            }
-        }
-
-        private static (string FlowFractionName1, string FlowFractionName2, string FlowFractionName3) GetFlowFractions(
-            FitResults fitResults,
-            Compartment initialModelState,
-            string compartment,
-            IList<string> implicitFlowFractionNames)
-        {
-            // Keeps only initials named f_<source>_to_<compartment>, keyed by the regex Match so
-            // capture groups can be reused for ordering and display. The compartment goes into the
-            // pattern unescaped, so any regex characters in it act as pattern syntax.
-            var keyToFlowFractionValue = fitResults.Initials.Keys
-                .Select(x => Regex.Match(x, GetFlowFractionRegexString(compartment)))
-                .Where(x => x.Success)
-                .ToDictionary(x => x, x => GetParameterValue(x.Value, x.Value, fitResults));
-
-            var fractions = initialModelState.ImplicitFlowFractionsMap;
-
-            // ToList takes a snapshot of the keys so the loop can assign dictionary values without
-            // changing the collection it enumerates.
-            foreach (var match in keyToFlowFractionValue.Keys.Where(match => fitResults.Initials[match.Value].IsImplicit).ToList())
-            {
-                var implicitFractionName = match.Value;
-                implicitFlowFractionNames.Add(implicitFractionName);
-                // The complement is only computed when the implicit fraction was neither fixed nor
-                // fitted and the initial model state maps it to its siblings. Otherwise the value
-                // from GetParameterValue stays.
-                if (!ParameterWasFixed(fitResults, implicitFractionName) && !fitResults.FittedMeans.ContainsKey(implicitFractionName) && fractions.ContainsKey(implicitFractionName))
+                if (!copies.TryGetValue(metabolite, out var copy))
                 {
-                    // Sums the fitted or fixed values of the other fractions this implicit one
-                    // depends on. A name with no fitted mean must appear exactly once among fixed
-                    // initials, or Single throws.
-                    double sum = fractions[implicitFractionName].Sum(x => fitResults.FittedMeans.ContainsKey(x) ? fitResults.FittedMeans[x] : fitResults.Initials.Single(y => y.Key == x && y.Value.IsFixed).Value.InitialValue);
-                    // The implicit fraction is one minus the rest, so fractions sharing a source
-                    // add up to 1. Example: siblings 0.3 and 0.45 give 0.25.
-                    double complement = 1d - sum;
-                    keyToFlowFractionValue[match] = complement;
+                    copy = new Compartment(metabolite, copies);
+                }
+
+                Metabolites.Add(copy);
+                if (source.FlowFractions.TryGetValue(metabolite, out var flowFraction))
+                {
+                    FlowFractions[copy] = new ModelParam(flowFraction);
+                }
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string Name { get; }
+
+        /// <summary>
+        /// The name the user gives the compartment; it is shown and exported in place of Name.
+        /// </summary>
+        public string ExportedName
+        {
+            get => exportedName;
+            set
+            {
+                if (exportedName != value)
+                {
+                    exportedName = value;
+                    OnPropertyChanged(nameof(ExportedName));
+                }
+            }
+        }
+
+        public CompModel Model { get; private set; }
+
+        public SortedCompartmentsCollection Metabolites { get; }
+
+        /// <summary>
+        /// Fraction of this compartment's outflow that goes to each metabolite.
+        /// </summary>
+        public Dictionary<Compartment, ModelParam> FlowFractions { get; }
+
+        public bool HasMetabolites => Metabolites.Count > 0;
+
+        public bool HasSink
+        {
+            get => hasSink;
+            set
+            {
+                if (hasSink != value)
+                {
+                    hasSink = value;
+                    OnPropertyChanged(nameof(HasSink));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Set by a fit step that leaves metabolites out: their share then goes to a sink the
+        /// user did not draw.
+        /// </summary>
+        public bool HasPseudoSink { get; set; }
+
+        /// <summary>
+        /// This compartment and every compartment below it, depth first, each once.
+        /// </summary>
+        public List<Compartment> FlattenedTree
+        {
+            get
+            {
+                var result = new List<Compartment>();
+                AddSubtreeTo(result);
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Internal names of the flattened tree, as a new list each time.
+        /// </summary>
+        public List<string> Names => FlattenedTree.Select(x => x.Name).ToList();
+
+        /// <summary>
+        /// Exported names of the flattened tree, in the same order as Names.
+        /// </summary>
+        public List<string> DisplayNames => FlattenedTree.Select(x => x.ExportedName).ToList();
+
+        /// <summary>
+        /// For every compartment in the tree that has metabolites but no sink, the name of the
+        /// flow fraction to its last metabolite mapped to the names of its other flow fractions;
+        /// the implicit one is one minus their sum.
+        /// </summary>
+        public IDictionary<string, IEnumerable<string>> ImplicitFlowFractionsMap
+        {
+            get
+            {
+                var result = new Dictionary<string, IEnumerable<string>>();
+                foreach (var compartment in FlattenedTree.Where(x => x.HasMetabolites && !x.HasSink && !x.HasPseudoSink))
+                {
+                    var names = compartment.Metabolites.Select(x => FlowFractionName(compartment, x)).ToList();
+                    result[names.Last()] = names.Take(names.Count - 1).ToList();
+                }
+
+                return result;
+            }
+        }
+
+        IEnumerable<IDrawableCompartment> IDrawableCompartment.DrawableFlattenedTree => FlattenedTree;
+
+        IEnumerable<IDrawableCompartment> IDrawableCompartment.DrawableMetabolites => Metabolites;
+
+        /// <summary>
+        /// Orders compartment names with Parent first, then by letters and then by number, so
+        /// that A2 comes before A10.
+        /// </summary>
+        public static int NameSortComparer(string x, string y)
+        {
+            if (x == y)
+            {
+                return 0;
+            }
+
+            if (x == "Parent" || y == "Parent")
+            {
+                return x == "Parent" ? -1 : 1;
+            }
+
+            var mx = Regex.Match(x ?? string.Empty, @"^(\D*)(\d+)$");
+            var my = Regex.Match(y ?? string.Empty, @"^(\D*)(\d+)$");
+            if (mx.Success && my.Success && mx.Groups[1].Value == my.Groups[1].Value)
+            {
+                var byNumber = decimal.Parse(mx.Groups[2].Value).CompareTo(decimal.Parse(my.Groups[2].Value));
+                if (byNumber != 0)
+                {
+                    return byNumber;
                 }
             }
 
-            // Sorts by source compartment with the parent first and then alphabetically. Only the
-            // first three fit the tuple; any further fractions are dropped.
-            var orderedFlowFractions = keyToFlowFractionValue.OrderBy(x => x.Key.Groups[1].Value, new ParentThenAlphabeticallyComparer()).Select(x => $"{FormatFlowFraction(x.Key)}: {FormatNumberAsString(x.Value, MissingValueType.NotDetermined)}").ToList();
-            return (
-                orderedFlowFractions.Count > 0 ? orderedFlowFractions[0] : StringFormatter.ToReportString(MissingValueType.NotApplicable),
-                orderedFlowFractions.Count > 1 ? orderedFlowFractions[1] : StringFormatter.ToReportString(MissingValueType.NotApplicable),
-                orderedFlowFractions.Count > 2 ? orderedFlowFractions[2] : StringFormatter.ToReportString(MissingValueType.NotApplicable));
+            return string.CompareOrdinal(x, y);
         }
 
-        private static string FormatFlowFraction(Match match)
+        /// <summary>
+        /// Replaces the characters that would split a column header in a data file.
+        /// </summary>
+        public static string AdjustCompartmentName(string name)
         {
-            // this should turn f_Soil_to_Thifensulfuron_methyl into Soil to Thifensulfuron_methyl
-            return $"{match.Groups[1].Value} to {match.Groups[2].Value}";
-        }
-    }
-
-    public class FitSequenceCompartmentDetailedStatisticalSummaryData : FitSequenceCompartmentSummaryData
-    {
-        public FitSequenceCompartmentDetailedStatisticalSummaryData(FitResults fitResults, Compartment initialModelState, ModelType modelType, string compartment, string fitName) : base(fitName, initialModelState, fitResults, modelType, compartment)
-        {
-            // The base constructor has already set ModelType to the plain enum name. Here the
-            // compartment is prefixed to it.
-            ModelType = $"{compartment}: {ModelType}";
-            InitialValueData = GetParentInitialValueData(fitResults, compartment);
-            RateParametersData = GetRateParametersData(fitResults, modelType, compartment);
-
-            // Non-parent compartments get three extra flow-fraction columns. The column order must
-            // match the export table layout.
-            ExportColumn = compartment != "Parent"
-                               ? new List<string>
-                                   {
-                                       FitName,
-                                       ModelType,
-                                       CakeOutputLocation,
-                                       VisualFit,
-                                       VisualResiduals,
-                                       ChiSq,
-                                       InitialValueData,
-                                       RateParametersData.Item1,
-                                       RateParametersData.Item2,
-                                       RateParametersData.Item3,
-                                       Dt50,
-                                       Dt90,
-                                       FocusDecisionStepTrigger,
-                                       RepresentativeDt50,
-                                       FlowFractions.Item1,
-                                       FlowFractions.Item2,
-                                       FlowFractions.Item3,
-                                       FocusDecisionStepModelling
-                                   }
-                               : new List<string>
-                                   {
-                                       FitName,
-                                       ModelType,
-                                       CakeOutputLocation,
-                                       VisualFit,
-                                       VisualResiduals,
-                                       ChiSq,
-                                       InitialValueData,
-                                       RateParametersData.Item1,
-                                       RateParametersData.Item2,
-                                       RateParametersData.Item3,
-                                       Dt50,
-                                       Dt90,
-                                       FocusDecisionStepTrigger,
-                                       RepresentativeDt50,
-                                       FocusDecisionStepModelling
-                                   };
+            return DataSetCsvIo.AllowedDelimiters.Concat(new[] { '"' })
+                .Aggregate(name, (current, c) => current.Replace(c, '_'));
         }
 
-        public IEnumerable<string> ExportColumn { get; }
-        public string InitialValueData { get; }
-
-        public (string RateParamter1, string RateParameter2, string RateParameter3) RateParametersData { get; private set; }
-
-        public string CakeOutputLocation => string.Empty;
-        public string VisualFit => string.Empty;
-        public string VisualResiduals => string.Empty;
-        public string FocusDecisionStepTrigger => string.Empty;
-        public string FocusDecisionStepModelling => string.Empty;
-
-        private static string GetParentInitialValueData(FitResults fitResults, string compartment)
+        public List<Compartment> GetCompartmentListIncludingAllMetabolites()
         {
-            var initialStringValue =
-                FormatNumberAsString(GetParameterValue($"{compartment}_0", $"{compartment}_0", fitResults), MissingValueType.NotDetermined);
-
-            // Keeps the observations whose time at the same index is exactly 0. This assumes
-            // Observed and Times are parallel sequences.
-            var range = fitResults.DataResults.ContainsKey(compartment)
-                            ? fitResults.DataResults[compartment].Observed
-                                .Where((obs, i) => fitResults.DataResults[compartment].Times.ElementAt(i) == 0d)
-                                .ToList()
-                            : new List<double>();
-
-            var obsInitialsRangesforTime0 = range.Any()
-                                                ? $"({StringFormatter.Num(range.Min(), 10, 4, CultureInfo.CurrentCulture, MissingValueType.NotDetermined, 3)} - {StringFormatter.Num(range.Max(), 10, 4, CultureInfo.CurrentCulture, MissingValueType.NotDetermined, 3)})"
-                                                : "(No Range)";
-
-            var sigmaValue = FormatNumberAsString(
-                fitResults.FittedErrors.ContainsKey($"{compartment}_0") ? fitResults.FittedErrors[$"{compartment}_0"] : double.NaN,
-                ParameterWasFixed(fitResults, $"{compartment}_0") ? MissingValueType.NotApplicable : MissingValueType.NotDetermined);
-
-            return $"ini: {initialStringValue}{Environment.NewLine}{obsInitialsRangesforTime0}{Environment.NewLine}σ: {sigmaValue}";
+            return FlattenedTree;
         }
 
-        private static (string RateParameter1, string RateParameter2, string RateParameter3) GetRateParametersData(FitResults fitResults, ModelType modelType, string compartment)
+        public IEnumerable<string> GetDfopMetaboliteNames()
         {
-            switch (modelType)
+            return FlattenedTree.Where(x => x != this && x.Model.IsModelType(ModelType.DFOP)).Select(x => x.Name).ToList();
+        }
+
+        /// <summary>
+        /// Adds the metabolite with a new flow fraction, unless it is one already.
+        /// </summary>
+        public void AddMetabolite(Compartment metabolite)
+        {
+            if (Metabolites.Contains(metabolite))
             {
-                case Model.ModelType.SFO:
-                    var k = GetSingleRateParameterData(fitResults, $"k_{compartment}", "k");
-                    return (k, string.Empty, string.Empty);
+                return;
+            }
 
-                case Model.ModelType.DFOP:
-                    var k1 = GetSingleRateParameterData(fitResults, $"k1_{compartment}", "k1");
-                    var k2 = GetSingleRateParameterData(fitResults, $"k2_{compartment}", "k2");
-                    var g = GetSingleRateParameterData(fitResults, $"g_{compartment}", "g");
-                    return (k1, k2, g);
+            Metabolites.Add(metabolite);
+            FlowFractions[metabolite] = new ModelParam(DefaultFlowFraction, 0, 1);
+            OnPropertyChanged(nameof(Metabolites));
+        }
 
-                case Model.ModelType.HS:
-                    var k1_hs = GetSingleRateParameterData(fitResults, "k1", "k1");
-                    var k2_hs = GetSingleRateParameterData(fitResults, "k2", "k2");
-                    var tb = GetSingleRateParameterData(fitResults, "tb", "tb");
-                    return (k1_hs, k2_hs, tb);
+        public void RemoveMetabolite(Compartment metabolite)
+        {
+            Metabolites.Remove(metabolite);
+            FlowFractions.Remove(metabolite);
+            OnPropertyChanged(nameof(Metabolites));
+        }
 
-                case Model.ModelType.FOMC:
-                    var alpha = GetSingleRateParameterData(fitResults, "alpha", "α");
-                    var beta = GetSingleRateParameterData(fitResults, "beta", "β");
-                    return (alpha, beta, string.Empty);
+        public void ResetName()
+        {
+            ExportedName = Name;
+        }
 
-                case Model.ModelType.IORE:
-                    var kp = GetSingleRateParameterData(fitResults, "k_Parent", "kP");
-                    var n = GetSingleRateParameterData(fitResults, "N", "N");
-                    return (kp, n, string.Empty);
+        /// <summary>
+        /// Switches to a DFOP model: the one given (kept from an earlier switch) or a new one
+        /// that takes over the current M0.
+        /// </summary>
+        public void ChangeToDfop(CompModel dfopModel)
+        {
+            ChangeModel(dfopModel, ModelType.DFOP);
+        }
 
-                default:
-                    throw new ArgumentException("Argument modelType not a valid instance of ModelType");
+        public void ChangeToSfo(CompModel sfoModel)
+        {
+            ChangeModel(sfoModel, ModelType.SFO);
+        }
+
+        /// <summary>
+        /// Writes copies of the parameters of the whole tree under the names the fit uses:
+        /// "&lt;name&gt;_0" for M0, "&lt;parameter&gt;_&lt;name&gt;" for the others and
+        /// "f_&lt;from&gt;_to_&lt;to&gt;" for flow fractions.
+        /// </summary>
+        public void SaveParameterStateTo(Dictionary<string, ModelParam> parameters)
+        {
+            foreach (var compartment in FlattenedTree)
+            {
+                foreach (var parameter in compartment.Model.Parameters)
+                {
+                    var key = parameter.Key == ModelParameterNames.M0
+                        ? compartment.Name + "_0"
+                        : parameter.Key + "_" + compartment.Name;
+                    parameters[key] = new ModelParam(parameter.Value);
+                }
+
+                foreach (var metabolite in compartment.Metabolites.Where(x => compartment.FlowFractions.ContainsKey(x)))
+                {
+                    parameters[FlowFractionName(compartment, metabolite)] = new ModelParam(compartment.FlowFractions[metabolite]);
+                }
             }
         }
 
-        private static string GetSingleRateParameterData(FitResults fitResults, string parameterName, string parameterShortName)
+        public override string ToString()
         {
-            // Any name starting with "k" gets a p-value line. Only alpha, beta and N get a CI
-            // line, and the rest get no extra line.
-            var isRateType = parameterName.StartsWith("k", StringComparison.InvariantCulture);
-            var isConfidenceIntervalType = new List<string> { "alpha", "beta", "N" }.Contains(parameterName);
+            return Name;
+        }
 
-            var hasParentSuffix = new List<string> { "alpha", "beta", "k1", "k2", "tb", "N" }.Contains(parameterName);
-            // Parent-only parameters are fitted under a bare name but stored in initials with a
-            // "_Parent" suffix.
-            var initialsName = hasParentSuffix ? parameterName + "_Parent" : parameterName;
+        private static string FlowFractionName(Compartment from, Compartment to)
+        {
+            return "f_" + from.Name + "_to_" + to.Name;
+        }
 
-            var compartmentInitValue = GetParameterValue(parameterName, initialsName, fitResults);
-            var compartmentSigmaValue = fitResults.FittedErrors.ContainsKey(parameterName) ? fitResults.FittedErrors[parameterName] : double.NaN;
-            var missingValueType = ParameterWasFixed(fitResults, parameterName) || ParameterWasFixed(fitResults, initialsName)
-                                       ? MissingValueType.NotApplicable
-                                       : MissingValueType.NotDetermined;
-
-            var initValuestring = FormatNumberAsString(compartmentInitValue, missingValueType);
-            var sigmaString = FormatNumberAsString(compartmentSigmaValue, missingValueType);
-            string extendedString;
-
-            if (isRateType)
+        private void ChangeModel(CompModel model, ModelType type)
+        {
+            if (model == null)
             {
-                var tvalue = fitResults.FittedTTests.ContainsKey(parameterName) ? fitResults.FittedTTests[parameterName] : double.NaN;
-                extendedString = Environment.NewLine + "p " + DisplayPValue(tvalue, 0.01, missingValueType);
-            }
-            else if (isConfidenceIntervalType)
-            {
-                // The CI for N is checked against 1, while alpha and beta are checked against 0.
-                var singularValue = parameterName == "N" ? 1d : 0d;
-                extendedString = Environment.NewLine + DisplayConfidenceInterval(parameterName, initialsName, singularValue, fitResults);
-            }
-            else
-            {
-                extendedString = string.Empty;
+                model = new CompModel(type, Model.TopLevel);
+                model.Parameters[ModelParameterNames.M0] = new ModelParam(Model.M0);
             }
 
-            var result = $"{parameterShortName}: {initValuestring}{Environment.NewLine}σ: {sigmaString}{extendedString}";
-
-            return result;
-        }
-    }
-
-    /// <summary>
-    /// The list is kept ordered by name, parent first, by re-sorting after every Add. Insert is
-    /// refused, and the indexer setter does not re-sort.
-    /// </summary>
-    public class SortedCompartmentsCollection : IList<Compartment>
-    {
-        readonly List<Compartment> list = new List<Compartment>();
-
-        public void Sort()
-        {
-            var parentThenAlphabeticallyComparer = new ParentThenAlphabeticallyComparer();
-
-            // OrderBy is a stable sort, so compartments the comparer ranks as equal keep their
-            // relative order.
-            var sortedAttributes = list.OrderBy(m => m.Name, parentThenAlphabeticallyComparer).ToList();
-            list.Clear();
-            list.AddRange(sortedAttributes);
+            Model = model;
+            OnPropertyChanged(nameof(Model));
         }
 
-        public bool Exists(Predicate<Compartment> match)
+        private void AddSubtreeTo(List<Compartment> result)
         {
-            return list.Exists(match);
+            if (result.Contains(this))
+            {
+                return;
+            }
+
+            result.Add(this);
+            foreach (var metabolite in Metabolites)
+            {
+                metabolite.AddSubtreeTo(result);
+            }
         }
 
-        public void Add(Compartment compartment)
+        private void OnPropertyChanged(string propertyName)
         {
-            list.Add(compartment);
-
-            Sort();
-        }
-
-        public void Insert(int index, Compartment compartment)
-        {
-            throw new InvalidOperationException("This collection doesn't support inserting compartments. Use Add() instead.");
-        }
-
-        public void Clear()
-        {
-            list.Clear();
-        }
-
-        public bool Contains(Compartment compartment)
-        {
-            return list.Contains(compartment);
-        }
-
-        public void CopyTo(Compartment[] array, int arrayIndex)
-        {
-            list.CopyTo(array, arrayIndex);
-        }
-
-        public bool Remove(Compartment compartment)
-        {
-            return list.Remove(compartment);
-        }
-
-        public int Count => list.Count;
-        public bool IsReadOnly => false;
-
-        public int IndexOf(Compartment compartment)
-        {
-            return list.IndexOf(compartment);
-        }
-
-        public void RemoveAt(int index)
-        {
-            list.RemoveAt(index);
-        }
-
-        public Compartment this[int index]
-        {
-            get => list[index];
-            set => list[index] = value;
-        }
-
-        public IEnumerator<Compartment> GetEnumerator()
-        {
-            return list.GetEnumerator();
-        }
-
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

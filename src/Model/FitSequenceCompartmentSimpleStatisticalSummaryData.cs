@@ -165,7 +165,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
                 x => x.Groups[1].Value,
                 new ParentThenAlphabeticallyComparer())
                 .Select(
-                x => GetValueFromDictionary(dict, x.Value, FitSequenceCompartmentSummaryData.ImplicitFlowFractions.Contains(x.Value) || FitSequenceCompartmentSummaryData.ParameterWasFixed(fitResults, x.Value) ? MissingValueType.FixedParameter : (onlyKParametersRequired ? MissingValueType.NotRelevantForFormation : MissingValueType.NotDetermined)))
+                x => GetValueFromDictionary(dict, x.Value, ImplicitFlowFractions.Contains(x.Value) || FitSequenceCompartmentSummaryData.ParameterWasFixed(fitResults, x.Value) ? MissingValueType.FixedParameter : (onlyKParametersRequired ? MissingValueType.NotRelevantForFormation : MissingValueType.NotDetermined)))
                 .ToList();
 
             // ElementAt assumes at least as many matched flow fractions as non-"N/A" slots. If

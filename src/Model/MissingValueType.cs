@@ -5,6 +5,6 @@ namespace Com.Norritor.Cake.CakeApp.Model
     /// </summary>
     public enum MissingValueType
     {
-        NotApplicable, NotRequired, NotDetermined
+        NotApplicable, NotRequired, NotDetermined, FixedParameter, NotRecorded, NotRelevantForFormation
     }
 }

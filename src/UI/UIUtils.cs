@@ -7,15 +7,9 @@ using System.Windows.Forms;
 using Com.Norritor.Cake.CakeApp.DataBinding;
 using Com.Norritor.Cake.CakeApp.Execution;
 using Com.Norritor.Cake.CakeApp.Model;
-using Com.Norritor.Cake.CakeApp.Model.Fitting;
-using Com.Norritor.Cake.CakeApp.Model.Grouping;
-using Com.Norritor.Cake.CakeApp.Processes.Plotting;
 using Com.Norritor.Cake.CakeApp.UI.Forms;
 using Com.Norritor.Cake.CakeApp.Utilities;
-using Com.Norritor.Cake.CakeApp.Utilities.Encodings;
 using Com.Norritor.Cake.CakeApp.Properties;
-
-using LumenWorks.Framework.IO.Csv;
 
 namespace Com.Norritor.Cake.CakeApp.UI
 {
@@ -40,7 +34,7 @@ namespace Com.Norritor.Cake.CakeApp.UI
 			return attribute == null ? currentEnum.ToString() : attribute.Description;
 		}
 
-		public static bool FitMatchesDataSet(string fitName, string dataSetName)
+		public static bool FitMatchesDataSet(this string fitName, string dataSetName)
 		{
 			UniqueFitIdentifier uniqueFitId = new UniqueFitIdentifier(fitName);
 			// Fit names without a data set part never match, even when dataSetName is null.

@@ -18,7 +18,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 	class DataTabPage : TabPage {
 		private readonly DataGridView grid;
 		internal DataTabPage(DataSetBindings bindings, DataGridViewProvider gridProvider) {
-			this.grid = gridProvider.Create(DockStyle.Fill, false, true, true, DataGridViewAutoSizeColumnsMode.ColumnHeader, DataGridViewClipboardCopyMode.EnableWithAutoHeaderText, readOnly: false);
+			this.grid = gridProvider.Create(DockStyle.Fill, false, true, true, DataGridViewAutoSizeColumnsMode.ColumnHeader, DataGridViewClipboardCopyMode.EnableWithAutoHeaderText, false);
 			grid.DataBindingComplete += Grid_DataBindingComplete;
 			grid.KeyDown += Grid_KeyDown;
 			grid.DataError += Grid_DataError;

@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 
 using Com.Norritor.Cake.CakeApp.Utilities;
-using Com.Norritor.Cake.CakeApp.Utilities.Encodings;
 
 namespace Com.Norritor.Cake.CakeApp.UI.Forms
 {
