@@ -164,15 +164,15 @@ namespace Com.Norritor.Cake.CakeApp.UI
                             break;
                     }
 
-                    // This loop sits inside the compartment loop, so with several compartments the
-                    // same curve series name is added again, which the chart rejects.
-                    foreach (FitMetCurve curve in Curves)
+                    // The curve series are added once, after the last compartment's series, so
+                    // that SetSeries still finds each compartment's series by index.
+                    foreach (FitMetCurve curve in c == value.Last() ? Curves : Enumerable.Empty<FitMetCurve>())
                     {
                         switch (curve)
                         {
-                            case FitMetCurve.Fit:
-                            case FitMetCurve.Component2:
-                            case FitMetCurve.Component3:
+                            case FitMetCurve.DT1000_FFM1:
+                            case FitMetCurve.DT1000_FFM_DATA:
+                            case FitMetCurve.DT_DATA_FFM1:
                                 var s = Chart.Series.Add(curve.GetDescription());
                                 s.ChartType = SeriesChartType.Line;
                                 s.Color = curve.PlotColour();
