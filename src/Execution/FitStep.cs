@@ -214,7 +214,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             string result = string.Empty;
             foreach (string state in Instructions.Keys)
             {
-                if (Instructions[state] == FitState.FITTED || Instructions[state] == FitState.FIT_TO_SINK)
+                if (Instructions[state] == FitState.FIT || Instructions[state] == FitState.FIT_TO_SINK)
                 {
                     result += state + "+";
                 }

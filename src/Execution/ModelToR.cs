@@ -375,9 +375,10 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
                 for (var metaboliteIndex = 0; metaboliteIndex < metaboliteCount; metaboliteIndex++)
                 {
-                    // Without a sink, the last metabolite's fraction is left out, since the
-                    // fractions must add up to one and R derives the last one.
-                    if((metaboliteIndex < metaboliteCount - 1) || node.HasSink)
+                    // Without a sink, real or the pseudo sink a step sets when it leaves metabolites
+                    // out, the last metabolite's fraction is left out, since the fractions must add
+                    // up to one and R derives the last one.
+                    if((metaboliteIndex < metaboliteCount - 1) || node.HasSink || node.HasPseudoSink)
                     {
                         // flow fraction value
                         var value = parsingDelegate(node.FlowFractions[node.Metabolites[metaboliteIndex]]);
@@ -531,7 +532,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             }
 
             result = result + @"sink=";
-            result = result + (compartment.HasSink ? @"TRUE" : @"FALSE");
+            result = result + (compartment.HasSink || compartment.HasPseudoSink ? @"TRUE" : @"FALSE");
 
             return result;
         }
