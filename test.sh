@@ -4,6 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build tests/CakeApp.Tests/CakeApp.Tests.csproj -c Release -nologo -v q
 gcc -shared -fPIC -o tests/CakeApp.Tests/bin/Release/net48/libwin32.so stubs/native/win32.c
+sed -i "s|^Location=.*|Location=$PWD/stubs/Rterm|" tests/CakeApp.Tests/bin/Release/net48/R.ini
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd tests/CakeApp.Tests/bin/Release/net48
 MONO_IOMAP=all xvfb-run -a mono "$runner" CakeApp.Tests.dll -noappdomain "$@"
