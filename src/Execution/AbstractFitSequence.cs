@@ -21,6 +21,8 @@ namespace Com.Norritor.Cake.CakeApp.Execution
         private FitOptions options;
         private Dictionary<string, string> nameMap;
         private int currentStepIndex;
+        private Dictionary<string, double> stepInitialValues;
+
         /// <summary>
         /// Raised after a step has been sent to R.
         /// </summary>

@@ -45,12 +45,12 @@ namespace Com.Norritor.Cake.CakeApp.Model
         public List<FitResults> Steps { get; } = new List<FitResults>();
 
         /// <summary>
-        /// Replaces the step whose results have the same name with the new results of a rerun, and
-        /// takes the options that rerun used.
+        /// Replaces the earlier results of the same step with the results of a rerun, and takes
+        /// the options that rerun used.
         /// </summary>
         public void Update(FitOptions options, FitResults results)
         {
-            var index = Steps.FindIndex(x => x.Name == results.Name);
+            var index = Steps.IndexOf(results);
             if (index >= 0)
             {
                 Steps[index] = results;

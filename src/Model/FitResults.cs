@@ -156,6 +156,20 @@ namespace Com.Norritor.Cake.CakeApp.Model
             }
         }
 
+        /// <summary>
+        /// Within a sequence a step is known by its name, so the results of a rerun of a step
+        /// stand in for the results of its earlier run.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is FitResults other && string.Equals(Name, other.Name, StringComparison.InvariantCulture);
+        }
+
+        public override int GetHashCode()
+        {
+            return Name?.GetHashCode() ?? 0;
+        }
+
         public List<PointD> GetObserved(string compartment)
         {
             return DataResults.TryGetValue(compartment, out var results)

@@ -1,27 +1,20 @@
-using System;
 using System.Collections.Generic;
 
 namespace Com.Norritor.Cake.CakeApp.Model.Reports
 {
     /// <summary>
-    /// Within one sequence a step is known by its name, so a rerun of a step matches the results
-    /// of its earlier run.
+    /// Matches the results of the same step of a sequence, as <see cref="FitResults.Equals(object)"/> does.
     /// </summary>
     public class FitResultsEqualityComparer : IEqualityComparer<FitResults>
     {
         public bool Equals(FitResults x, FitResults y)
         {
-            if (x == null || y == null)
-            {
-                return x == y;
-            }
-
-            return string.Equals(x.Name, y.Name, StringComparison.InvariantCulture);
+            return x?.Equals(y) ?? y == null;
         }
 
         public int GetHashCode(FitResults obj)
         {
-            return obj?.Name?.GetHashCode() ?? 0;
+            return obj?.GetHashCode() ?? 0;
         }
     }
 }
