@@ -128,14 +128,15 @@ CakeDecline <- function(type, kin, C0, t)
            DFOP = C0 * (kin$g * exp(-kin$k1 * t) + (1 - kin$g) * exp(-kin$k2 * t)),
            HS = ifelse(t <= kin$tb, C0 * exp(-kin$k1 * t), C0 * exp(-kin$k1 * kin$tb - kin$k2 * (t - kin$tb))),
            IORE = {
-               if (abs(kin$N - 1) < 1e-8)
+               # C = C0 (1 - u)^(1 / (1 - N)) with u = (1 - N) k t C0^(N - 1), kept accurate near N = 1.
+               if (kin$N == 1)
                {
                    C0 * exp(-kin$k * t)
                }
                else
                {
-                   base <- C0^(1 - kin$N) - (1 - kin$N) * kin$k * t
-                   ifelse(base > 0, base^(1 / (1 - kin$N)), 0)
+                   u <- (1 - kin$N) * kin$k * t * C0^(kin$N - 1)
+                   ifelse(u < 1, C0 * exp(log1p(-pmin(u, 1)) / (1 - kin$N)), 0)
                }
            })
 }
@@ -248,8 +249,8 @@ CakeDisappearanceTimes <- function(comp, kin, C0)
            HS = ifelse(kin$k1 * kin$tb >= log(1 / left),
                        log(1 / left) / kin$k1,
                        kin$tb + (log(1 / left) - kin$k1 * kin$tb) / kin$k2),
-           IORE = if (abs(kin$N - 1) < 1e-8) log(1 / left) / kin$k
-                  else C0^(1 - kin$N) * (1 - left^(1 - kin$N)) / ((1 - kin$N) * kin$k))
+           IORE = if (kin$N == 1) log(1 / left) / kin$k
+                  else -expm1((1 - kin$N) * log(left)) * C0^(1 - kin$N) / ((1 - kin$N) * kin$k))
 }
 
 # The time at which a decreasing curve fn (1 at t = 0) falls to p; Inf when it never does.
