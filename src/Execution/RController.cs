@@ -311,7 +311,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                 foreach (var rSubPath in RSubPaths)
                 {
                     var possibleRPath = Path.Combine(possiblePath, rSubPath);
-                    var testPath = Path.Combine(possibleRPath, @"rterm.exe");
+                    var testPath = Path.Combine(possibleRPath, @"Rterm.exe");
 
                     // The newest Rterm by file creation time wins across all version folders and
                     // both sub-paths, not the highest version number.
