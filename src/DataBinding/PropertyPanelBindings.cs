@@ -159,6 +159,12 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
             }
         }
 
+        /// <summary>
+        /// Named in the notice sent when a running fit adds or updates a step, so the fit list and
+        /// the chart refresh; it reads the same names as AvailableFits.
+        /// </summary>
+        public IList<string> FitUpdated => AvailableFits;
+
         private IEnumerable<string> GetFitNamesFromSequence(CompletedFitSequence completedFitSequence)
         {
             var uniqueFitIdentifier   = new UniqueFitIdentifier(completedFitSequence.DisplayName);

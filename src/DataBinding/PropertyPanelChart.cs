@@ -27,6 +27,34 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
 
         private bool isBlankChart;
 
+        /// <summary>
+        /// Draws on the given chart. The single compartment only sets the axis titles, since every
+        /// update rebuilds the series; from then on the chart follows the panel's selection of
+        /// compartment, data sets and fits.
+        /// </summary>
+        internal PropertyPanelChart(PropertyPanelBindings bindings, DataPanelBindings dataBindings, Chart chart)
+            : base(dataBindings.Source, chart, new List<string> { "Parent" }, FitChartMode.ObservedAndFit, Enumerable.Empty<FitMetCurve>())
+        {
+            this.bindings = bindings;
+            this.dataBindings = dataBindings;
+            bindings.PropertyChanged += Bindings_PropertyChanged;
+        }
+
+        /// <summary>
+        /// Redraws when the selection or a fit changes; a null name stands for every property.
+        /// </summary>
+        private void Bindings_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == null
+                || e.PropertyName == nameof(PropertyPanelBindings.SelectedDataSetIndices)
+                || e.PropertyName == nameof(PropertyPanelBindings.SelectedFitIndices)
+                || e.PropertyName == nameof(PropertyPanelBindings.FitUpdated))
+            {
+                displaySeries = bindings.DisplaySeries;
+                UpdateChart();
+            }
+        }
+
         public bool IsBlankChart
         {
             get => isBlankChart;

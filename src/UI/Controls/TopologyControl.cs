@@ -700,6 +700,19 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 
         internal void FocusTopologyPanel() => topologyPanel.Focus();
 
+        /// <summary>
+        /// Fills the group selector with the data groups and selects the given one. With no groups
+        /// the selector is left empty and hidden, which reads as data groups being off.
+        /// </summary>
+        internal void UpdateDataGroupSelector(IEnumerable<DataGroup> dataGroups, DataGroup selectedGroup)
+        {
+            dataGroupSelectorCombobox.Items.Clear();
+            dataGroupSelectorCombobox.Items.AddRange(dataGroups.Cast<object>().ToArray());
+            dataGroupSelectorCombobox.SelectedItem = selectedGroup;
+            dataGroupSelectorLabel.Visible = dataGroupSelectorCombobox.Visible = dataGroupSelectorCombobox.Items.Count > 0;
+            dataGroupSelectorCombobox.Refresh();
+        }
+
         internal void UpdateUIAfterGroupSelected(DataGroup selectedGroup)
         {
             parentForm.SelectedDataGroup = selectedGroup;
