@@ -23,7 +23,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
 
         public StudyOptions StudyOptions { get; }
 
-        public FitOptions FitOptions { get; }
+        public FitOptions FitOptions { get; private set; }
 
         public List<DataSet> Data { get; }
 
@@ -66,6 +66,22 @@ namespace Com.Norritor.Cake.CakeApp.Model
         public IEnumerable<Topology> GetTopologies(IEnumerable<DataSet> dataSets)
         {
             return dataSets.Select(GetTopology).Distinct().ToList();
+        }
+
+        /// <summary>
+        /// Empties the study in place for a new one: this object stays, since every binding holds
+        /// on to it. The completed fits are left to whoever clears the fit reports.
+        /// </summary>
+        public void Clear()
+        {
+            StudyOptions.Clear();
+            FitOptions = new FitOptions();
+            Data.Clear();
+            DataGroups = new List<DataGroup>();
+            DataGroupAssignments.Clear();
+            DataGroupToTopologyDictionary.Clear();
+            DefaultTopology = new Topology();
+            ComponentNameMap.Clear();
         }
 
         public Compartment GetParentCompartment(DataGroup dataGroup)

@@ -26,6 +26,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private readonly PropertyPanelChart propertyPanelChart;
         private readonly FormSettings formSettings;
         private RController rController;
+
+        /// <summary>
+        /// Per topology, the compartment last shown at each place of the drawing.
+        /// </summary>
+        private readonly Dictionary<Topology, Dictionary<string, Compartment>> unlinkedCompartments = new Dictionary<Topology, Dictionary<string, Compartment>>();
         private LogForm logForm;
 
         /// <summary>
@@ -86,6 +91,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             StartR();
         }
 
+        /// <summary>
+        /// The places of the topology drawing.
+        /// </summary>
+        private static readonly string[] CompartmentNames = { "Parent", "A1", "A2", "A3", "B1", "B2", "C1" };
+
         #region Members the controls and dialogs call
 
         /// <summary>
@@ -103,11 +113,25 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         }
 
         /// <summary>
-        /// The compartment of that name in the shown topology, whether or not it is in use.
+        /// The compartment of that name in the shown topology, whether or not it is in use: one in
+        /// the topology's tree, else the one kept for that place while it is unlinked, so the
+        /// same object comes back until it is linked again.
         /// </summary>
         public Compartment FindCompartment(string name)
         {
-            return model.GetTopology(SelectedDataGroup).ParentCompartments[0].AllCompartments.Single(x => x.Name == name);
+            var topology = model.GetTopology(SelectedDataGroup);
+            if (!unlinkedCompartments.TryGetValue(topology, out var compartments))
+            {
+                compartments = unlinkedCompartments[topology] = new Dictionary<string, Compartment>();
+            }
+
+            var compartment = topology.ParentCompartments[0].FlattenedTree.FirstOrDefault(x => x.Name == name);
+            if (compartment == null && !compartments.TryGetValue(name, out compartment))
+            {
+                compartment = new Compartment(name, new CompModel(ModelType.SFO, false));
+            }
+
+            return compartments[name] = compartment;
         }
 
         public string LookupInCompartment(string raw, IDictionary<string, string> mapping)
@@ -241,11 +265,19 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             reportsControl.ClearFits();
             bindings.Clear();
             model.Clear();
+            model.CompletedFits.Clear();
             bindings.StudyOptionsBindings.Source = model.StudyOptions;
             bindings.DataPanelBindings.LoadDataGroups();
             SelectedDataGroup = null;
+            unlinkedCompartments.Clear();
 
             topologyControl.RefreshCompartmentDisplay(true);
+            // The name grid checks new names against the map, which holds every compartment.
+            foreach (var name in CompartmentNames)
+            {
+                model.ComponentNameMap[name] = FindCompartment(name).ExportedName;
+            }
+
             RefreshAfterChangeDataGroup();
             bindings.DataPanelBindings.AddDataSet();
             bindings.UpdateAll();
@@ -336,7 +368,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         {
             if (sender is Compartment compartment && e.PropertyName == nameof(Compartment.ExportedName))
             {
+                // Names belong to the study, so every group's compartment of that name takes it.
                 model.ComponentNameMap[compartment.Name] = compartment.ExportedName;
+                foreach (var other in model.DataGroupToTopologyDictionary.Values.Concat(new[] { model.DefaultTopology })
+                             .SelectMany(x => x.ParentCompartments[0].FlattenedTree)
+                             .Concat(unlinkedCompartments.Values.SelectMany(x => x.Values))
+                             .Where(x => x.Name == compartment.Name))
+                {
+                    other.ExportedName = compartment.ExportedName;
+                }
+
                 RefreshDataSheets();
                 bindings.ParameterPanelBindings.UpdateAll();
             }
