@@ -120,7 +120,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
         /// <summary>
         /// Set by <see cref="EnsureK1IsDfopFastRate"/> when it swapped any DFOP phases.
         /// </summary>
-        public bool DfopParametersHaveBeenTransformed { get; private set; }
+        public bool DfopParametersHaveBeenTransformed { get; internal set; }
 
         /// <summary>
         /// The internal compartment names with the names the user gave them.
