@@ -17,7 +17,10 @@ namespace Com.Norritor.Cake.CakeApp.IO
         /// </summary>
         public static string Format(double value)
         {
-            return value.ToString("R", CultureInfo.InvariantCulture);
+            // "R" gives the shortest text but drops the last digit of some values, such as
+            // 0.84551240822557006; those are written with all 17 digits.
+            var text = value.ToString("R", CultureInfo.InvariantCulture);
+            return double.IsNaN(value) || ReadNumber(text) == value ? text : value.ToString("G17", CultureInfo.InvariantCulture);
         }
 
         public static bool IsNA(string text)

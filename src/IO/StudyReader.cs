@@ -36,6 +36,20 @@ namespace Com.Norritor.Cake.CakeApp.IO
             this.model = model;
         }
 
+        /// <summary>
+        /// Reads the UTF-8 study file at path into the model.
+        /// </summary>
+        public static void ReadFile(string path, DataModel model)
+        {
+            var reader = new StudyReader(model);
+            foreach (var line in File.ReadLines(path, Encoding.UTF8))
+            {
+                reader.ReadLine(line);
+            }
+
+            reader.Complete();
+        }
+
         public void ReadLine(string line)
         {
             lineNumber++;

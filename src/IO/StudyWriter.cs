@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Com.Norritor.Cake.CakeApp.Execution;
@@ -22,6 +23,14 @@ namespace Com.Norritor.Cake.CakeApp.IO
         public StudyWriter(DataModel model)
         {
             this.model = model;
+        }
+
+        /// <summary>
+        /// Writes the study to path as UTF-8.
+        /// </summary>
+        public static void WriteFile(string path, DataModel model)
+        {
+            File.WriteAllText(path, new StudyWriter(model).Write(), new UTF8Encoding(false));
         }
 
         public string Write()
