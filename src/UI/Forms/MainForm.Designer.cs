@@ -35,6 +35,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.mainMenu = new MenuStrip();
             this.fileMenu = new ToolStripMenuItem();
             this.newStudyMenuItem = new ToolStripMenuItem();
+            this.openMenuItem = new ToolStripMenuItem();
+            this.saveMenuItem = new ToolStripMenuItem();
+            this.saveAsMenuItem = new ToolStripMenuItem();
             this.fileSeparator = new ToolStripSeparator();
             this.exitMenuItem = new ToolStripMenuItem();
             this.dataMenu = new ToolStripMenuItem();
@@ -133,6 +136,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             // 
             this.fileMenu.DropDownItems.AddRange(new ToolStripItem[] {
             this.newStudyMenuItem,
+            this.openMenuItem,
+            this.saveMenuItem,
+            this.saveAsMenuItem,
             this.fileSeparator,
             this.exitMenuItem});
             this.fileMenu.Name = "fileMenu";
@@ -144,6 +150,26 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.newStudyMenuItem.ShortcutKeys = Keys.Control | Keys.N;
             this.newStudyMenuItem.Text = "&New Study";
             this.newStudyMenuItem.Click += new System.EventHandler(this.NewStudyMenuItem_Click);
+            // 
+            // openMenuItem
+            // 
+            this.openMenuItem.Name = "openMenuItem";
+            this.openMenuItem.ShortcutKeys = Keys.Control | Keys.O;
+            this.openMenuItem.Text = "&Open...";
+            this.openMenuItem.Click += new System.EventHandler(this.OpenMenuItem_Click);
+            // 
+            // saveMenuItem
+            // 
+            this.saveMenuItem.Name = "saveMenuItem";
+            this.saveMenuItem.ShortcutKeys = Keys.Control | Keys.S;
+            this.saveMenuItem.Text = "&Save";
+            this.saveMenuItem.Click += new System.EventHandler(this.SaveMenuItem_Click);
+            // 
+            // saveAsMenuItem
+            // 
+            this.saveAsMenuItem.Name = "saveAsMenuItem";
+            this.saveAsMenuItem.Text = "Save &As...";
+            this.saveAsMenuItem.Click += new System.EventHandler(this.SaveAsMenuItem_Click);
             // 
             // fileSeparator
             // 
@@ -716,6 +742,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private MenuStrip mainMenu;
         private ToolStripMenuItem fileMenu;
         private ToolStripMenuItem newStudyMenuItem;
+        private ToolStripMenuItem openMenuItem;
+        private ToolStripMenuItem saveMenuItem;
+        private ToolStripMenuItem saveAsMenuItem;
         private ToolStripSeparator fileSeparator;
         private ToolStripMenuItem exitMenuItem;
         private ToolStripMenuItem dataMenu;

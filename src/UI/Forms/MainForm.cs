@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Com.Norritor.Cake.CakeApp.DataBinding;
 using Com.Norritor.Cake.CakeApp.Execution;
+using Com.Norritor.Cake.CakeApp.IO;
 using Com.Norritor.Cake.CakeApp.Model;
 using Com.Norritor.Cake.CakeApp.Model.Reports;
 using Com.Norritor.Cake.CakeApp.UI.Controls;
@@ -25,6 +26,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private readonly UiBindings bindings;
         private readonly PropertyPanelChart propertyPanelChart;
         private readonly FormSettings formSettings;
+        private readonly MostRecentlyUsed mostRecentlyUsed;
         private RController rController;
 
         /// <summary>
@@ -78,6 +80,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             FlowFractionBinding.ParameterBecameDirty += Bindings_BecameDirty;
 
             DataBindings.Add("Text", bindings.FileBindings, nameof(FileBindings.TitlebarText));
+
+            // The recent files go between Save As and the separator above Exit.
+            mostRecentlyUsed = new MostRecentlyUsed(fileMenu, fileSeparator);
+            mostRecentlyUsed.ItemSelected += MostRecentlyUsed_ItemSelected;
 
             NewStudy();
 
@@ -262,29 +268,48 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         /// </summary>
         private void NewStudy()
         {
+            ShowStudy(null);
+        }
+
+        /// <summary>
+        /// Empties the model in place and, given a study file, reads it into the model; then shows
+        /// the study with its first data group, or one empty data sheet when it has none.
+        /// </summary>
+        private void ShowStudy(string path)
+        {
             reportsControl.ClearFits();
             bindings.Clear();
             model.Clear();
             model.CompletedFits.Clear();
+            if (path != null)
+            {
+                StudyReader.ReadFile(path, model);
+            }
+
             bindings.StudyOptionsBindings.Source = model.StudyOptions;
             bindings.DataPanelBindings.LoadDataGroups();
-            SelectedDataGroup = null;
+            SelectedDataGroup = model.DataGroups.FirstOrDefault();
             unlinkedCompartments.Clear();
 
-            topologyControl.RefreshCompartmentDisplay(true);
+            topologyControl.RefreshCompartmentDisplay(path == null);
             // The name grid checks new names against the map, which holds every compartment.
-            foreach (var name in CompartmentNames)
+            foreach (var name in CompartmentNames.Where(x => !model.ComponentNameMap.ContainsKey(x)))
             {
                 model.ComponentNameMap[name] = FindCompartment(name).ExportedName;
             }
 
             RefreshAfterChangeDataGroup();
-            bindings.DataPanelBindings.AddDataSet();
+            if (!model.Data.Any())
+            {
+                bindings.DataPanelBindings.AddDataSet();
+            }
+
             bindings.UpdateAll();
+            reportsControl.RecreateFitSequencesPanel();
             bindings.FitSummariesPanelBindings.UpdateFitSummariesTable();
             RefillPropertyPanelLists();
 
-            bindings.FileBindings.Filename = null;
+            bindings.FileBindings.Filename = path;
             bindings.FileBindings.IsDirty = false;
         }
 
@@ -317,7 +342,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private void NewStudyMenuItem_Click(object sender, EventArgs e)
         {
-            NewStudy();
+            if (ConfirmDiscardChanges())
+            {
+                NewStudy();
+            }
         }
 
         private void ExitMenuItem_Click(object sender, EventArgs e)
@@ -327,6 +355,12 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (!ConfirmDiscardChanges())
+            {
+                e.Cancel = true;
+                return;
+            }
+
             // A minimised or maximised window would store bounds that are no use on the next start.
             if (WindowState == FormWindowState.Normal)
             {
@@ -383,6 +417,130 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             }
 
             bindings.FileBindings.IsDirty = true;
+        }
+
+        #endregion
+
+        #region Study files
+
+        private const string StudyFileFilter = "Study files (*.cake)|*.cake|All files (*.*)|*.*";
+
+        /// <summary>
+        /// True when the study may be replaced: it has no unsaved changes, or the user saved them
+        /// or chose to drop them.
+        /// </summary>
+        private bool ConfirmDiscardChanges()
+        {
+            if (!bindings.FileBindings.IsDirty)
+            {
+                return true;
+            }
+
+            var name = bindings.FileBindings.Filename == null ? "the new study" : Path.GetFileName(bindings.FileBindings.Filename);
+            switch (MessageBox.Show(this, $"Save the changes to {name}?", "CAKE", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning))
+            {
+                case DialogResult.Yes:
+                    return SaveStudy(false);
+                case DialogResult.No:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Opens a study file. The file is read once into a spare model first, so a file that
+        /// cannot be read leaves the open study as it was.
+        /// </summary>
+        private void OpenStudy(string path)
+        {
+            try
+            {
+                StudyReader.ReadFile(path, new DataModel());
+            }
+            catch (InvalidOperationException ex)
+            {
+                MessageBox.Show(this, $"{Path.GetFileName(path)} was saved by a newer version of the program and cannot be opened.\n\n{ex.Message}", "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            catch (Exception ex) when (ex is IOException || ex is InvalidDataException || ex is UnauthorizedAccessException)
+            {
+                MessageBox.Show(this, $"{Path.GetFileName(path)} cannot be opened.\n\n{ex.Message}", "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
+            ShowStudy(path);
+            mostRecentlyUsed.UsedFile(path);
+        }
+
+        /// <summary>
+        /// Saves to the study's file, asking for one first with saveAs or when it has none yet.
+        /// Returns whether the study was saved.
+        /// </summary>
+        private bool SaveStudy(bool saveAs)
+        {
+            var path = bindings.FileBindings.Filename;
+            if (saveAs || path == null)
+            {
+                using (var dialog = new SaveFileDialog { Filter = StudyFileFilter, DefaultExt = "cake", FileName = Path.GetFileName(path) })
+                {
+                    if (dialog.ShowDialog(this) != DialogResult.OK)
+                    {
+                        return false;
+                    }
+
+                    path = dialog.FileName;
+                }
+            }
+
+            try
+            {
+                StudyWriter.WriteFile(path, model);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                MessageBox.Show(this, $"The study cannot be saved to {path}.\n\n{ex.Message}", "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+
+            bindings.FileBindings.Filename = path;
+            bindings.FileBindings.IsDirty = false;
+            mostRecentlyUsed.UsedFile(path);
+            return true;
+        }
+
+        private void OpenMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!ConfirmDiscardChanges())
+            {
+                return;
+            }
+
+            using (var dialog = new OpenFileDialog { Filter = StudyFileFilter })
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    OpenStudy(dialog.FileName);
+                }
+            }
+        }
+
+        private void MostRecentlyUsed_ItemSelected(object sender, MruEventArgs e)
+        {
+            if (ConfirmDiscardChanges())
+            {
+                OpenStudy(e.Filename);
+            }
+        }
+
+        private void SaveMenuItem_Click(object sender, EventArgs e)
+        {
+            SaveStudy(false);
+        }
+
+        private void SaveAsMenuItem_Click(object sender, EventArgs e)
+        {
+            SaveStudy(true);
         }
 
         #endregion
