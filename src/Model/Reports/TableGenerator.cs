@@ -99,6 +99,15 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                 columns);
         }
 
+        /// <summary>
+        /// Starts a row: cell gaps, the heading row repeated on each page, and each bordered cell
+        /// ending at its right edge.
+        /// </summary>
+        private static string RowDefinition(IEnumerable<int> edges, bool heading)
+        {
+            return @"\trowd\trgaph108" + (heading ? @"\trhdr" : string.Empty) + string.Concat(edges.Select(x => CellBorders + @"\cellx" + x.ToString(CultureInfo.InvariantCulture)));
+        }
+
         private static string Limit(double? limit, CultureInfo locale)
         {
             return limit.HasValue
