@@ -291,12 +291,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             SelectedDataGroup = model.DataGroups.FirstOrDefault();
             unlinkedCompartments.Clear();
 
-            topologyControl.RefreshCompartmentDisplay(path == null);
             // The name grid checks new names against the map, which holds every compartment.
             foreach (var name in CompartmentNames.Where(x => !model.ComponentNameMap.ContainsKey(x)))
             {
                 model.ComponentNameMap[name] = FindCompartment(name).ExportedName;
             }
+
+            topologyControl.RefreshCompartmentDisplay(path == null);
 
             RefreshAfterChangeDataGroup();
             if (!model.Data.Any())
@@ -305,7 +306,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             }
 
             bindings.UpdateAll();
-            reportsControl.RecreateFitSequencesPanel();
+            if (model.CompletedFits.Any())
+            {
+                reportsControl.RecreateFitSequencesPanel();
+            }
+
             bindings.FitSummariesPanelBindings.UpdateFitSummariesTable();
             RefillPropertyPanelLists();
 
