@@ -94,7 +94,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 		public static void SetParameterGridProperties(DataGridView grid)
 		{
 			grid.AutoGenerateColumns = false;
-			grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
 			grid.Columns.Clear();
 
 			grid.Columns.Add(
@@ -126,6 +125,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 			grid.Columns.Add(
 				MakeNumericColumn("UpperLimit", "Upper\u00A0Limit")
 			);
+
+			// Set once the columns exist: Mono's grid sizes each new column over the new-row line,
+			// which has fewer cells until all columns are added, and throws.
+			grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
 		}
 
 		private static DataGridViewColumn MakeNumericColumn(string name, string title)

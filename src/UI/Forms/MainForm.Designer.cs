@@ -104,7 +104,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.statusStrip.SuspendLayout();
             this.topologyPanel.SuspendLayout();
             this.propertyPanel.SuspendLayout();
-            ((ISupportInitialize)(this.propertyChart)).BeginInit();
             ((ISupportInitialize)(this.propertyParameters)).BeginInit();
             this.mainTabs.SuspendLayout();
             this.parametersTab.SuspendLayout();
@@ -680,7 +679,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             // 
             this.AutoScaleDimensions = new SizeF(6F, 13F);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.ClientSize = new Size(1384, 861);
+            this.ClientSize = new Size(1200, 760);
             this.Controls.Add(this.mainTabs);
             this.Controls.Add(this.propertyPanel);
             this.Controls.Add(this.topologyPanel);
@@ -699,7 +698,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.statusStrip.PerformLayout();
             this.topologyPanel.ResumeLayout(false);
             this.propertyPanel.ResumeLayout(false);
-            ((ISupportInitialize)(this.propertyChart)).EndInit();
             ((ISupportInitialize)(this.propertyParameters)).EndInit();
             this.mainTabs.ResumeLayout(false);
             this.parametersTab.ResumeLayout(false);

@@ -886,7 +886,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             propertyParameters.DataError += (s, e) => { };
             // Both grids edit the same parameters.
             propertyParameters.CellEndEdit += (s, e) => parametersControl.RefreshDataGrids();
-            propertyParameters.DataBindings.Add("DataSource", propertyPanelBindings, nameof(PropertyPanelBindings.ParameterBindings));
             propertyParameters.DataBindings.Add("Visible", propertyPanelBindings, nameof(PropertyPanelBindings.ParametersVisible));
             propertyParameters.DataBindings.Add("ReadOnly", bindings.FitRunnerBindings, nameof(FitRunnerBindings.Running));
             propertyChart.DataBindings.Add("Visible", propertyPanelBindings, nameof(PropertyPanelBindings.GraphVisible));
@@ -896,6 +895,12 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private void PropertyPanelBindings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // Set here rather than bound, since a null list cannot be bound.
+            if (e.PropertyName == null || e.PropertyName == nameof(PropertyPanelBindings.ParameterBindings))
+            {
+                propertyParameters.DataSource = bindings.PropertyPanelBindings.ParameterBindings;
+            }
+
             if (e.PropertyName == nameof(PropertyPanelChart.IsBlankChart))
             {
                 exportChartButton.Enabled = !propertyPanelChart.IsBlankChart;
