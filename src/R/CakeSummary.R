@@ -163,8 +163,8 @@ print.summary.CakeFit <- function(x, ...)
     invisible(x)
 }
 
-# Prints the model curves of every compartment from 0 to the last observation between
-# <PLOT MODEL START> and <PLOT MODEL END>.
+# Prints the model curves of every compartment, then the extra metabolite curves (CakeExtraCurves),
+# from 0 to the last observation between <PLOT MODEL START> and <PLOT MODEL END>.
 CakeDoPlot <- function(fit)
 {
     ctx <- fit$ctx
@@ -175,6 +175,7 @@ CakeDoPlot <- function(fit)
     }
     times <- sort(unique(c(seq(0, end, length.out = 101), ctx$obs$time)))
     curves <- CakeSolve(ctx$model, fit$parms, fit$state, times, ctx$atol, ctx$useExtraSolver, ctx$rtol)
+    curves <- cbind(curves, CakeExtraCurves(ctx$model, fit$parms, fit$state, times, ctx$atol, ctx$useExtraSolver, ctx$rtol))
     CakeTable("<PLOT MODEL START>", c("time", colnames(curves)), as.character(seq_along(times)),
               c(list(CakeNum(times)), lapply(seq_len(ncol(curves)), function(j) CakeNum(curves[, j]))),
               "<PLOT MODEL END>\n")
