@@ -50,7 +50,9 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
                 var seen = new List<Compartment>();
                 AddChildrenToList(list, comp, seen);
                 list.Sort();
-                return list;
+                // An array: Mono's grids take the columns of a list from its first item, which the
+                // other binding types then fail; of an array they take the element type.
+                return list.ToArray();
             }
         }
 
@@ -267,7 +269,8 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         /// </summary>
         internal IList<IModelParamBinding> GetModelParameterSource(ModelType modelType, Topology topology)
         {
-            return ModelParamBinding.GetBindingList(topology.ParentCompartments.Single(x => x.Model.Type == modelType), string.Empty);
+            // An array, for the reason MetaboliteParameters gives.
+            return ModelParamBinding.GetBindingList(topology.ParentCompartments.Single(x => x.Model.Type == modelType), string.Empty).ToArray();
         }
     }
 }

@@ -291,7 +291,22 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                     break;
             }
             path.AddEllipse(MiddleOffset.X - CompartmentSize * 0.5F - 2, MiddleOffset.Y - CompartmentSize * 0.5F - 2, CompartmentSize + 4, CompartmentSize + 4);
-            Region = new Region(path);
+            // The figures are joined one by one: libgdiplus fills a region from several figures
+            // by the alternate rule whatever the fill mode, which would cut the band out of the
+            // circle.
+            var region = new Region();
+            region.MakeEmpty();
+            using (var figures = new GraphicsPathIterator(path))
+            {
+                var figure = new GraphicsPath();
+                while (figures.NextSubpath(figure, out _) > 0)
+                {
+                    region.Union(figure);
+                    figure = new GraphicsPath();
+                }
+            }
+
+            Region = region;
         }
 
         /// <summary>

@@ -78,6 +78,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             FlowFractionBinding.ParameterBecameDirty += Bindings_BecameDirty;
 
             DataBindings.Add("Text", bindings.FileBindings, nameof(FileBindings.TitlebarText));
+            foreach (var source in new BaseBindings[] { bindings.DataPanelBindings, bindings.ParameterPanelBindings, bindings.PropertyPanelBindings, bindings.FitRunnerBindings, bindings.FileBindings, bindings.StudyOptionsBindings, bindings.FitSummariesPanelBindings })
+            {
+                source.PropertyChanged += Bindings_PropertyChanged;
+            }
 
             NewStudy();
 
@@ -347,6 +351,23 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
             ModelParamBinding.ParameterBecameDirty -= Bindings_BecameDirty;
             FlowFractionBinding.ParameterBecameDirty -= Bindings_BecameDirty;
+        }
+
+        /// <summary>
+        /// Mono's bindings follow only "NameChanged" events, not INotifyPropertyChanged, so each
+        /// change notice of the window's bindings is read into the controls bound to it here; a
+        /// null or empty name stands for every property.
+        /// </summary>
+        private void Bindings_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            IEnumerable<Control> WithChildren(Control control) => new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(WithChildren));
+            foreach (var binding in WithChildren(this).SelectMany(x => x.DataBindings.Cast<Binding>()).ToList())
+            {
+                if (binding.DataSource == sender && (string.IsNullOrEmpty(e.PropertyName) || binding.BindingMemberInfo.BindingField == e.PropertyName))
+                {
+                    binding.ReadValue();
+                }
+            }
         }
 
         private void Bindings_BecameDirty(object sender, EventArgs e)
@@ -895,10 +916,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private void PropertyPanelBindings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Set here rather than bound, since a null list cannot be bound.
+            // Set here rather than bound, since a null list cannot be bound; an array, since
+            // Mono's grid takes a list's columns from its first item, not from its item type.
             if (e.PropertyName == null || e.PropertyName == nameof(PropertyPanelBindings.ParameterBindings))
             {
-                propertyParameters.DataSource = bindings.PropertyPanelBindings.ParameterBindings;
+                propertyParameters.DataSource = bindings.PropertyPanelBindings.ParameterBindings?.ToArray();
             }
 
             if (e.PropertyName == nameof(PropertyPanelChart.IsBlankChart))
