@@ -7,4 +7,6 @@ gcc -shared -fPIC -o tests/CakeApp.Tests/bin/Release/net48/libwin32.so stubs/nat
 sed -i "s|^Location=.*|Location=$PWD/stubs/Rterm|" tests/CakeApp.Tests/bin/Release/net48/R.ini
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd tests/CakeApp.Tests/bin/Release/net48
+# The program keeps its settings under the user's data folder; the tests keep theirs apart.
+export XDG_DATA_HOME="$(mktemp -d)"
 MONO_IOMAP=all xvfb-run -a mono "$runner" CakeApp.Tests.dll -noappdomain "$@"

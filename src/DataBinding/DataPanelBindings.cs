@@ -359,7 +359,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
             {
                 this.Source.DataGroupAssignments[dataSet] = this.SelectedDataGroup;
             }
-            this.NotifyMultiple(new string[] { "Count", nameof(this.SeveralDataSets) });
+            this.NotifyMultiple(new string[] { nameof(this.DataSetCount), nameof(this.SeveralDataSets), nameof(this.MultiDataSetButtonsEnabled) });
             DataSetBindings bindings = new DataSetBindings(dataSet, this.Source, this.runnerBindings){Data ={ CurrentTopology = this.Source.GetTopology(dataSet)} };
 
             bindings.BecameDirty += (s, e) => this.Dirty();
@@ -405,7 +405,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
                 this.Source.Data.Remove(page.Bindings.Source);
                 this.Source.DataGroupAssignments.Remove(page.Bindings.Source); 
                 page.ClearBindings();
-                this.NotifyMultiple(new string[] { "Count", nameof(this.SeveralDataSets) });
+                this.NotifyMultiple(new string[] { nameof(this.DataSetCount), nameof(this.SeveralDataSets), nameof(this.MultiDataSetButtonsEnabled) });
                 // Resetting the backing field makes the setter below always notify, even if the
                 // index stays the same.
                 this.selectedIndex = -1;//this forces SelectedIndex to be set again, so that listeners are notified

@@ -270,6 +270,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             bindings.Clear();
             model.Clear();
             model.CompletedFits.Clear();
+            // The panel's indices point into the sheets and fits just dropped.
+            bindings.PropertyPanelBindings.SelectedDataSetIndices = new List<int>();
+            bindings.PropertyPanelBindings.SelectedFitIndices = new List<int>();
             bindings.StudyOptionsBindings.Source = model.StudyOptions;
             bindings.DataPanelBindings.LoadDataGroups();
             SelectedDataGroup = null;
