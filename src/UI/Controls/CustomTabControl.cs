@@ -212,6 +212,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 
         private static void Value_LostFocus(TabPage tab, TextBox textBox, EventHandler sizeHandler)
         {
+            // Mono raises LostFocus again from inside the Dispose below while the box still has
+            // the focus; that call has nothing left to do.
+            if (textBox.Disposing || textBox.IsDisposed)
+            {
+                return;
+            }
+
             textBox.Visible = false;
             textBox.Dispose();
             tab.TextChanged -= sizeHandler;

@@ -561,12 +561,17 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             SelectRemainingDataGroup();
         }
 
+        /// <summary>
+        /// The same as a double click on the sheet's tab, asked in a dialog.
+        /// </summary>
         private void RenameDataSheetMenuItem_Click(object sender, EventArgs e)
         {
-            if (dataTabControl.SelectedTab != null)
+            var page = bindings.DataPanelBindings.SelectedPage;
+            var answer = page == null ? null : AskForText("Rename Data Sheet", "Name of the data sheet:", page.Bindings.Name);
+            if (!string.IsNullOrWhiteSpace(answer))
             {
-                mainTabs.SelectedTab = dataTab;
-                dataTabControl.BeginEditingDataSetName(dataTabControl.SelectedTab);
+                page.Bindings.Name = page.Text = answer;
+                RefillPropertyPanelLists();
             }
         }
 

@@ -32,12 +32,12 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI
         }
 
         /// <summary>
-        /// Closes the next message box with the given answer and keeps its text.
+        /// Closes the next message box with the given answer and keeps its caption.
         /// </summary>
         public static Func<string> AnswerMessageBox(DialogResult result)
         {
             string text = null;
-            Answer<Form>(x => { text = string.Join(" ", x.Controls.Cast<Control>().Select(c => c.Text)); x.DialogResult = result; }, "MessageBoxForm");
+            Answer<Form>(x => { text = x.Text; x.DialogResult = result; }, "MessageBoxForm");
             return () => text;
         }
 

@@ -44,6 +44,23 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 
         private string[] Columns(int sheet) => Sheet(sheet).Controls.OfType<DataGridView>().Single().Columns.Cast<DataGridViewColumn>().Select(x => x.HeaderText).ToArray();
 
+        /// <summary>
+        /// Pastes into the sheet from its first cell, as Ctrl+V does with tab-separated text.
+        /// </summary>
+        private void Paste(int sheet, string text)
+        {
+            Find<TabControl>(form, "mainTabs").SelectedIndex = 1;
+            var grid = Sheet(sheet).Controls.OfType<DataGridView>().Single();
+            grid.CurrentCell = grid[0, 0];
+            Call(Sheet(sheet), "PasteText", text, '\t', '\n');
+        }
+
+        private void RaiseSwap(string source, string destination)
+        {
+            var swap = Field<EventHandler<SwapCompartmentsEventArgs>>(form.TopologyControl, nameof(TopologyControl.SwapCompartments));
+            swap(form.TopologyControl, new SwapCompartmentsEventArgs { Source = form.FindCompartment(source), Destination = form.FindCompartment(destination) });
+        }
+
         private void Link(string source, string destination) => form.TopologyControl.FormLinkBetweenCompartments(form.FindCompartment(source), form.FindCompartment(destination));
 
         [Fact]
@@ -125,6 +142,81 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 
             Assert.Empty(Parent.Metabolites);
             Assert.Equal(new[] { "Time (days)", "Parent (%)" }, Columns(0));
+        }
+
+        [Fact]
+        public void SwappingCompartmentsMovesTheirLinksDataAndNames()
+        {
+            Link("Parent", "A1");
+            form.FindCompartment("A1").ExportedName = "M1";
+            Paste(0, "Time\tParent\tM1\n0\t100\t5");
+
+            RaiseSwap("A1", "B1");
+
+            Assert.Equal("B1", Assert.Single(Parent.Metabolites).Name);
+            Assert.Equal(5, model.Data[0].Data.Single(x => x.Time == 0).GetValue("B1"));
+            Assert.Equal("M1", form.FindCompartment("B1").ExportedName);
+            Assert.Equal("A1", form.FindCompartment("A1").ExportedName);
+        }
+
+        [Fact]
+        public void ASwapThatNeedsALinkTheDrawingLacksIsRefused()
+        {
+            Link("Parent", "A1");
+            Link("A1", "A2");
+            var message = AnswerMessageBox(DialogResult.OK);
+
+            RaiseSwap("A1", "A2");
+
+            Assert.Equal("CAKE", message());
+            Assert.Equal("A1", Assert.Single(Parent.Metabolites).Name);
+            Assert.Equal("A2", Assert.Single(form.FindCompartment("A1").Metabolites).Name);
+        }
+
+        [Fact]
+        public void ASelectedCompartmentShowsItsParametersAndDataInThePropertyPanel()
+        {
+            Link("Parent", "A1");
+            Paste(0, "Time\tParent\tA1\n1\t90\t7");
+
+            Call(form.TopologyControl, "SelectCompartmentDisplay", Field<CompartmentDisplay>(form.TopologyControl, "a1display"));
+
+            Assert.Equal("A1", Find<Label>(form, "propertyTitleLabel").Text);
+            Assert.Contains(Find<DataGridView>(form, "propertyParameters").Rows.Cast<DataGridViewRow>(), x => x.Cells["Name"].Value.ToString() == "k");
+            Assert.True(Find<Button>(form, "exportChartButton").Enabled);
+        }
+
+        [Fact]
+        public void APrimaryMetaboliteSwitchesBetweenSfoAndDfop()
+        {
+            Link("Parent", "A1");
+            bindings.FileBindings.IsDirty = false;
+
+            form.parametersControl.SetPrimaryMetaboliteModelType("A1", ModelType.DFOP);
+
+            Assert.Equal(ModelType.DFOP, form.FindCompartment("A1").Model.Type);
+            Assert.Contains(Find<DataGridView>(form, "metaboliteParameters").Rows.Cast<DataGridViewRow>(), x => x.Cells["Name"].Value.ToString() == "A1 k1");
+            Assert.True(bindings.FileBindings.IsDirty);
+        }
+
+        [Fact]
+        public void TheDataMenuAddsDuplicatesRenamesAndDeletesSheets()
+        {
+            Menu(form, "addDataSheetMenuItem").PerformClick();
+            Menu(form, "duplicateDataSheetMenuItem").PerformClick();
+            Assert.Equal(3, Sheets.TabCount);
+            Assert.Equal(2, Sheets.SelectedIndex);
+            Assert.True(Find<Button>(form, "deleteDataSheetButton").Enabled);
+
+            Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = "Soil B"; Find<Button>(x, "ok").PerformClick(); });
+            Menu(form, "renameDataSheetMenuItem").PerformClick();
+            Assert.Equal("Soil B", model.Data[2].Name);
+            Assert.Equal("Soil B", Sheets.TabPages[2].Text);
+
+            Menu(form, "deleteDataSheetMenuItem").PerformClick();
+            Menu(form, "deleteDataSheetMenuItem").PerformClick();
+            Assert.Single(model.Data);
+            Assert.False(Find<Button>(form, "deleteDataSheetButton").Enabled);
         }
 
         [Fact]
