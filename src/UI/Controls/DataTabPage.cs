@@ -450,8 +450,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 				// Clearing the current cell first means no removed row keeps the grid's current
 				// position.
 				grid.CurrentCell = null;
+				// Removed from the bound list, as the grid itself does on .NET; Mono's grid leaves a
+				// bound list alone when a row is removed.
 				foreach (int rowIndex in rowIndices.Where(ri => !grid.Rows[ri].IsNewRow)) {
-					grid.Rows.RemoveAt(rowIndex);
+					Bindings.Data.RemoveAt(rowIndex);
 				}
 			}
 		}

@@ -147,8 +147,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         /// </summary>
         private int ConvertPixelsToPoints(int pixels)
         {
-            // At 96 DPI this ratio is 1.0. At 120 DPI it is 1.25.
-            double pixelsInAnInch = this.DeviceDpi / 96d;
+            // At 96 DPI this ratio is 1.0. At 120 DPI it is 1.25. The screen's DPI is read from a
+            // Graphics, since Mono's forms have no DeviceDpi.
+            double pixelsInAnInch;
+            using (var graphics = this.CreateGraphics())
+            {
+                pixelsInAnInch = graphics.DpiX / 96d;
+            }
 
             return (int)(Math.Round((double)pixels * pixelsInAnInch));
         }

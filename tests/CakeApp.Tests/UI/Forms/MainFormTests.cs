@@ -9,6 +9,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
     using Com.Norritor.Cake.CakeApp.UI;
     using Com.Norritor.Cake.CakeApp.UI.Controls;
     using Com.Norritor.Cake.CakeApp.UI.Forms;
+    using Com.Norritor.Cake.CakeApp.Utilities;
     using Xunit;
     using static Com.Norritor.Cake.CakeApp.Tests.UI.Dialogs;
 
@@ -217,6 +218,168 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Menu(form, "deleteDataSheetMenuItem").PerformClick();
             Assert.Single(model.Data);
             Assert.False(Find<Button>(form, "deleteDataSheetButton").Enabled);
+        }
+
+        [Fact]
+        public void SheetValuesAreTypedPastedClearedAndCut()
+        {
+            Paste(0, "Time\tParent\n0\t100\n7\t50\n14\t25");
+            var grid = Sheet(0).Controls.OfType<DataGridView>().Single();
+            var rows = model.Data[0].Data;
+            var first = rows.Single(x => x.Time == 0);
+            var row = rows.IndexOf(first);
+
+            grid.CurrentCell = grid[1, row];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = "98";
+            grid.EndEdit();
+            Assert.Equal(98, first.GetValue("Parent"));
+
+            grid.ClearSelection();
+            grid[1, rows.IndexOf(rows.Single(x => x.Time == 7))].Selected = true;
+            Call(Sheet(0), "Grid_KeyDown", grid, new KeyEventArgs(Keys.Delete));
+            Assert.True(double.IsNaN(rows.Single(x => x.Time == 7).GetValue("Parent")));
+
+            grid.ClearSelection();
+            grid[1, rows.IndexOf(rows.Single(x => x.Time == 14))].Selected = true;
+            Call(Sheet(0), "Grid_KeyDown", grid, new KeyEventArgs(Keys.Control | Keys.Delete));
+            Assert.DoesNotContain(rows, x => x.Time == 14);
+        }
+
+        [Fact]
+        public void DataGroupsAreCreatedSelectedAndDeleted()
+        {
+            Answer<NewDataGroupForm>(x => { Find<CheckBox>(x, "emptyDataSetButton").Checked = true; Find<Button>(x, "createDataGroupButton").PerformClick(); });
+            Menu(form, "newDataGroupMenuItem").PerformClick();
+
+            var groups = model.DataGroups.ToList();
+            Assert.Equal(2, groups.Count);
+            Assert.Same(groups[1], form.SelectedDataGroup);
+            Assert.Same(groups[1], model.DataGroupAssignments[model.Data[1]]);
+            var selector = Find<ComboBox>(form, "dataGroupSelectorCombobox");
+            Assert.True(selector.Visible);
+            Assert.Equal(groups, selector.Items.Cast<DataGroup>());
+
+            selector.SelectedItem = groups[0];
+            Assert.Same(groups[0], form.SelectedDataGroup);
+            Assert.Same(model.GetTopology(groups[0]), bindings.ParameterPanelBindings.CurrentTopology);
+
+            Answer<ManageDataGroupsForm>(x =>
+            {
+                Find<ListBox>(x, "dataGroupsListBox").SelectedIndex = 1;
+                Find<Button>(x, "deleteButton").PerformClick();
+                x.Close();
+            });
+            Menu(form, "manageDataGroupsMenuItem").PerformClick();
+
+            Assert.Equal(new[] { groups[0] }, model.DataGroups);
+            Assert.Same(groups[0], model.DataGroupAssignments[model.Data[1]]);
+            Assert.Equal(new[] { groups[0] }, selector.Items.Cast<DataGroup>());
+        }
+
+        [Fact]
+        public void StudyDetailsAreEditedFromTheStudyMenu()
+        {
+            void Type(string text) => Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = text; Find<Button>(x, "ok").PerformClick(); });
+
+            Type("Soil study");
+            Menu(form, "studyNameMenuItem").PerformClick();
+            Type("2024-03-01");
+            Menu(form, "studyDateMenuItem").PerformClick();
+            Type("Confidential");
+            Menu(form, "studySecurityClassifierMenuItem").PerformClick();
+            Menu(form, "timeUnitsMenuItem").DropDownItems.Cast<ToolStripItem>().Single(x => x.Text == "weeks").PerformClick();
+
+            Assert.Equal("Soil study", model.StudyOptions.Name);
+            Assert.Equal(new DateTime(2024, 3, 1), model.StudyOptions.Date);
+            Assert.Equal("Confidential", model.StudyOptions.SecurityClassifier);
+            Assert.Equal("Time (weeks)", Columns(0)[0]);
+            Assert.True(bindings.FileBindings.IsDirty);
+        }
+
+        [Fact]
+        public void SettingsAreSavedForTheNextStart()
+        {
+            var config = CAKEConfigurationManager.ApplicationConfiguration;
+            var mode = config.ApplicationMode;
+            try
+            {
+                Menu(form, "epaMenuItem").PerformClick();
+                Menu(form, "usLetterMenuItem").PerformClick();
+                Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = "Public"; Find<Button>(x, "ok").PerformClick(); });
+                Menu(form, "defaultSecurityClassifierMenuItem").PerformClick();
+
+                var saved = new ApplicationConfiguration();
+                Assert.True(saved.Load());
+                Assert.Equal(KineticsGuidelines.Epa, saved.ApplicationMode);
+                Assert.Equal(CakeApp.Model.Reports.PreferredPaperSize.USLetter, saved.PreferredPaperSize);
+                Assert.Equal("Public", saved.SecurityClassifier);
+                Assert.DoesNotContain(Find<ComboBox>(form, "paramModelChoice").Items.Cast<object>(), x => x.ToString().Contains("FOMC"));
+            }
+            finally
+            {
+                config.ApplicationMode = mode;
+                CAKEConfigurationManager.SaveChanges();
+            }
+        }
+
+        [Fact]
+        public void TheFitOptionsDialogWritesTheStudysOptions()
+        {
+            Answer<FitOptionsForm>(x => { Find<RadioButton>(x, "ols").Checked = true; Find<Button>(x, "okButton").PerformClick(); });
+
+            Menu(form, "fitOptionsMenuItem").PerformClick();
+
+            Assert.Equal(OptimiserType.OLS, model.FitOptions.OptimiserType);
+            Assert.True(bindings.FileBindings.IsDirty);
+        }
+
+        [Fact]
+        public void AFitChosenInTheFitDialogRunsOnRAndIsReported()
+        {
+            Paste(0, "Time\tParent\n0\t100\n3\t74\n7\t50\n14\t25\n28\t6");
+            Answer<FitControlForm>(x => Find<Button>(x, "startButton").PerformClick());
+
+            Menu(form, "runFitsMenuItem").PerformClick();
+
+            var clock = Stopwatch.StartNew();
+            while ((bindings.FitRunnerBindings.Running || !model.CompletedFits.Any()) && clock.Elapsed.TotalSeconds < 60)
+            {
+                Application.DoEvents();
+            }
+
+            var fit = Assert.Single(model.CompletedFits);
+            Assert.NotEmpty(fit.Steps);
+            Assert.Same(Find<TabPage>(form, "fitsTab"), Find<TabControl>(form, "mainTabs").SelectedTab);
+            Assert.Equal(1, bindings.FitSummariesPanelBindings.FitSummariesDataTable.Rows.Count);
+        }
+
+        [Fact]
+        public void TheLogWindowShowsAndSavesTheLog()
+        {
+            typeof(Program).GetProperty(nameof(Program.LogWriter)).SetValue(null, new LogWriter(System.IO.TextWriter.Null, 1000));
+            Program.LogWriter.WriteLine("Fitting started");
+
+            Menu(form, "logMenuItem").PerformClick();
+            Application.DoEvents();
+            var log = Application.OpenForms.OfType<LogForm>().Single();
+            Assert.Contains("Fitting started", Find<RichTextBox>(log, "logRichTextBox").Text);
+
+            var file = System.IO.Path.GetTempFileName();
+            LogExporter.ExportToLogfile(file).Wait();
+            Assert.Equal(Program.LogWriter.GetCurrentLogs(), System.IO.File.ReadAllText(file, System.Text.Encoding.Unicode));
+            log.Close();
+        }
+
+        [Fact]
+        public void TheAdvancedNaftaDialogOpensWithItsHelp()
+        {
+            string help = null;
+            Answer<AdvancedNaftaSpreadsheetForm>(x => { help = Find<Label>(x, "HelpText").Text; x.Close(); });
+
+            Menu(form, "advancedNaftaMenuItem").PerformClick();
+
+            Assert.StartsWith("Choose up to three", help);
         }
 
         [Fact]
