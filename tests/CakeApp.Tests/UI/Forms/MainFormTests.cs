@@ -352,6 +352,12 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Assert.NotEmpty(fit.Steps);
             Assert.Same(Find<TabPage>(form, "fitsTab"), Find<TabControl>(form, "mainTabs").SelectedTab);
             Assert.Equal(1, bindings.FitSummariesPanelBindings.FitSummariesDataTable.Rows.Count);
+
+            // A click on the compartment's band folds its columns into one.
+            var summaries = Find<FitSummariesDataGridView>(form, "fitSummariesGrid");
+            var parentColumn = summaries.Columns.Cast<DataGridViewColumn>().First(x => x.HeaderText.StartsWith("Parent:")).Index;
+            Call(form, "FitSummariesGrid_ColumnHeaderMouseClick", summaries, new DataGridViewCellMouseEventArgs(parentColumn, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
+            Assert.Contains(summaries.Columns.Cast<DataGridViewColumn>(), x => x.HeaderText == "Parent:- - - -");
         }
 
         [Fact]
@@ -380,6 +386,17 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Menu(form, "advancedNaftaMenuItem").PerformClick();
 
             Assert.StartsWith("Choose up to three", help);
+        }
+
+        [Fact]
+        public void AnUnlinkedPlaceKeepsItsCompartmentUntilItIsLinked()
+        {
+            var a1 = form.FindCompartment("A1");
+            a1.ExportedName = "M1";
+
+            Assert.Same(a1, form.FindCompartment("A1"));
+            Link("Parent", "A1");
+            Assert.Same(a1, Assert.Single(Parent.Metabolites));
         }
 
         [Fact]
