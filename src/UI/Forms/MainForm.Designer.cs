@@ -107,7 +107,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.statusStrip.SuspendLayout();
             this.topologyPanel.SuspendLayout();
             this.propertyPanel.SuspendLayout();
-            ((ISupportInitialize)(this.propertyChart)).BeginInit();
             ((ISupportInitialize)(this.propertyParameters)).BeginInit();
             this.mainTabs.SuspendLayout();
             this.parametersTab.SuspendLayout();
@@ -706,7 +705,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             // 
             this.AutoScaleDimensions = new SizeF(6F, 13F);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.ClientSize = new Size(1384, 861);
+            this.ClientSize = new Size(1200, 760);
             this.Controls.Add(this.mainTabs);
             this.Controls.Add(this.propertyPanel);
             this.Controls.Add(this.topologyPanel);
@@ -725,7 +724,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.statusStrip.PerformLayout();
             this.topologyPanel.ResumeLayout(false);
             this.propertyPanel.ResumeLayout(false);
-            ((ISupportInitialize)(this.propertyChart)).EndInit();
             ((ISupportInitialize)(this.propertyParameters)).EndInit();
             this.mainTabs.ResumeLayout(false);
             this.parametersTab.ResumeLayout(false);

@@ -80,6 +80,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             FlowFractionBinding.ParameterBecameDirty += Bindings_BecameDirty;
 
             DataBindings.Add("Text", bindings.FileBindings, nameof(FileBindings.TitlebarText));
+            foreach (var source in new BaseBindings[] { bindings.DataPanelBindings, bindings.ParameterPanelBindings, bindings.PropertyPanelBindings, bindings.FitRunnerBindings, bindings.FileBindings, bindings.StudyOptionsBindings, bindings.FitSummariesPanelBindings })
+            {
+                source.PropertyChanged += Bindings_PropertyChanged;
+            }
 
             // The recent files go between Save As and the separator above Exit.
             mostRecentlyUsed = new MostRecentlyUsed(fileMenu, fileSeparator);
@@ -281,6 +285,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             bindings.Clear();
             model.Clear();
             model.CompletedFits.Clear();
+            // The panel's indices point into the sheets and fits just dropped.
+            bindings.PropertyPanelBindings.SelectedDataSetIndices = new List<int>();
+            bindings.PropertyPanelBindings.SelectedFitIndices = new List<int>();
             if (path != null)
             {
                 StudyReader.ReadFile(path, model);
@@ -386,6 +393,23 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
             ModelParamBinding.ParameterBecameDirty -= Bindings_BecameDirty;
             FlowFractionBinding.ParameterBecameDirty -= Bindings_BecameDirty;
+        }
+
+        /// <summary>
+        /// Mono's bindings follow only "NameChanged" events, not INotifyPropertyChanged, so each
+        /// change notice of the window's bindings is read into the controls bound to it here; a
+        /// null or empty name stands for every property.
+        /// </summary>
+        private void Bindings_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            IEnumerable<Control> WithChildren(Control control) => new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(WithChildren));
+            foreach (var binding in WithChildren(this).SelectMany(x => x.DataBindings.Cast<Binding>()).ToList())
+            {
+                if (binding.DataSource == sender && (string.IsNullOrEmpty(e.PropertyName) || binding.BindingMemberInfo.BindingField == e.PropertyName))
+                {
+                    binding.ReadValue();
+                }
+            }
         }
 
         private void Bindings_BecameDirty(object sender, EventArgs e)
@@ -700,12 +724,17 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             SelectRemainingDataGroup();
         }
 
+        /// <summary>
+        /// The same as a double click on the sheet's tab, asked in a dialog.
+        /// </summary>
         private void RenameDataSheetMenuItem_Click(object sender, EventArgs e)
         {
-            if (dataTabControl.SelectedTab != null)
+            var page = bindings.DataPanelBindings.SelectedPage;
+            var answer = page == null ? null : AskForText("Rename Data Sheet", "Name of the data sheet:", page.Bindings.Name);
+            if (!string.IsNullOrWhiteSpace(answer))
             {
-                mainTabs.SelectedTab = dataTab;
-                dataTabControl.BeginEditingDataSetName(dataTabControl.SelectedTab);
+                page.Bindings.Name = page.Text = answer;
+                RefillPropertyPanelLists();
             }
         }
 
@@ -1049,7 +1078,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             propertyParameters.DataError += (s, e) => { };
             // Both grids edit the same parameters.
             propertyParameters.CellEndEdit += (s, e) => parametersControl.RefreshDataGrids();
-            propertyParameters.DataBindings.Add("DataSource", propertyPanelBindings, nameof(PropertyPanelBindings.ParameterBindings));
             propertyParameters.DataBindings.Add("Visible", propertyPanelBindings, nameof(PropertyPanelBindings.ParametersVisible));
             propertyParameters.DataBindings.Add("ReadOnly", bindings.FitRunnerBindings, nameof(FitRunnerBindings.Running));
             propertyChart.DataBindings.Add("Visible", propertyPanelBindings, nameof(PropertyPanelBindings.GraphVisible));
@@ -1059,6 +1087,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private void PropertyPanelBindings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // Set here rather than bound, since a null list cannot be bound; an array, since
+            // Mono's grid takes a list's columns from its first item, not from its item type.
+            if (e.PropertyName == null || e.PropertyName == nameof(PropertyPanelBindings.ParameterBindings))
+            {
+                propertyParameters.DataSource = bindings.PropertyPanelBindings.ParameterBindings?.ToArray();
+            }
+
             if (e.PropertyName == nameof(PropertyPanelChart.IsBlankChart))
             {
                 exportChartButton.Enabled = !propertyPanelChart.IsBlankChart;

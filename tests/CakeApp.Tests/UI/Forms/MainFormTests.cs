@@ -1,0 +1,413 @@
+namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
+{
+    using System;
+    using System.Diagnostics;
+    using System.Linq;
+    using System.Windows.Forms;
+    using Com.Norritor.Cake.CakeApp.DataBinding;
+    using Com.Norritor.Cake.CakeApp.Model;
+    using Com.Norritor.Cake.CakeApp.UI;
+    using Com.Norritor.Cake.CakeApp.UI.Controls;
+    using Com.Norritor.Cake.CakeApp.UI.Forms;
+    using Com.Norritor.Cake.CakeApp.Utilities;
+    using Xunit;
+    using static Com.Norritor.Cake.CakeApp.Tests.UI.Dialogs;
+
+    /// <summary>
+    /// Each test opens the main window as the program does and works it through its menus,
+    /// controls and dialogs.
+    /// </summary>
+    public class MainFormTests : IDisposable
+    {
+        private readonly MainForm form = new MainForm();
+        private readonly DataModel model;
+        private readonly UiBindings bindings;
+
+        public MainFormTests()
+        {
+            form.Show();
+            Application.DoEvents();
+            model = Field<DataModel>(form, "model");
+            bindings = Field<UiBindings>(form, "bindings");
+        }
+
+        public void Dispose()
+        {
+            form.Close();
+            form.Dispose();
+        }
+
+        private Compartment Parent => model.DefaultTopology.ParentCompartments[0];
+
+        private CustomTabControl Sheets => Find<CustomTabControl>(form, "dataTabControl");
+
+        private DataTabPage Sheet(int index) => (DataTabPage)Sheets.TabPages[index];
+
+        private string[] Columns(int sheet) => Sheet(sheet).Controls.OfType<DataGridView>().Single().Columns.Cast<DataGridViewColumn>().Select(x => x.HeaderText).ToArray();
+
+        /// <summary>
+        /// Pastes into the sheet from its first cell, as Ctrl+V does with tab-separated text.
+        /// </summary>
+        private void Paste(int sheet, string text)
+        {
+            Find<TabControl>(form, "mainTabs").SelectedIndex = 1;
+            var grid = Sheet(sheet).Controls.OfType<DataGridView>().Single();
+            grid.CurrentCell = grid[0, 0];
+            Call(Sheet(sheet), "PasteText", text, '\t', '\n');
+        }
+
+        private void RaiseSwap(string source, string destination)
+        {
+            var swap = Field<EventHandler<SwapCompartmentsEventArgs>>(form.TopologyControl, nameof(TopologyControl.SwapCompartments));
+            swap(form.TopologyControl, new SwapCompartmentsEventArgs { Source = form.FindCompartment(source), Destination = form.FindCompartment(destination) });
+        }
+
+        private void Link(string source, string destination) => form.TopologyControl.FormLinkBetweenCompartments(form.FindCompartment(source), form.FindCompartment(destination));
+
+        [Fact]
+        public void StartsWithOneEmptySheetTheParentInThePropertyPanelAndR()
+        {
+            Assert.Equal("(untitled) - CAKE", form.Text);
+            Assert.Equal(1, Sheets.TabCount);
+            Assert.Equal("Parent", Find<Label>(form, "propertyTitleLabel").Text);
+            Assert.Equal(new[] { "Time (days)", "Parent (%)" }, Columns(0));
+
+            var clock = Stopwatch.StartNew();
+            while (VersionInfo.RVersion == null && clock.Elapsed.TotalSeconds < 20)
+            {
+                Application.DoEvents();
+            }
+
+            Assert.StartsWith("R version", VersionInfo.RVersion);
+        }
+
+        [Fact]
+        public void ClosingKeepsTheWindowBoundsForTheNextStart()
+        {
+            form.Bounds = new System.Drawing.Rectangle(30, 40, 1000, 700);
+            form.Close();
+
+            var settings = new FormSettings(new Form { Name = "MainForm" });
+            Assert.True(settings.Load());
+            var next = new Form();
+            settings.ApplyTo(next);
+            Assert.Equal(new System.Drawing.Rectangle(30, 40, 1000, 700), next.Bounds);
+        }
+
+        [Fact]
+        public void NewStudyEmptiesTheStudyInPlace()
+        {
+            Menu(form, "addDataSheetMenuItem").PerformClick();
+            Link("Parent", "A1");
+            model.StudyOptions.Name = "Soil A";
+
+            Menu(form, "newStudyMenuItem").PerformClick();
+
+            Assert.Same(model, Field<DataModel>(form, "model"));
+            Assert.Single(model.Data);
+            Assert.Equal(1, Sheets.TabCount);
+            Assert.Equal("New Study", model.StudyOptions.Name);
+            Assert.Empty(Parent.Metabolites);
+            Assert.Equal("(untitled) - CAKE", form.Text);
+        }
+
+        [Fact]
+        public void EveryKindOfChangeMarksTheStudyUnsaved()
+        {
+            void Changes(Action change)
+            {
+                bindings.FileBindings.IsDirty = false;
+                change();
+                Assert.True(bindings.FileBindings.IsDirty);
+                Assert.Equal("(untitled)* - CAKE", form.Text);
+            }
+
+            Changes(() => Sheet(0).Bindings.Name = "Soil A");
+            Changes(() => Find<DataGridView>(form, "parentParameters").Rows[1].Cells["InitialValue"].Value = 0.25);
+            Changes(() => form.TopologyControl.SetSinkForCompartmentEnabled(Parent, false));
+            Changes(() => bindings.StudyOptionsBindings.AdvancedReports = false);
+            Assert.Equal(0.25, Parent.Model.Parameters[ModelParameterNames.k].InitialValue);
+            Assert.False(Parent.HasSink);
+        }
+
+        [Fact]
+        public void LinkingAMetaboliteAddsItsParametersAndDataColumn()
+        {
+            Link("Parent", "A1");
+
+            Assert.Equal("A1", Assert.Single(Parent.Metabolites).Name);
+            Assert.Equal(new[] { "Time (days)", "Parent (%)", "A1 (%)" }, Columns(0));
+            Assert.Contains(Find<DataGridView>(form, "metaboliteParameters").Rows.Cast<DataGridViewRow>(), x => x.Cells["Name"].Value.ToString() == "A1 k");
+
+            form.TopologyControl.BreakLinkBetweenCompartments(form.TopologyControl.Links[0].Source, form.TopologyControl.Links[0].Destination);
+
+            Assert.Empty(Parent.Metabolites);
+            Assert.Equal(new[] { "Time (days)", "Parent (%)" }, Columns(0));
+        }
+
+        [Fact]
+        public void SwappingCompartmentsMovesTheirLinksDataAndNames()
+        {
+            Link("Parent", "A1");
+            form.FindCompartment("A1").ExportedName = "M1";
+            Paste(0, "Time\tParent\tM1\n0\t100\t5");
+
+            RaiseSwap("A1", "B1");
+
+            Assert.Equal("B1", Assert.Single(Parent.Metabolites).Name);
+            Assert.Equal(5, model.Data[0].Data.Single(x => x.Time == 0).GetValue("B1"));
+            Assert.Equal("M1", form.FindCompartment("B1").ExportedName);
+            Assert.Equal("A1", form.FindCompartment("A1").ExportedName);
+        }
+
+        [Fact]
+        public void ASwapThatNeedsALinkTheDrawingLacksIsRefused()
+        {
+            Link("Parent", "A1");
+            Link("A1", "A2");
+            var message = AnswerMessageBox(DialogResult.OK);
+
+            RaiseSwap("A1", "A2");
+
+            Assert.Equal("CAKE", message());
+            Assert.Equal("A1", Assert.Single(Parent.Metabolites).Name);
+            Assert.Equal("A2", Assert.Single(form.FindCompartment("A1").Metabolites).Name);
+        }
+
+        [Fact]
+        public void ASelectedCompartmentShowsItsParametersAndDataInThePropertyPanel()
+        {
+            Link("Parent", "A1");
+            Paste(0, "Time\tParent\tA1\n1\t90\t7");
+
+            Call(form.TopologyControl, "SelectCompartmentDisplay", Field<CompartmentDisplay>(form.TopologyControl, "a1display"));
+
+            Assert.Equal("A1", Find<Label>(form, "propertyTitleLabel").Text);
+            Assert.Contains(Find<DataGridView>(form, "propertyParameters").Rows.Cast<DataGridViewRow>(), x => x.Cells["Name"].Value.ToString() == "k");
+            Assert.True(Find<Button>(form, "exportChartButton").Enabled);
+        }
+
+        [Fact]
+        public void APrimaryMetaboliteSwitchesBetweenSfoAndDfop()
+        {
+            Link("Parent", "A1");
+            bindings.FileBindings.IsDirty = false;
+
+            form.parametersControl.SetPrimaryMetaboliteModelType("A1", ModelType.DFOP);
+
+            Assert.Equal(ModelType.DFOP, form.FindCompartment("A1").Model.Type);
+            Assert.Contains(Find<DataGridView>(form, "metaboliteParameters").Rows.Cast<DataGridViewRow>(), x => x.Cells["Name"].Value.ToString() == "A1 k1");
+            Assert.True(bindings.FileBindings.IsDirty);
+        }
+
+        [Fact]
+        public void TheDataMenuAddsDuplicatesRenamesAndDeletesSheets()
+        {
+            Menu(form, "addDataSheetMenuItem").PerformClick();
+            Menu(form, "duplicateDataSheetMenuItem").PerformClick();
+            Assert.Equal(3, Sheets.TabCount);
+            Assert.Equal(2, Sheets.SelectedIndex);
+            Assert.True(Find<Button>(form, "deleteDataSheetButton").Enabled);
+
+            Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = "Soil B"; Find<Button>(x, "ok").PerformClick(); });
+            Menu(form, "renameDataSheetMenuItem").PerformClick();
+            Assert.Equal("Soil B", model.Data[2].Name);
+            Assert.Equal("Soil B", Sheets.TabPages[2].Text);
+
+            Menu(form, "deleteDataSheetMenuItem").PerformClick();
+            Menu(form, "deleteDataSheetMenuItem").PerformClick();
+            Assert.Single(model.Data);
+            Assert.False(Find<Button>(form, "deleteDataSheetButton").Enabled);
+        }
+
+        [Fact]
+        public void SheetValuesAreTypedPastedClearedAndCut()
+        {
+            Paste(0, "Time\tParent\n0\t100\n7\t50\n14\t25");
+            var grid = Sheet(0).Controls.OfType<DataGridView>().Single();
+            var rows = model.Data[0].Data;
+            var first = rows.Single(x => x.Time == 0);
+            var row = rows.IndexOf(first);
+
+            grid.CurrentCell = grid[1, row];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = "98";
+            grid.EndEdit();
+            Assert.Equal(98, first.GetValue("Parent"));
+
+            grid.ClearSelection();
+            grid[1, rows.IndexOf(rows.Single(x => x.Time == 7))].Selected = true;
+            Call(Sheet(0), "Grid_KeyDown", grid, new KeyEventArgs(Keys.Delete));
+            Assert.True(double.IsNaN(rows.Single(x => x.Time == 7).GetValue("Parent")));
+
+            grid.ClearSelection();
+            grid[1, rows.IndexOf(rows.Single(x => x.Time == 14))].Selected = true;
+            Call(Sheet(0), "Grid_KeyDown", grid, new KeyEventArgs(Keys.Control | Keys.Delete));
+            Assert.DoesNotContain(rows, x => x.Time == 14);
+        }
+
+        [Fact]
+        public void DataGroupsAreCreatedSelectedAndDeleted()
+        {
+            Answer<NewDataGroupForm>(x => { Find<CheckBox>(x, "emptyDataSetButton").Checked = true; Find<Button>(x, "createDataGroupButton").PerformClick(); });
+            Menu(form, "newDataGroupMenuItem").PerformClick();
+
+            var groups = model.DataGroups.ToList();
+            Assert.Equal(2, groups.Count);
+            Assert.Same(groups[1], form.SelectedDataGroup);
+            Assert.Same(groups[1], model.DataGroupAssignments[model.Data[1]]);
+            var selector = Find<ComboBox>(form, "dataGroupSelectorCombobox");
+            Assert.True(selector.Visible);
+            Assert.Equal(groups, selector.Items.Cast<DataGroup>());
+
+            selector.SelectedItem = groups[0];
+            Assert.Same(groups[0], form.SelectedDataGroup);
+            Assert.Same(model.GetTopology(groups[0]), bindings.ParameterPanelBindings.CurrentTopology);
+
+            Answer<ManageDataGroupsForm>(x =>
+            {
+                Find<ListBox>(x, "dataGroupsListBox").SelectedIndex = 1;
+                Find<Button>(x, "deleteButton").PerformClick();
+                x.Close();
+            });
+            Menu(form, "manageDataGroupsMenuItem").PerformClick();
+
+            Assert.Equal(new[] { groups[0] }, model.DataGroups);
+            Assert.Same(groups[0], model.DataGroupAssignments[model.Data[1]]);
+            Assert.Equal(new[] { groups[0] }, selector.Items.Cast<DataGroup>());
+        }
+
+        [Fact]
+        public void StudyDetailsAreEditedFromTheStudyMenu()
+        {
+            void Type(string text) => Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = text; Find<Button>(x, "ok").PerformClick(); });
+
+            Type("Soil study");
+            Menu(form, "studyNameMenuItem").PerformClick();
+            Type("2024-03-01");
+            Menu(form, "studyDateMenuItem").PerformClick();
+            Type("Confidential");
+            Menu(form, "studySecurityClassifierMenuItem").PerformClick();
+            Menu(form, "timeUnitsMenuItem").DropDownItems.Cast<ToolStripItem>().Single(x => x.Text == "weeks").PerformClick();
+
+            Assert.Equal("Soil study", model.StudyOptions.Name);
+            Assert.Equal(new DateTime(2024, 3, 1), model.StudyOptions.Date);
+            Assert.Equal("Confidential", model.StudyOptions.SecurityClassifier);
+            Assert.Equal("Time (weeks)", Columns(0)[0]);
+            Assert.True(bindings.FileBindings.IsDirty);
+        }
+
+        [Fact]
+        public void SettingsAreSavedForTheNextStart()
+        {
+            var config = CAKEConfigurationManager.ApplicationConfiguration;
+            var mode = config.ApplicationMode;
+            try
+            {
+                Menu(form, "epaMenuItem").PerformClick();
+                Menu(form, "usLetterMenuItem").PerformClick();
+                Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = "Public"; Find<Button>(x, "ok").PerformClick(); });
+                Menu(form, "defaultSecurityClassifierMenuItem").PerformClick();
+
+                var saved = new ApplicationConfiguration();
+                Assert.True(saved.Load());
+                Assert.Equal(KineticsGuidelines.Epa, saved.ApplicationMode);
+                Assert.Equal(CakeApp.Model.Reports.PreferredPaperSize.USLetter, saved.PreferredPaperSize);
+                Assert.Equal("Public", saved.SecurityClassifier);
+                Assert.DoesNotContain(Find<ComboBox>(form, "paramModelChoice").Items.Cast<object>(), x => x.ToString().Contains("FOMC"));
+            }
+            finally
+            {
+                config.ApplicationMode = mode;
+                CAKEConfigurationManager.SaveChanges();
+            }
+        }
+
+        [Fact]
+        public void TheFitOptionsDialogWritesTheStudysOptions()
+        {
+            Answer<FitOptionsForm>(x => { Find<RadioButton>(x, "ols").Checked = true; Find<Button>(x, "okButton").PerformClick(); });
+
+            Menu(form, "fitOptionsMenuItem").PerformClick();
+
+            Assert.Equal(OptimiserType.OLS, model.FitOptions.OptimiserType);
+            Assert.True(bindings.FileBindings.IsDirty);
+        }
+
+        [Fact]
+        public void AFitChosenInTheFitDialogRunsOnRAndIsReported()
+        {
+            Paste(0, "Time\tParent\n0\t100\n3\t74\n7\t50\n14\t25\n28\t6");
+            Answer<FitControlForm>(x => Find<Button>(x, "startButton").PerformClick());
+
+            Menu(form, "runFitsMenuItem").PerformClick();
+
+            var clock = Stopwatch.StartNew();
+            while ((bindings.FitRunnerBindings.Running || !model.CompletedFits.Any()) && clock.Elapsed.TotalSeconds < 60)
+            {
+                Application.DoEvents();
+            }
+
+            var fit = Assert.Single(model.CompletedFits);
+            Assert.NotEmpty(fit.Steps);
+            Assert.Same(Find<TabPage>(form, "fitsTab"), Find<TabControl>(form, "mainTabs").SelectedTab);
+            Assert.Equal(1, bindings.FitSummariesPanelBindings.FitSummariesDataTable.Rows.Count);
+
+            // A click on the compartment's band folds its columns into one.
+            var summaries = Find<FitSummariesDataGridView>(form, "fitSummariesGrid");
+            var parentColumn = summaries.Columns.Cast<DataGridViewColumn>().First(x => x.HeaderText.StartsWith("Parent:")).Index;
+            Call(form, "FitSummariesGrid_ColumnHeaderMouseClick", summaries, new DataGridViewCellMouseEventArgs(parentColumn, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
+            Assert.Contains(summaries.Columns.Cast<DataGridViewColumn>(), x => x.HeaderText == "Parent:- - - -");
+        }
+
+        [Fact]
+        public void TheLogWindowShowsAndSavesTheLog()
+        {
+            typeof(Program).GetProperty(nameof(Program.LogWriter)).SetValue(null, new LogWriter(System.IO.TextWriter.Null, 1000));
+            Program.LogWriter.WriteLine("Fitting started");
+
+            Menu(form, "logMenuItem").PerformClick();
+            Application.DoEvents();
+            var log = Application.OpenForms.OfType<LogForm>().Single();
+            Assert.Contains("Fitting started", Find<RichTextBox>(log, "logRichTextBox").Text);
+
+            var file = System.IO.Path.GetTempFileName();
+            LogExporter.ExportToLogfile(file).Wait();
+            Assert.Equal(Program.LogWriter.GetCurrentLogs(), System.IO.File.ReadAllText(file, System.Text.Encoding.Unicode));
+            log.Close();
+        }
+
+        [Fact]
+        public void TheAdvancedNaftaDialogOpensWithItsHelp()
+        {
+            string help = null;
+            Answer<AdvancedNaftaSpreadsheetForm>(x => { help = Find<Label>(x, "HelpText").Text; x.Close(); });
+
+            Menu(form, "advancedNaftaMenuItem").PerformClick();
+
+            Assert.StartsWith("Choose up to three", help);
+        }
+
+        [Fact]
+        public void AnUnlinkedPlaceKeepsItsCompartmentUntilItIsLinked()
+        {
+            var a1 = form.FindCompartment("A1");
+            a1.ExportedName = "M1";
+
+            Assert.Same(a1, form.FindCompartment("A1"));
+            Link("Parent", "A1");
+            Assert.Same(a1, Assert.Single(Parent.Metabolites));
+        }
+
+        [Fact]
+        public void ARenamedCompartmentNamesItsDataColumnInEveryGroup()
+        {
+            Link("Parent", "A1");
+
+            form.FindCompartment("A1").ExportedName = "M1";
+
+            Assert.Equal("M1", model.ComponentNameMap["A1"]);
+            Assert.Equal(new[] { "Time (days)", "Parent (%)", "M1 (%)" }, Columns(0));
+        }
+    }
+}
