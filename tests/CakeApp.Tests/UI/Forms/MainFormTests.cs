@@ -2,6 +2,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 {
     using System;
     using System.Diagnostics;
+    using System.IO;
     using System.Linq;
     using System.Windows.Forms;
     using Com.Norritor.Cake.CakeApp.DataBinding;
@@ -33,6 +34,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 
         public void Dispose()
         {
+            // Closing asks to save unsaved changes; the tests leave them unsaved.
+            bindings.FileBindings.IsDirty = false;
             form.Close();
             form.Dispose();
         }
@@ -101,6 +104,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Link("Parent", "A1");
             model.StudyOptions.Name = "Soil A";
 
+            AnswerMessageBox(DialogResult.No);
             Menu(form, "newStudyMenuItem").PerformClick();
 
             Assert.Same(model, Field<DataModel>(form, "model"));
@@ -109,6 +113,39 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Assert.Equal("New Study", model.StudyOptions.Name);
             Assert.Empty(Parent.Metabolites);
             Assert.Equal("(untitled) - CAKE", form.Text);
+        }
+
+        [Fact]
+        public void ASavedStudyOpensFromTheRecentFilesAfterTheUnsavedChangesPrompt()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cake");
+            try
+            {
+                Link("Parent", "A1");
+                Menu(form, "addDataSheetMenuItem").PerformClick();
+                model.StudyOptions.Name = "Soil A";
+                bindings.FileBindings.Filename = path;
+                Menu(form, "saveMenuItem").PerformClick();
+                Assert.Equal(Path.GetFileName(path) + " - CAKE", form.Text);
+
+                Menu(form, "newStudyMenuItem").PerformClick();
+                model.StudyOptions.Name = "Unsaved";
+                bindings.FileBindings.IsDirty = true;
+                AnswerMessageBox(DialogResult.Cancel);
+                Menu(form, "_mru_menuitem_" + path).PerformClick();
+                Assert.Equal("Unsaved", model.StudyOptions.Name);
+
+                AnswerMessageBox(DialogResult.No);
+                Menu(form, "_mru_menuitem_" + path).PerformClick();
+                Assert.Equal("Soil A", model.StudyOptions.Name);
+                Assert.Equal(2, Sheets.TabCount);
+                Assert.Equal(new[] { "Parent", "A1" }, Parent.Names);
+                Assert.Equal(Path.GetFileName(path) + " - CAKE", form.Text);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         [Fact]
