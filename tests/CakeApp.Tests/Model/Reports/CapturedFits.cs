@@ -1,7 +1,12 @@
 namespace Com.Norritor.Cake.CakeApp.Tests.Model.Reports
 {
+    using System;
     using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.IO;
     using System.Linq;
+    using System.Windows.Forms;
+    using Com.Norritor.Cake.CakeApp.DataBinding;
     using Com.Norritor.Cake.CakeApp.Execution;
     using Com.Norritor.Cake.CakeApp.Model;
     using Com.Norritor.Cake.CakeApp.Tests.Execution;
@@ -297,6 +302,33 @@ Data:
             var sequence = new CompletedFitSequence("Soil A (" + type + ")", model, 0, parent, new FitOptions(), "R version 4.2.2", "1.0 (Release)");
             sequence.Steps.Add(Results(model, parent, output, true, epa));
             return sequence;
+        }
+    
+        /// <summary>
+        /// The fit summaries panel's bindings for the model, as the main window joins them.
+        /// </summary>
+        internal static FitSummariesPanelBindings SummariesBindings(DataModel model)
+        {
+            return new FitSummariesPanelBindings(model, new FitRunnerBindings(new FitRunner(model, new ParameterEstimator()), new Control()));
+        }
+
+        /// <summary>
+        /// Runs an export into a new temporary file and returns its path. The exports open the
+        /// saved file with the desktop's handler afterwards; where there is none, that last step
+        /// fails and the file is there all the same.
+        /// </summary>
+        internal static string ExportTo(string extension, Action<string> export)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
+            try
+            {
+                export(path);
+            }
+            catch (Win32Exception)
+            {
+            }
+
+            return path;
         }
     }
 }
