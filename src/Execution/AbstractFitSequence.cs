@@ -36,8 +36,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
         public event FitSequenceProgressEventHandler FitStepProgress;
 
         /// <summary>
-        /// Raised once the last step is complete, or when R stops during a step. Not raised by
-        /// <see cref="Stop"/>.
+        /// Raised once the last step is complete; not when the sequence is stopped.
         /// </summary>
         public event EventHandler FitComplete;
 
@@ -231,17 +230,12 @@ namespace Com.Norritor.Cake.CakeApp.Execution
         }
 
         /// <summary>
-        /// R stopped while the step was running: the sequence cannot go on.
+        /// R stopped while the step was running: the sequence cannot go on, and no more is sent
+        /// to the R that has gone.
         /// </summary>
         private void Step_ErrorOccurred(object sender, EventArgs e)
         {
-            if (!Running)
-            {
-                return;
-            }
-
             Stop();
-            FitComplete?.Invoke(this, EventArgs.Empty);
         }
     }
 }

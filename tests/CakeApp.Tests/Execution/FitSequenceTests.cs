@@ -83,7 +83,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.Execution
         }
 
         [Fact]
-        public void RStoppingDuringAStepEndsTheSequence()
+        public void RStoppingDuringAStepStopsTheSequence()
         {
             var controller = new RecordingRController();
             var events = new List<string>();
@@ -93,7 +93,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.Execution
 
             Assert.False(sequence.Running);
             Assert.Single(controller.Sent);
-            Assert.Equal(new[] { "started 1/3 Parent", "sequence complete" }, events);
+            Assert.Equal(new[] { "started 1/3 Parent" }, events);
         }
     }
 }
