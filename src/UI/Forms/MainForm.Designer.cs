@@ -57,6 +57,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.runFitsMenuItem = new ToolStripMenuItem();
             this.fitOptionsMenuItem = new ToolStripMenuItem();
             this.advancedNaftaMenuItem = new ToolStripMenuItem();
+            this.exportSummariesSeparator = new ToolStripSeparator();
+            this.exportSimpleSummaryMenuItem = new ToolStripMenuItem();
+            this.exportDetailedSummaryMenuItem = new ToolStripMenuItem();
+            this.exportSummaryWithGraphsMenuItem = new ToolStripMenuItem();
             this.settingsMenu = new ToolStripMenuItem();
             this.guidelinesMenuItem = new ToolStripMenuItem();
             this.focusMenuItem = new ToolStripMenuItem();
@@ -265,7 +269,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.fitMenu.DropDownItems.AddRange(new ToolStripItem[] {
             this.runFitsMenuItem,
             this.fitOptionsMenuItem,
-            this.advancedNaftaMenuItem});
+            this.advancedNaftaMenuItem,
+            this.exportSummariesSeparator,
+            this.exportSimpleSummaryMenuItem,
+            this.exportDetailedSummaryMenuItem,
+            this.exportSummaryWithGraphsMenuItem});
             this.fitMenu.Name = "fitMenu";
             this.fitMenu.Text = "F&it";
             // 
@@ -287,6 +295,28 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.advancedNaftaMenuItem.Name = "advancedNaftaMenuItem";
             this.advancedNaftaMenuItem.Text = "&Advanced NAFTA Spreadsheet...";
             this.advancedNaftaMenuItem.Click += new System.EventHandler(this.AdvancedNaftaMenuItem_Click);
+            // 
+            // exportSummariesSeparator
+            // 
+            this.exportSummariesSeparator.Name = "exportSummariesSeparator";
+            // 
+            // exportSimpleSummaryMenuItem
+            // 
+            this.exportSimpleSummaryMenuItem.Name = "exportSimpleSummaryMenuItem";
+            this.exportSimpleSummaryMenuItem.Text = "Export &Simple Statistical Summary...";
+            this.exportSimpleSummaryMenuItem.Click += new System.EventHandler(this.ExportSimpleSummaryMenuItem_Click);
+            // 
+            // exportDetailedSummaryMenuItem
+            // 
+            this.exportDetailedSummaryMenuItem.Name = "exportDetailedSummaryMenuItem";
+            this.exportDetailedSummaryMenuItem.Text = "Export &Detailed Statistical Summary...";
+            this.exportDetailedSummaryMenuItem.Click += new System.EventHandler(this.ExportDetailedSummaryMenuItem_Click);
+            // 
+            // exportSummaryWithGraphsMenuItem
+            // 
+            this.exportSummaryWithGraphsMenuItem.Name = "exportSummaryWithGraphsMenuItem";
+            this.exportSummaryWithGraphsMenuItem.Text = "Export Summary with &Graphs...";
+            this.exportSummaryWithGraphsMenuItem.Click += new System.EventHandler(this.ExportSummaryWithGraphsMenuItem_Click);
             // 
             // settingsMenu
             // 
@@ -736,6 +766,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private ToolStripMenuItem runFitsMenuItem;
         private ToolStripMenuItem fitOptionsMenuItem;
         private ToolStripMenuItem advancedNaftaMenuItem;
+        private ToolStripSeparator exportSummariesSeparator;
+        private ToolStripMenuItem exportSimpleSummaryMenuItem;
+        private ToolStripMenuItem exportDetailedSummaryMenuItem;
+        private ToolStripMenuItem exportSummaryWithGraphsMenuItem;
         private ToolStripMenuItem settingsMenu;
         private ToolStripMenuItem guidelinesMenuItem;
         private ToolStripMenuItem focusMenuItem;

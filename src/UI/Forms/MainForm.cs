@@ -835,6 +835,54 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             {
                 fitSummariesGrid.DataSource = bindings.FitSummariesPanelBindings.FitSummariesDataTable;
             }
+
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == nameof(FitSummariesPanelBindings.Exportable))
+            {
+                exportSimpleSummaryMenuItem.Enabled = exportDetailedSummaryMenuItem.Enabled = exportSummaryWithGraphsMenuItem.Enabled =
+                    bindings.FitSummariesPanelBindings.Exportable;
+            }
+        }
+
+        private void ExportSimpleSummaryMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportFitSummaries(bindings.FitSummariesPanelBindings.GetSimpleStatisticalSummaryInfo, SimpleStatisticalSummaryGenerator.GenerateSimpleStatisticalSummaryDocument);
+        }
+
+        private void ExportDetailedSummaryMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportFitSummaries(bindings.FitSummariesPanelBindings.GetDetailedStatisticalSummaryInfo, DetailedStatisticalSummaryGenerator.GenerateDetailedStatisticalSummaryDocument);
+        }
+
+        private void ExportSummaryWithGraphsMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportFitSummaries(bindings.FitSummariesPanelBindings.GetSummaryWithGraphsInfo, SummaryWithGraphsGenerator.GenerateSummaryWithGraphsDocument);
+        }
+
+        /// <summary>
+        /// Exports the fits ticked in the fit summaries, or all of them when none is ticked, to a
+        /// Word document the user names; the generator opens it once saved.
+        /// </summary>
+        private void ExportFitSummaries<T>(Func<string, T> summaryOfFit, Action<IEnumerable<T>, string, string> generate)
+        {
+            var rows = fitSummariesGrid.Rows.Cast<DataGridViewRow>().ToList();
+            var ticked = rows.Where(x => Equals(x.Cells[selectFitColumn.Index].Value, true)).ToList();
+            var fitNames = (ticked.Any() ? ticked : rows).Select(x => (string)x.Cells[FitSummariesPanelBindings.FitSequenceColHeader].Value).ToList();
+            using (var dialog = new SaveFileDialog { Filter = @"Word Document|*.docx", DefaultExt = "docx" })
+            {
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+
+                try
+                {
+                    generate(fitNames.Select(summaryOfFit).ToList(), dialog.FileName, bindings.FitSummariesPanelBindings.TimeUnits);
+                }
+                catch (Exception anyException)
+                {
+                    MessageBox.Show(this, @"The summary could not be exported: " + anyException.Message, @"CAKE", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
         }
 
         /// <summary>
