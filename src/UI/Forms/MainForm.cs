@@ -860,10 +860,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         /// <summary>
         /// Exports the fits ticked in the fit summaries, or all of them when none is ticked, to a
-        /// Word document the user names; the generator opens it once saved.
+        /// Word document the user names; the generator opens it once saved, and a failure of
+        /// either is shown.
         /// </summary>
         private void ExportFitSummaries<T>(Func<string, T> summaryOfFit, Action<IEnumerable<T>, string, string> generate)
         {
+            // A tick still being edited counts too.
+            fitSummariesGrid.EndEdit();
             var rows = fitSummariesGrid.Rows.Cast<DataGridViewRow>().ToList();
             var ticked = rows.Where(x => Equals(x.Cells[selectFitColumn.Index].Value, true)).ToList();
             var fitNames = (ticked.Any() ? ticked : rows).Select(x => (string)x.Cells[FitSummariesPanelBindings.FitSequenceColHeader].Value).ToList();
@@ -880,7 +883,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
                 }
                 catch (Exception anyException)
                 {
-                    MessageBox.Show(this, @"The summary could not be exported: " + anyException.Message, @"CAKE", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(this, @"The summary could not be exported or opened: " + anyException.Message, @"CAKE", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }

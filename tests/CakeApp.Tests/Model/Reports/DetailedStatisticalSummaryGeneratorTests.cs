@@ -31,6 +31,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.Model.Reports
                 Assert.Equal("DT50 (days)16.3", a1[10].InnerText);
                 Assert.Equal("Parent to A1: 0.407", a1[14].Elements<TableCell>().Last().InnerText);
             }
+
+            System.IO.File.Delete(path);
         }
     }
 }

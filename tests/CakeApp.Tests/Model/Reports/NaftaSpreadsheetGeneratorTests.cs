@@ -13,14 +13,18 @@ namespace Com.Norritor.Cake.CakeApp.Tests.Model.Reports
         private static readonly FileInfo Template = new FileInfo(Program.NaftaTemplateFileLocation);
 
         /// <summary>
-        /// Saves the package as the program does and opens the file again.
+        /// Saves the package as the program does and reads the file back into a new package.
         /// </summary>
         private static ExcelPackage SavedAndReadBack(ExcelPackage package)
         {
             var file = new FileInfo(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx"));
             package.SaveAs(file);
             package.Dispose();
-            return new ExcelPackage(file);
+            using (var stream = new MemoryStream(File.ReadAllBytes(file.FullName)))
+            {
+                file.Delete();
+                return new ExcelPackage(stream);
+            }
         }
 
         private static string[] ChartTitles(ExcelWorksheet sheet) => sheet.Drawings.OfType<ExcelChart>().Select(x => x.Title.Text).ToArray();

@@ -30,6 +30,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.Model.Reports
                 Assert.Equal("6.89", parent[8]);
                 Assert.Equal("22.9", parent[9]);
             }
+
+            System.IO.File.Delete(path);
         }
     }
 }

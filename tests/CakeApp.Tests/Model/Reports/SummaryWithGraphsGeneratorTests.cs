@@ -35,6 +35,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.Model.Reports
                     }
                 }
             }
+
+            System.IO.File.Delete(path);
         }
     }
 }
