@@ -18,7 +18,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 	class DataTabPage : TabPage {
 		private readonly DataGridView grid;
 		internal DataTabPage(DataSetBindings bindings, DataGridViewProvider gridProvider) {
-			this.grid = gridProvider.Create(DockStyle.Fill, false, true, true, DataGridViewAutoSizeColumnsMode.ColumnHeader, DataGridViewClipboardCopyMode.EnableWithAutoHeaderText, false);
+			// No new-row line: Mono's grid cannot add a row to a bound list from it, so a blank
+			// last row takes its place (KeepBlankLastRow).
+			this.grid = gridProvider.Create(DockStyle.Fill, false, false, true, DataGridViewAutoSizeColumnsMode.ColumnHeader, DataGridViewClipboardCopyMode.EnableWithAutoHeaderText, false);
+			grid.CellEndEdit += (s, e) => KeepBlankLastRow();
 			grid.DataBindingComplete += Grid_DataBindingComplete;
 			grid.KeyDown += Grid_KeyDown;
 			grid.DataError += Grid_DataError;
@@ -102,6 +105,18 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 			grid.DataSource = null;
 			grid.SelectionMode = DataGridViewSelectionMode.CellSelect;
 			grid.DataSource = Bindings.Data;
+			KeepBlankLastRow();
+		}
+
+		/// <summary>
+		/// Adds a blank row at the end for new observations once the last row holds a value.
+		/// </summary>
+		private void KeepBlankLastRow() {
+			var rows = Bindings.Data;
+			var last = rows.Count > 0 ? rows[rows.Count - 1].Source : null;
+			if (last == null || !double.IsNaN(last.Time) || last.Concentrations.Values.Any(x => !double.IsNaN(x))) {
+				rows.AddNew();
+			}
 		}
 
 		internal void SetGridHeaderColor(Color headerColor) {
@@ -132,6 +147,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 				return;
 			}
 			PasteCells(linesSplitAndTrimmed);
+			KeepBlankLastRow();
 		}
 
 		private void PasteCells(string[][] cells) {
@@ -455,6 +471,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 				foreach (int rowIndex in rowIndices.Where(ri => !grid.Rows[ri].IsNewRow)) {
 					Bindings.Data.RemoveAt(rowIndex);
 				}
+				KeepBlankLastRow();
 			}
 		}
 

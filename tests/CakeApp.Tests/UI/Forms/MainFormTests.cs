@@ -226,14 +226,19 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Paste(0, "Time\tParent\n0\t100\n7\t50\n14\t25");
             var grid = Sheet(0).Controls.OfType<DataGridView>().Single();
             var rows = model.Data[0].Data;
-            var first = rows.Single(x => x.Time == 0);
-            var row = rows.IndexOf(first);
+            void Type(int column, int row, string text)
+            {
+                grid.CurrentCell = grid[column, row];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = text;
+                grid.EndEdit();
+            }
 
-            grid.CurrentCell = grid[1, row];
-            grid.BeginEdit(true);
-            grid.EditingControl.Text = "98";
-            grid.EndEdit();
-            Assert.Equal(98, first.GetValue("Parent"));
+            var blank = grid.Rows.Count - 1;
+            Type(0, blank, "21");
+            Type(1, blank, "12");
+            Assert.Equal(12, rows.Single(x => x.Time == 21).GetValue("Parent"));
+            Assert.True(double.IsNaN(rows.Last().Time));
 
             grid.ClearSelection();
             grid[1, rows.IndexOf(rows.Single(x => x.Time == 7))].Selected = true;
