@@ -679,7 +679,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             // 
             // dataSets
             // 
-            this.dataSets.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            // Anchored left: in the auto-sized, fixed-size dialog the right anchor only lets Mono's
+            // layout shrink the dialog onto the list of models.
+            this.dataSets.Anchor = AnchorStyles.Top | AnchorStyles.Left;
             this.dataSets.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.dataSets.Location = new Point(177, 6);
             this.dataSets.MinimumSize = new Size(150, 80);
