@@ -16,14 +16,14 @@ CakePValue <- function(p)
     ifelse(!is.na(p) & p < 2e-16, "<2e-16", CakeNum(p, 3))
 }
 
-# Prints a marker line, a header with one token per column, rows of a label and the columns, and
-# the end text (a blank line).
-CakeTable <- function(marker, header, labels, columns, end = "\n")
+# Prints a marker line, a header with one token per column (after corner, the label column's own
+# heading, when it has one), rows of a label and the columns, and the end text (a blank line).
+CakeTable <- function(marker, header, labels, columns, end = "\n", corner = "")
 {
     cat(marker, "\n", sep = "")
-    labelWidth <- max(c(0, nchar(labels)))
+    labelWidth <- max(c(nchar(corner), nchar(labels)))
     widths <- mapply(function(h, col) max(c(nchar(h), nchar(col))), header, columns)
-    cat(formatC("", width = labelWidth), sprintf("%*s", widths, header), "\n")
+    cat(formatC(corner, width = -labelWidth), sprintf("%*s", widths, header), "\n")
     for (i in seq_along(labels))
     {
         cells <- mapply(function(col, w) sprintf("%*s", w, col[i]), columns, widths)
@@ -159,7 +159,8 @@ print.summary.CakeFit <- function(x, ...)
     CakeTable("Penalties:", "value", names(x$penalties), list(CakeNum(x$penalties)))
     d <- x$data
     CakeTable("Data:", c("variable", "observed", "err", "predicted", "residual"), CakeNum(d$time),
-              list(d$name, CakeNum(d$observed), CakeNum(d$err, 5), CakeNum(d$predicted), CakeNum(d$residual)))
+              list(d$name, CakeNum(d$observed), CakeNum(d$err, 5), CakeNum(d$predicted), CakeNum(d$residual)),
+              corner = "time")
     invisible(x)
 }
 
