@@ -147,8 +147,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         /// </summary>
         private int ConvertPixelsToPoints(int pixels)
         {
-            // At 96 DPI this ratio is 1.0. At 120 DPI it is 1.25.
-            double pixelsInAnInch = this.DeviceDpi / 96d;
+            // At 96 DPI this ratio is 1.0. At 120 DPI it is 1.25. The form scales by DPI, so its
+            // current scale dimensions are the DPI (Mono has no DeviceDpi).
+            double pixelsInAnInch = this.CurrentAutoScaleDimensions.Width / 96d;
 
             return (int)(Math.Round((double)pixels * pixelsInAnInch));
         }
