@@ -147,8 +147,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         /// </summary>
         private int ConvertPixelsToPoints(int pixels)
         {
-            // At 96 DPI this ratio is 1.0. At 120 DPI it is 1.25.
-            double pixelsInAnInch = this.DeviceDpi / 96d;
+            // At 96 DPI this ratio is 1.0. At 120 DPI it is 1.25. The form scales by DPI, so its
+            // current scale dimensions are the DPI (Mono has no DeviceDpi).
+            double pixelsInAnInch = this.CurrentAutoScaleDimensions.Width / 96d;
 
             return (int)(Math.Round((double)pixels * pixelsInAnInch));
         }
@@ -674,7 +675,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             // 
             // dataSets
             // 
-            this.dataSets.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            // Anchored left: in the auto-sized, fixed-size dialog the right anchor only lets Mono's
+            // layout shrink the dialog onto the list of models.
+            this.dataSets.Anchor = AnchorStyles.Top | AnchorStyles.Left;
             this.dataSets.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.dataSets.Location = new Point(177, 6);
             this.dataSets.MinimumSize = new Size(150, 80);

@@ -78,6 +78,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             FlowFractionBinding.ParameterBecameDirty += Bindings_BecameDirty;
 
             DataBindings.Add("Text", bindings.FileBindings, nameof(FileBindings.TitlebarText));
+            foreach (var source in new BaseBindings[] { bindings.DataPanelBindings, bindings.ParameterPanelBindings, bindings.PropertyPanelBindings, bindings.FitRunnerBindings, bindings.FileBindings, bindings.StudyOptionsBindings, bindings.FitSummariesPanelBindings })
+            {
+                source.PropertyChanged += Bindings_PropertyChanged;
+            }
 
             NewStudy();
 
@@ -266,6 +270,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             bindings.Clear();
             model.Clear();
             model.CompletedFits.Clear();
+            // The panel's indices point into the sheets and fits just dropped.
+            bindings.PropertyPanelBindings.SelectedDataSetIndices = new List<int>();
+            bindings.PropertyPanelBindings.SelectedFitIndices = new List<int>();
             bindings.StudyOptionsBindings.Source = model.StudyOptions;
             bindings.DataPanelBindings.LoadDataGroups();
             SelectedDataGroup = null;
@@ -347,6 +354,23 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
             ModelParamBinding.ParameterBecameDirty -= Bindings_BecameDirty;
             FlowFractionBinding.ParameterBecameDirty -= Bindings_BecameDirty;
+        }
+
+        /// <summary>
+        /// Mono's bindings follow only "NameChanged" events, not INotifyPropertyChanged, so each
+        /// change notice of the window's bindings is read into the controls bound to it here; a
+        /// null or empty name stands for every property.
+        /// </summary>
+        private void Bindings_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            IEnumerable<Control> WithChildren(Control control) => new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(WithChildren));
+            foreach (var binding in WithChildren(this).SelectMany(x => x.DataBindings.Cast<Binding>()).ToList())
+            {
+                if (binding.DataSource == sender && (string.IsNullOrEmpty(e.PropertyName) || binding.BindingMemberInfo.BindingField == e.PropertyName))
+                {
+                    binding.ReadValue();
+                }
+            }
         }
 
         private void Bindings_BecameDirty(object sender, EventArgs e)
@@ -537,12 +561,17 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             SelectRemainingDataGroup();
         }
 
+        /// <summary>
+        /// The same as a double click on the sheet's tab, asked in a dialog.
+        /// </summary>
         private void RenameDataSheetMenuItem_Click(object sender, EventArgs e)
         {
-            if (dataTabControl.SelectedTab != null)
+            var page = bindings.DataPanelBindings.SelectedPage;
+            var answer = page == null ? null : AskForText("Rename Data Sheet", "Name of the data sheet:", page.Bindings.Name);
+            if (!string.IsNullOrWhiteSpace(answer))
             {
-                mainTabs.SelectedTab = dataTab;
-                dataTabControl.BeginEditingDataSetName(dataTabControl.SelectedTab);
+                page.Bindings.Name = page.Text = answer;
+                RefillPropertyPanelLists();
             }
         }
 
@@ -946,10 +975,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private void PropertyPanelBindings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Set here rather than bound, since a null list cannot be bound.
+            // Set here rather than bound, since a null list cannot be bound; an array, since
+            // Mono's grid takes a list's columns from its first item, not from its item type.
             if (e.PropertyName == null || e.PropertyName == nameof(PropertyPanelBindings.ParameterBindings))
             {
-                propertyParameters.DataSource = bindings.PropertyPanelBindings.ParameterBindings;
+                propertyParameters.DataSource = bindings.PropertyPanelBindings.ParameterBindings?.ToArray();
             }
 
             if (e.PropertyName == nameof(PropertyPanelChart.IsBlankChart))
