@@ -1,8 +1,7 @@
 namespace Com.Norritor.Cake.CakeApp.Utilities
 {
     /// <summary>
-    /// How serious a <see cref="CsvImportMessage"/> is: an error stops the import, a warning lets
-    /// it go on.
+    /// How serious a data import message is.
     /// </summary>
     public enum Severity
     {
