@@ -39,6 +39,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.exitMenuItem = new ToolStripMenuItem();
             this.dataMenu = new ToolStripMenuItem();
             this.addDataSheetMenuItem = new ToolStripMenuItem();
+            this.importDataSheetMenuItem = new ToolStripMenuItem();
             this.duplicateDataSheetMenuItem = new ToolStripMenuItem();
             this.renameDataSheetMenuItem = new ToolStripMenuItem();
             this.deleteDataSheetMenuItem = new ToolStripMenuItem();
@@ -158,6 +159,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             // 
             this.dataMenu.DropDownItems.AddRange(new ToolStripItem[] {
             this.addDataSheetMenuItem,
+            this.importDataSheetMenuItem,
             this.duplicateDataSheetMenuItem,
             this.renameDataSheetMenuItem,
             this.deleteDataSheetMenuItem,
@@ -172,6 +174,12 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.addDataSheetMenuItem.Name = "addDataSheetMenuItem";
             this.addDataSheetMenuItem.Text = "&Add Data Sheet";
             this.addDataSheetMenuItem.Click += new System.EventHandler(this.AddDataSheet_Click);
+            // 
+            // importDataSheetMenuItem
+            // 
+            this.importDataSheetMenuItem.Name = "importDataSheetMenuItem";
+            this.importDataSheetMenuItem.Text = "&Import Data Sheet...";
+            this.importDataSheetMenuItem.Click += new System.EventHandler(this.ImportDataSheetMenuItem_Click);
             // 
             // duplicateDataSheetMenuItem
             // 
@@ -718,6 +726,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private ToolStripMenuItem exitMenuItem;
         private ToolStripMenuItem dataMenu;
         private ToolStripMenuItem addDataSheetMenuItem;
+        private ToolStripMenuItem importDataSheetMenuItem;
         private ToolStripMenuItem duplicateDataSheetMenuItem;
         private ToolStripMenuItem renameDataSheetMenuItem;
         private ToolStripMenuItem deleteDataSheetMenuItem;

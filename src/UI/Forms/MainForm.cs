@@ -8,9 +8,11 @@ using System.Reflection;
 using System.Windows.Forms;
 using Com.Norritor.Cake.CakeApp.DataBinding;
 using Com.Norritor.Cake.CakeApp.Execution;
+using Com.Norritor.Cake.CakeApp.IO;
 using Com.Norritor.Cake.CakeApp.Model;
 using Com.Norritor.Cake.CakeApp.Model.Reports;
 using Com.Norritor.Cake.CakeApp.UI.Controls;
+using Com.Norritor.Cake.CakeApp.Utilities;
 
 namespace Com.Norritor.Cake.CakeApp.UI.Forms
 {
@@ -535,7 +537,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private void DataMenu_DropDownOpening(object sender, EventArgs e)
         {
             var editable = bindings.DataPanelBindings.Editable;
-            addDataSheetMenuItem.Enabled = duplicateDataSheetMenuItem.Enabled = renameDataSheetMenuItem.Enabled = editable;
+            addDataSheetMenuItem.Enabled = importDataSheetMenuItem.Enabled = duplicateDataSheetMenuItem.Enabled = renameDataSheetMenuItem.Enabled = editable;
             deleteDataSheetMenuItem.Enabled = bindings.DataPanelBindings.MultiDataSetButtonsEnabled;
             newDataGroupMenuItem.Enabled = editable && model.DataGroups.Count < 5;
             manageDataGroupsMenuItem.Enabled = editable && model.DataGroups.Any();
@@ -544,6 +546,36 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private void AddDataSheet_Click(object sender, EventArgs e)
         {
             bindings.DataPanelBindings.AddDataSet();
+        }
+
+        /// <summary>
+        /// Reads a delimited data file into a new data sheet named after the file, in the
+        /// selected data group; a file that fails a check is not imported and the check's
+        /// description is shown.
+        /// </summary>
+        private void ImportDataSheetMenuItem_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new OpenFileDialog { Filter = "Data files (*.csv;*.txt)|*.csv;*.txt|All files (*.*)|*.*" })
+            {
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+
+                DataSet dataSet;
+                try
+                {
+                    dataSet = DataSetCsvIo.Read(model, model.GetTopology(SelectedDataGroup), dialog.FileName);
+                }
+                catch (DatasetValidationException ex)
+                {
+                    MessageBox.Show(this, ex.Message, "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
+
+                model.Data.Add(dataSet);
+                bindings.DataPanelBindings.AddDataSet(dataSet);
+            }
         }
 
         private void DuplicateDataSheet_Click(object sender, EventArgs e)
