@@ -2,6 +2,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 {
     using System;
     using System.Diagnostics;
+    using System.IO;
     using System.Linq;
     using System.Windows.Forms;
     using Com.Norritor.Cake.CakeApp.DataBinding;
@@ -136,6 +137,42 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 
             Assert.Equal("M1", model.ComponentNameMap["A1"]);
             Assert.Equal(new[] { "Time (days)", "Parent (%)", "M1 (%)" }, Columns(0));
+        }
+
+        [Fact]
+        public void ImportingADataFileAddsASheetNamedAfterItOrSaysWhyNot()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string message = null;
+            void Import(string name, string content)
+            {
+                File.WriteAllText(Path.Combine(folder, name), content);
+                Answer<Form>(
+                    x =>
+                    {
+                        x.Controls.OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.Combine(folder, name);
+                        x.Controls.OfType<Button>().Single(c => c.Text == "Open").PerformClick();
+                    },
+                    "DialogForm");
+                Menu(form, "importDataSheetMenuItem").PerformClick();
+            }
+
+            try
+            {
+                Import("Soil A.csv", "T;P\n0;100\n7;50\n");
+                Answer<Form>(x => { message = Field<string>(x, "msgbox_text"); x.DialogResult = DialogResult.OK; }, "MessageBoxForm");
+                Import("Soil B.csv", "Time,Soil\n0,1\n");
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+
+            Assert.Equal(2, Sheets.TabCount);
+            Assert.Equal("Soil A", Sheet(1).Text);
+            Assert.Equal(new[] { 100.0, 50 }, Sheet(1).Bindings.Source.Data.Select(x => x.GetValue("Parent")));
+            Assert.Equal("Given header is not valid.", message);
         }
     }
 }
