@@ -19,7 +19,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         /// These names must match the property names below, since they are passed as strings to
         /// NotifyMultiple.
         /// </summary>
-        string[] runningProperties = new string[] { "Running", "NotRunning", "CurrentFitText" };
+        string[] runningProperties = new string[] { "Running", "NotRunning", "CurrentFitText", "FitProgressText" };
         string[] fitStatusProperties = new string[] { "OlsStatus", "AdvancedModelStatus", "StatusVisible" };
 
         public FitRunnerBindings(Execution.FitRunner runner, Control threadSync)
@@ -163,7 +163,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         }
 
         /// <summary>
-        /// Not in either notification list, so bound controls are not told when this text changes.
+        /// Told with the running state, which changes as each sequence starts and completes.
         /// </summary>
         public string FitProgressText
         {
