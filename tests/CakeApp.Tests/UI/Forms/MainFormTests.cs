@@ -344,6 +344,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         {
             Paste(0, "Time\tParent\n0\t100\n3\t74\n7\t50\n14\t25\n28\t6");
             Answer<FitControlForm>(x => Find<Button>(x, "startButton").PerformClick());
+            string progress = null;
+            bindings.FitRunnerBindings.FitStarted += (s, e) => progress = Find<Label>(form, "fitCurrentFitLabel").Text;
 
             Menu(form, "runFitsMenuItem").PerformClick();
 
@@ -353,6 +355,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
                 Application.DoEvents();
             }
 
+            Assert.Equal("Fitting... (0/1 complete)", progress);
             var fit = Assert.Single(model.CompletedFits);
             Assert.NotEmpty(fit.Steps);
             Assert.Same(Find<TabPage>(form, "fitsTab"), Find<TabControl>(form, "mainTabs").SelectedTab);
