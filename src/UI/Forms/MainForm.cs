@@ -21,6 +21,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
     /// </summary>
     internal partial class MainForm : Form
     {
+        /// <summary>
+        /// The places of the topology drawing.
+        /// </summary>
+        private static readonly string[] CompartmentNames = { "Parent", "A1", "A2", "A3", "B1", "B2", "C1" };
+
         private readonly DataModel model;
         private readonly UiBindings bindings;
         private readonly PropertyPanelChart propertyPanelChart;
@@ -94,11 +99,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
             StartR();
         }
-
-        /// <summary>
-        /// The places of the topology drawing.
-        /// </summary>
-        private static readonly string[] CompartmentNames = { "Parent", "A1", "A2", "A3", "B1", "B2", "C1" };
 
         #region Members the controls and dialogs call
 
