@@ -408,12 +408,17 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
-        public void ARenamedCompartmentNamesItsDataColumnInEveryGroup()
+        public void ACompartmentRenamedInTheNameGridNamesItsDataColumn()
         {
             Link("Parent", "A1");
+            var names = Find<DataGridView>(form, "topologyNameMapping");
 
-            form.FindCompartment("A1").ExportedName = "M1";
+            names.CurrentCell = names.Rows.Cast<DataGridViewRow>().Single(x => x.Cells[0].Value.ToString() == "A1").Cells[1];
+            names.BeginEdit(true);
+            names.EditingControl.Text = "M1";
+            names.EndEdit();
 
+            Assert.Equal("M1", form.FindCompartment("A1").ExportedName);
             Assert.Equal("M1", model.ComponentNameMap["A1"]);
             Assert.Equal(new[] { "Time (days)", "Parent (%)", "M1 (%)" }, Columns(0));
         }
