@@ -345,6 +345,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         {
             Paste(0, "Time\tParent\n0\t100\n3\t74\n7\t50\n14\t25\n28\t6");
             Answer<FitControlForm>(x => Find<Button>(x, "startButton").PerformClick());
+            string progress = null;
+            bindings.FitRunnerBindings.FitStarted += (s, e) => progress = Find<Label>(form, "fitCurrentFitLabel").Text;
 
             Menu(form, "runFitsMenuItem").PerformClick();
 
@@ -354,6 +356,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
                 Application.DoEvents();
             }
 
+            Assert.Equal("Fitting... (0/1 complete)", progress);
             var fit = Assert.Single(model.CompletedFits);
             Assert.NotEmpty(fit.Steps);
             Assert.Same(Find<TabPage>(form, "fitsTab"), Find<TabControl>(form, "mainTabs").SelectedTab);
@@ -406,12 +409,17 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
-        public void ARenamedCompartmentNamesItsDataColumnInEveryGroup()
+        public void ACompartmentRenamedInTheNameGridNamesItsDataColumn()
         {
             Link("Parent", "A1");
+            var names = Find<DataGridView>(form, "topologyNameMapping");
 
-            form.FindCompartment("A1").ExportedName = "M1";
+            names.CurrentCell = names.Rows.Cast<DataGridViewRow>().Single(x => x.Cells[0].Value.ToString() == "A1").Cells[1];
+            names.BeginEdit(true);
+            names.EditingControl.Text = "M1";
+            names.EndEdit();
 
+            Assert.Equal("M1", form.FindCompartment("A1").ExportedName);
             Assert.Equal("M1", model.ComponentNameMap["A1"]);
             Assert.Equal(new[] { "Time (days)", "Parent (%)", "M1 (%)" }, Columns(0));
         }
