@@ -42,6 +42,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.exitMenuItem = new ToolStripMenuItem();
             this.dataMenu = new ToolStripMenuItem();
             this.addDataSheetMenuItem = new ToolStripMenuItem();
+            this.importDataSheetMenuItem = new ToolStripMenuItem();
             this.duplicateDataSheetMenuItem = new ToolStripMenuItem();
             this.renameDataSheetMenuItem = new ToolStripMenuItem();
             this.deleteDataSheetMenuItem = new ToolStripMenuItem();
@@ -60,6 +61,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.runFitsMenuItem = new ToolStripMenuItem();
             this.fitOptionsMenuItem = new ToolStripMenuItem();
             this.advancedNaftaMenuItem = new ToolStripMenuItem();
+            this.exportSummariesSeparator = new ToolStripSeparator();
+            this.exportSimpleSummaryMenuItem = new ToolStripMenuItem();
+            this.exportDetailedSummaryMenuItem = new ToolStripMenuItem();
+            this.exportSummaryWithGraphsMenuItem = new ToolStripMenuItem();
             this.settingsMenu = new ToolStripMenuItem();
             this.guidelinesMenuItem = new ToolStripMenuItem();
             this.focusMenuItem = new ToolStripMenuItem();
@@ -184,6 +189,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             // 
             this.dataMenu.DropDownItems.AddRange(new ToolStripItem[] {
             this.addDataSheetMenuItem,
+            this.importDataSheetMenuItem,
             this.duplicateDataSheetMenuItem,
             this.renameDataSheetMenuItem,
             this.deleteDataSheetMenuItem,
@@ -198,6 +204,12 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.addDataSheetMenuItem.Name = "addDataSheetMenuItem";
             this.addDataSheetMenuItem.Text = "&Add Data Sheet";
             this.addDataSheetMenuItem.Click += new System.EventHandler(this.AddDataSheet_Click);
+            // 
+            // importDataSheetMenuItem
+            // 
+            this.importDataSheetMenuItem.Name = "importDataSheetMenuItem";
+            this.importDataSheetMenuItem.Text = "&Import Data Sheet...";
+            this.importDataSheetMenuItem.Click += new System.EventHandler(this.ImportDataSheetMenuItem_Click);
             // 
             // duplicateDataSheetMenuItem
             // 
@@ -291,7 +303,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.fitMenu.DropDownItems.AddRange(new ToolStripItem[] {
             this.runFitsMenuItem,
             this.fitOptionsMenuItem,
-            this.advancedNaftaMenuItem});
+            this.advancedNaftaMenuItem,
+            this.exportSummariesSeparator,
+            this.exportSimpleSummaryMenuItem,
+            this.exportDetailedSummaryMenuItem,
+            this.exportSummaryWithGraphsMenuItem});
             this.fitMenu.Name = "fitMenu";
             this.fitMenu.Text = "F&it";
             // 
@@ -313,6 +329,28 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.advancedNaftaMenuItem.Name = "advancedNaftaMenuItem";
             this.advancedNaftaMenuItem.Text = "&Advanced NAFTA Spreadsheet...";
             this.advancedNaftaMenuItem.Click += new System.EventHandler(this.AdvancedNaftaMenuItem_Click);
+            // 
+            // exportSummariesSeparator
+            // 
+            this.exportSummariesSeparator.Name = "exportSummariesSeparator";
+            // 
+            // exportSimpleSummaryMenuItem
+            // 
+            this.exportSimpleSummaryMenuItem.Name = "exportSimpleSummaryMenuItem";
+            this.exportSimpleSummaryMenuItem.Text = "Export &Simple Statistical Summary...";
+            this.exportSimpleSummaryMenuItem.Click += new System.EventHandler(this.ExportSimpleSummaryMenuItem_Click);
+            // 
+            // exportDetailedSummaryMenuItem
+            // 
+            this.exportDetailedSummaryMenuItem.Name = "exportDetailedSummaryMenuItem";
+            this.exportDetailedSummaryMenuItem.Text = "Export &Detailed Statistical Summary...";
+            this.exportDetailedSummaryMenuItem.Click += new System.EventHandler(this.ExportDetailedSummaryMenuItem_Click);
+            // 
+            // exportSummaryWithGraphsMenuItem
+            // 
+            this.exportSummaryWithGraphsMenuItem.Name = "exportSummaryWithGraphsMenuItem";
+            this.exportSummaryWithGraphsMenuItem.Text = "Export Summary with &Graphs...";
+            this.exportSummaryWithGraphsMenuItem.Click += new System.EventHandler(this.ExportSummaryWithGraphsMenuItem_Click);
             // 
             // settingsMenu
             // 
@@ -747,6 +785,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private ToolStripMenuItem exitMenuItem;
         private ToolStripMenuItem dataMenu;
         private ToolStripMenuItem addDataSheetMenuItem;
+        private ToolStripMenuItem importDataSheetMenuItem;
         private ToolStripMenuItem duplicateDataSheetMenuItem;
         private ToolStripMenuItem renameDataSheetMenuItem;
         private ToolStripMenuItem deleteDataSheetMenuItem;
@@ -765,6 +804,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private ToolStripMenuItem runFitsMenuItem;
         private ToolStripMenuItem fitOptionsMenuItem;
         private ToolStripMenuItem advancedNaftaMenuItem;
+        private ToolStripSeparator exportSummariesSeparator;
+        private ToolStripMenuItem exportSimpleSummaryMenuItem;
+        private ToolStripMenuItem exportDetailedSummaryMenuItem;
+        private ToolStripMenuItem exportSummaryWithGraphsMenuItem;
         private ToolStripMenuItem settingsMenu;
         private ToolStripMenuItem guidelinesMenuItem;
         private ToolStripMenuItem focusMenuItem;

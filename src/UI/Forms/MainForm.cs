@@ -12,6 +12,7 @@ using Com.Norritor.Cake.CakeApp.IO;
 using Com.Norritor.Cake.CakeApp.Model;
 using Com.Norritor.Cake.CakeApp.Model.Reports;
 using Com.Norritor.Cake.CakeApp.UI.Controls;
+using Com.Norritor.Cake.CakeApp.Utilities;
 
 namespace Com.Norritor.Cake.CakeApp.UI.Forms
 {
@@ -22,6 +23,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
     /// </summary>
     internal partial class MainForm : Form
     {
+        /// <summary>
+        /// The places of the topology drawing.
+        /// </summary>
+        private static readonly string[] CompartmentNames = { "Parent", "A1", "A2", "A3", "B1", "B2", "C1" };
+
         private readonly DataModel model;
         private readonly UiBindings bindings;
         private readonly PropertyPanelChart propertyPanelChart;
@@ -100,11 +106,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
             StartR();
         }
-
-        /// <summary>
-        /// The places of the topology drawing.
-        /// </summary>
-        private static readonly string[] CompartmentNames = { "Parent", "A1", "A2", "A3", "B1", "B2", "C1" };
 
         #region Members the controls and dialogs call
 
@@ -698,7 +699,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private void DataMenu_DropDownOpening(object sender, EventArgs e)
         {
             var editable = bindings.DataPanelBindings.Editable;
-            addDataSheetMenuItem.Enabled = duplicateDataSheetMenuItem.Enabled = renameDataSheetMenuItem.Enabled = editable;
+            addDataSheetMenuItem.Enabled = importDataSheetMenuItem.Enabled = duplicateDataSheetMenuItem.Enabled = renameDataSheetMenuItem.Enabled = editable;
             deleteDataSheetMenuItem.Enabled = bindings.DataPanelBindings.MultiDataSetButtonsEnabled;
             newDataGroupMenuItem.Enabled = editable && model.DataGroups.Count < 5;
             manageDataGroupsMenuItem.Enabled = editable && model.DataGroups.Any();
@@ -707,6 +708,36 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         private void AddDataSheet_Click(object sender, EventArgs e)
         {
             bindings.DataPanelBindings.AddDataSet();
+        }
+
+        /// <summary>
+        /// Reads a delimited data file into a new data sheet named after the file, in the
+        /// selected data group; a file that fails a check is not imported and the check's
+        /// description is shown.
+        /// </summary>
+        private void ImportDataSheetMenuItem_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new OpenFileDialog { Filter = "Data files (*.csv;*.txt)|*.csv;*.txt|All files (*.*)|*.*" })
+            {
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+
+                DataSet dataSet;
+                try
+                {
+                    dataSet = DataSetCsvIo.Read(model, model.GetTopology(SelectedDataGroup), dialog.FileName);
+                }
+                catch (DatasetValidationException ex)
+                {
+                    MessageBox.Show(this, ex.Message, "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
+
+                model.Data.Add(dataSet);
+                bindings.DataPanelBindings.AddDataSet(dataSet);
+            }
         }
 
         private void DuplicateDataSheet_Click(object sender, EventArgs e)
@@ -1026,6 +1057,57 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             if (e.PropertyName == nameof(FitSummariesPanelBindings.FitSummariesDataTable))
             {
                 fitSummariesGrid.DataSource = bindings.FitSummariesPanelBindings.FitSummariesDataTable;
+            }
+
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == nameof(FitSummariesPanelBindings.Exportable))
+            {
+                exportSimpleSummaryMenuItem.Enabled = exportDetailedSummaryMenuItem.Enabled = exportSummaryWithGraphsMenuItem.Enabled =
+                    bindings.FitSummariesPanelBindings.Exportable;
+            }
+        }
+
+        private void ExportSimpleSummaryMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportFitSummaries(bindings.FitSummariesPanelBindings.GetSimpleStatisticalSummaryInfo, SimpleStatisticalSummaryGenerator.GenerateSimpleStatisticalSummaryDocument);
+        }
+
+        private void ExportDetailedSummaryMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportFitSummaries(bindings.FitSummariesPanelBindings.GetDetailedStatisticalSummaryInfo, DetailedStatisticalSummaryGenerator.GenerateDetailedStatisticalSummaryDocument);
+        }
+
+        private void ExportSummaryWithGraphsMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportFitSummaries(bindings.FitSummariesPanelBindings.GetSummaryWithGraphsInfo, SummaryWithGraphsGenerator.GenerateSummaryWithGraphsDocument);
+        }
+
+        /// <summary>
+        /// Exports the fits ticked in the fit summaries, or all of them when none is ticked, to a
+        /// Word document the user names; the generator opens it once saved, and a failure of
+        /// either is shown.
+        /// </summary>
+        private void ExportFitSummaries<T>(Func<string, T> summaryOfFit, Action<IEnumerable<T>, string, string> generate)
+        {
+            // A tick still being edited counts too.
+            fitSummariesGrid.EndEdit();
+            var rows = fitSummariesGrid.Rows.Cast<DataGridViewRow>().ToList();
+            var ticked = rows.Where(x => Equals(x.Cells[selectFitColumn.Index].Value, true)).ToList();
+            var fitNames = (ticked.Any() ? ticked : rows).Select(x => (string)x.Cells[FitSummariesPanelBindings.FitSequenceColHeader].Value).ToList();
+            using (var dialog = new SaveFileDialog { Filter = @"Word Document|*.docx", DefaultExt = "docx" })
+            {
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+
+                try
+                {
+                    generate(fitNames.Select(summaryOfFit).ToList(), dialog.FileName, bindings.FitSummariesPanelBindings.TimeUnits);
+                }
+                catch (Exception anyException)
+                {
+                    MessageBox.Show(this, @"The summary could not be exported or opened: " + anyException.Message, @"CAKE", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
         }
 

@@ -263,14 +263,19 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Paste(0, "Time\tParent\n0\t100\n7\t50\n14\t25");
             var grid = Sheet(0).Controls.OfType<DataGridView>().Single();
             var rows = model.Data[0].Data;
-            var first = rows.Single(x => x.Time == 0);
-            var row = rows.IndexOf(first);
+            void Type(int column, int row, string text)
+            {
+                grid.CurrentCell = grid[column, row];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = text;
+                grid.EndEdit();
+            }
 
-            grid.CurrentCell = grid[1, row];
-            grid.BeginEdit(true);
-            grid.EditingControl.Text = "98";
-            grid.EndEdit();
-            Assert.Equal(98, first.GetValue("Parent"));
+            var blank = grid.Rows.Count - 1;
+            Type(0, blank, "21");
+            Type(1, blank, "12");
+            Assert.Equal(12, rows.Single(x => x.Time == 21).GetValue("Parent"));
+            Assert.True(double.IsNaN(rows.Last().Time));
 
             grid.ClearSelection();
             grid[1, rows.IndexOf(rows.Single(x => x.Time == 7))].Selected = true;
@@ -376,6 +381,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         {
             Paste(0, "Time\tParent\n0\t100\n3\t74\n7\t50\n14\t25\n28\t6");
             Answer<FitControlForm>(x => Find<Button>(x, "startButton").PerformClick());
+            string progress = null;
+            bindings.FitRunnerBindings.FitStarted += (s, e) => progress = Find<Label>(form, "fitCurrentFitLabel").Text;
 
             Menu(form, "runFitsMenuItem").PerformClick();
 
@@ -385,6 +392,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
                 Application.DoEvents();
             }
 
+            Assert.Equal("Fitting... (0/1 complete)", progress);
             var fit = Assert.Single(model.CompletedFits);
             Assert.NotEmpty(fit.Steps);
             Assert.Same(Find<TabPage>(form, "fitsTab"), Find<TabControl>(form, "mainTabs").SelectedTab);
@@ -437,14 +445,55 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
-        public void ARenamedCompartmentNamesItsDataColumnInEveryGroup()
+        public void ACompartmentRenamedInTheNameGridNamesItsDataColumn()
         {
             Link("Parent", "A1");
+            var names = Find<DataGridView>(form, "topologyNameMapping");
 
-            form.FindCompartment("A1").ExportedName = "M1";
+            names.CurrentCell = names.Rows.Cast<DataGridViewRow>().Single(x => x.Cells[0].Value.ToString() == "A1").Cells[1];
+            names.BeginEdit(true);
+            names.EditingControl.Text = "M1";
+            names.EndEdit();
 
+            Assert.Equal("M1", form.FindCompartment("A1").ExportedName);
             Assert.Equal("M1", model.ComponentNameMap["A1"]);
             Assert.Equal(new[] { "Time (days)", "Parent (%)", "M1 (%)" }, Columns(0));
+        }
+
+        [Fact]
+        public void ImportingADataFileAddsASheetNamedAfterItOrSaysWhyNot()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string message = null;
+            void Import(string name, string content)
+            {
+                File.WriteAllText(Path.Combine(folder, name), content);
+                Answer<Form>(
+                    x =>
+                    {
+                        x.Controls.OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.Combine(folder, name);
+                        x.Controls.OfType<Button>().Single(c => c.Text == "Open").PerformClick();
+                    },
+                    "DialogForm");
+                Menu(form, "importDataSheetMenuItem").PerformClick();
+            }
+
+            try
+            {
+                Import("Soil A.csv", "T;P\n0;100\n7;50\n");
+                Answer<Form>(x => { message = Field<string>(x, "msgbox_text"); x.DialogResult = DialogResult.OK; }, "MessageBoxForm");
+                Import("Soil B.csv", "Time,Soil\n0,1\n");
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+
+            Assert.Equal(2, Sheets.TabCount);
+            Assert.Equal("Soil A", Sheet(1).Text);
+            Assert.Equal(new[] { 100.0, 50 }, Sheet(1).Bindings.Source.Data.Where(x => !double.IsNaN(x.Time)).Select(x => x.GetValue("Parent")));
+            Assert.Equal("Given header is not valid.", message);
         }
     }
 }
