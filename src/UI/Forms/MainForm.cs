@@ -28,6 +28,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         /// </summary>
         private static readonly string[] CompartmentNames = { "Parent", "A1", "A2", "A3", "B1", "B2", "C1" };
 
+        /// <summary>
+        /// The open and save dialogs' filter: study files have the extension .cake.
+        /// </summary>
+        private const string StudyFileFilter = "Study files (*.cake)|*.cake|All files (*.*)|*.*";
+
         private readonly DataModel model;
         private readonly UiBindings bindings;
         private readonly PropertyPanelChart propertyPanelChart;
@@ -452,8 +457,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         #endregion
 
         #region Study files
-
-        private const string StudyFileFilter = "Study files (*.cake)|*.cake|All files (*.*)|*.*";
 
         /// <summary>
         /// True when the study may be replaced: it has no unsaved changes, or the user saved them
