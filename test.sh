@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Builds the program and its tests, then runs every test under Mono and Xvfb.
+# Builds the program and its tests, then runs every test under Mono and Xvfb, one at a time (the
+# WinForms tests share one message loop).
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build tests/CakeApp.Tests/CakeApp.Tests.csproj -c Release -nologo -v q
@@ -9,4 +10,4 @@ runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.conso
 cd tests/CakeApp.Tests/bin/Release/net48
 # The program keeps its settings under the user's data folder; the tests keep theirs apart.
 export XDG_DATA_HOME="$(mktemp -d)"
-MONO_IOMAP=all xvfb-run -a mono "$runner" CakeApp.Tests.dll -noappdomain "$@"
+MONO_IOMAP=all xvfb-run -a mono "$runner" CakeApp.Tests.dll -noappdomain -parallel none "$@"
