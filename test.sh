@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
-# Builds the program and its tests, then runs every test under Mono and Xvfb, one at a time (the
-# WinForms tests share one message loop).
+# Builds the program and its tests, then runs every test under Mono and Xvfb, one at a time, since
+# the WinForms tests are not safe to run on several threads at once.
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build tests/CakeApp.Tests/CakeApp.Tests.csproj -c Release -nologo -v q
