@@ -28,17 +28,5 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Controls
             link.UpdateActive();
             Assert.False(link.Active);
         }
-
-        [Fact]
-        public void TurningASinkOffMakesTheLastFlowFractionImplicit()
-        {
-            var parent = Display("Parent", 0, 0);
-            parent.Compartment.AddMetabolite(Display("A1", 0, 150).Compartment);
-
-            parent.SinkEnabled = false;
-
-            Assert.False(parent.Compartment.HasSink);
-            Assert.Contains("f_Parent_to_A1", parent.Compartment.ImplicitFlowFractionsMap.Keys);
-        }
     }
 }

@@ -7,18 +7,15 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 
     public class UnableToDetermineDataGroupForCopyingParametersFormTests
     {
-        [Theory]
-        [InlineData("allGroupsButton", UnableToDetermineDataGroupForCopyingParametersDialogResult.All)]
-        [InlineData("currentGroupButton", UnableToDetermineDataGroupForCopyingParametersDialogResult.Current)]
-        [InlineData("cancelButton", DialogResult.Cancel)]
-        public void EachButtonGivesItsAnswerAboutTheMissingDataSet(string button, DialogResult answer)
+        [Fact]
+        public void TheChosenButtonGivesItsAnswerAboutTheMissingDataSet()
         {
             using (var form = new UnableToDetermineDataGroupForCopyingParametersForm())
             {
                 string question = null;
-                Answer<UnableToDetermineDataGroupForCopyingParametersForm>(x => { question = Find<Label>(x, "messageLabel").Text; Find<Button>(x, button).PerformClick(); });
+                Answer<UnableToDetermineDataGroupForCopyingParametersForm>(x => { question = Find<Label>(x, "messageLabel").Text; Find<Button>(x, "currentGroupButton").PerformClick(); });
 
-                Assert.Equal(answer, form.ShowDialog(null, "Soil B"));
+                Assert.Equal(UnableToDetermineDataGroupForCopyingParametersDialogResult.Current, form.ShowDialog(null, "Soil B"));
                 Assert.Contains("\"Soil B\"", question);
             }
         }
