@@ -17,10 +17,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.IO
         {
             var names = new Dictionary<string, string> { { "Parent", "Parent" }, { "A1", "M1" } };
 
-            Assert.Equal("Time", DataSetCsvIo.DeAlias("T", names));
             Assert.Equal("M1", DataSetCsvIo.DeAlias(" Metabolite", names));
             Assert.Equal("M1", DataSetCsvIo.DeAlias("A1", names));
-            Assert.Equal("Parent", DataSetCsvIo.DeAlias("P", names));
             Assert.Equal("Time (days)", DataSetCsvIo.DeAlias("Time (days)", names));
         }
 

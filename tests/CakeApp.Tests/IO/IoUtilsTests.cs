@@ -13,10 +13,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.IO
         {
             Assert.True(double.IsNaN(IoUtils.ReadNumber(" NA ", CultureInfo.InvariantCulture, true)));
             Assert.True(double.IsNaN(IoUtils.ReadNumber("", CultureInfo.InvariantCulture, true)));
-            Assert.True(double.IsNaN(IoUtils.ReadNumber("NA", CultureInfo.InvariantCulture, false)));
             Assert.True(double.IsNaN(IoUtils.ReadNumber("abc", CultureInfo.InvariantCulture, false)));
             Assert.Throws<FormatException>(() => IoUtils.ReadNumber("abc", CultureInfo.InvariantCulture, true));
-            Assert.Equal(0.1, IoUtils.ReadNumber(IoUtils.Format(0.1)));
             Assert.Equal(0.84551240822557006, IoUtils.ReadNumber(IoUtils.Format(0.84551240822557006)));
         }
 

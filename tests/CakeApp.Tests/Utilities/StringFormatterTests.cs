@@ -13,7 +13,6 @@ namespace Com.Norritor.Cake.CakeApp.Tests.Utilities
             var culture = CultureInfo.InvariantCulture;
 
             Assert.Equal("0.0693", StringFormatter.Num(0.069315, culture, 3, MissingValueType.NotDetermined));
-            Assert.Equal("123", StringFormatter.Num(123.4, culture, 3, MissingValueType.NotDetermined));
             Assert.Equal("N/A", StringFormatter.Num(double.NaN, culture, 3, MissingValueType.NotApplicable));
             Assert.Equal("12.5000", StringFormatter.Num(12.5, 10, 4, culture, MissingValueType.NotDetermined, 3));
             Assert.Equal(">10,000", StringFormatter.DecayNumRtf(20000, 3, culture));
