@@ -343,7 +343,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         public void SettingsAreSavedForTheNextStart()
         {
             var config = CAKEConfigurationManager.ApplicationConfiguration;
-            var mode = config.ApplicationMode;
+            var (mode, paper, classifier) = (config.ApplicationMode, config.PreferredPaperSize, config.SecurityClassifier);
             try
             {
                 Menu(form, "epaMenuItem").PerformClick();
@@ -360,7 +360,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             }
             finally
             {
-                config.ApplicationMode = mode;
+                (config.ApplicationMode, config.PreferredPaperSize, config.SecurityClassifier) = (mode, paper, classifier);
                 CAKEConfigurationManager.SaveChanges();
             }
         }
@@ -416,10 +416,17 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             var log = Application.OpenForms.OfType<LogForm>().Single();
             Assert.Contains("Fitting started", Find<RichTextBox>(log, "logRichTextBox").Text);
 
-            var file = System.IO.Path.GetTempFileName();
-            LogExporter.ExportToLogfile(file).Wait();
-            Assert.Equal(Program.LogWriter.GetCurrentLogs(), System.IO.File.ReadAllText(file, System.Text.Encoding.Unicode));
             log.Close();
+            var file = Path.GetTempFileName();
+            try
+            {
+                LogExporter.ExportToLogfile(file).Wait();
+                Assert.Equal(Program.LogWriter.GetCurrentLogs(), File.ReadAllText(file, System.Text.Encoding.Unicode));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]

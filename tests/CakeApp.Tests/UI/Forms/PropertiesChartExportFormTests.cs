@@ -2,14 +2,20 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 {
     using System.Drawing;
     using System.Linq;
-    using System.Reflection;
     using System.Windows.Forms;
     using System.Windows.Forms.DataVisualization.Charting;
     using Com.Norritor.Cake.CakeApp.UI.Forms;
     using Xunit;
+    using static Com.Norritor.Cake.CakeApp.Tests.UI.Dialogs;
 
     public class PropertiesChartExportFormTests
     {
+        /// <summary>
+        /// The copy that both the save and the copy buttons export; they end in a file dialog
+        /// and the clipboard, so the test takes the copy itself.
+        /// </summary>
+        private static Chart CopyAndFormat(PropertiesChartExportForm form) => (Chart)Call(form, "CopyAndFormatChart");
+
         [Fact]
         public void CopiesTheChartsContentAtTheChosenSizeWithOrWithoutItsLegend()
         {
@@ -35,8 +41,8 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
                 Assert.Equal(Color.Navy, copied.Color);
                 Assert.Equal(new[] { 0, 100, 7, 48.5 }, copied.Points.SelectMany(p => new[] { p.XValue, p.YValues[0] }));
 
-                Field<CheckBox>(form, "legendCheckBox").Checked = false;
-                Field<TrackBar>(form, "imageSizeTrackBar").Value = 0;
+                Find<CheckBox>(form, "legendCheckBox").Checked = false;
+                Find<TrackBar>(form, "imageSizeTrackBar").Value = 0;
                 copy = CopyAndFormat(form);
 
                 Assert.Equal(new Size(300, 200), copy.Size);
@@ -46,19 +52,6 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 
             Assert.Equal(Color.Transparent, chart.BackColor);
             Assert.Single(chart.Legends);
-        }
-
-        private static Chart CopyAndFormat(PropertiesChartExportForm form)
-        {
-            return (Chart)typeof(PropertiesChartExportForm)
-                .GetMethod("CopyAndFormatChart", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(form, null);
-        }
-
-        private static T Field<T>(PropertiesChartExportForm form, string name)
-        {
-            return (T)typeof(PropertiesChartExportForm)
-                .GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
     }
 }
