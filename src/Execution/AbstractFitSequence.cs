@@ -106,11 +106,6 @@ namespace Com.Norritor.Cake.CakeApp.Execution
         /// <param name="compartmentNameMap">The internal compartment names with the names the user gave them</param>
         public void StartFitting(IRController controller, DataSet data, FitOptions fitOptions, Dictionary<string, string> compartmentNameMap)
         {
-            if (Running)
-            {
-                throw new InvalidOperationException("The fit sequence is already running");
-            }
-
             Controller = controller;
             dataSet = data;
             options = fitOptions;

@@ -184,8 +184,8 @@ namespace Com.Norritor.Cake.CakeApp.Model
                 return x == "Parent" ? -1 : 1;
             }
 
-            var mx = Regex.Match(x ?? string.Empty, @"^(\D*)(\d+)$");
-            var my = Regex.Match(y ?? string.Empty, @"^(\D*)(\d+)$");
+            var mx = Regex.Match(x, @"^(\D*)(\d+)$");
+            var my = Regex.Match(y, @"^(\D*)(\d+)$");
             if (mx.Success && my.Success && mx.Groups[1].Value == my.Groups[1].Value)
             {
                 var byNumber = decimal.Parse(mx.Groups[2].Value).CompareTo(decimal.Parse(my.Groups[2].Value));

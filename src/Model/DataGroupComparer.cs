@@ -10,11 +10,6 @@ namespace Com.Norritor.Cake.CakeApp.Model
     {
         public int Compare(DataGroup x, DataGroup y)
         {
-            if (x == null || y == null)
-            {
-                return x == y ? 0 : (x == null ? -1 : 1);
-            }
-
             return Compartment.NameSortComparer(x.DisplayName, y.DisplayName);
         }
     }
