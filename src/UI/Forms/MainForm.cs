@@ -859,11 +859,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         /// <summary>
         /// Asks for one line of text; null when the user cancels.
         /// </summary>
-        private string AskForText(string caption, string question, string defaultAnswer, int maxLength = 0)
+        private string AskForText(string caption, string question, string defaultAnswer)
         {
             using (var form = new StringInputForm())
             {
-                return form.ShowPrompt(this, caption, question, defaultAnswer, maxLength) == DialogResult.OK ? form.Answer : null;
+                return form.ShowPrompt(this, caption, question, defaultAnswer, 0) == DialogResult.OK ? form.Answer : null;
             }
         }
 
