@@ -7,7 +7,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
     /// The study: its options, data sets, data groups with their topologies, and the fit options.
     /// Data sets in no group, and everything while there are no groups, use the default topology.
     /// </summary>
-    public partial class DataModel
+    public class DataModel
     {
         public DataModel()
         {
@@ -39,6 +39,11 @@ namespace Com.Norritor.Cake.CakeApp.Model
         /// Compartment name to the name the user gave it.
         /// </summary>
         public Dictionary<string, string> ComponentNameMap { get; }
+
+        /// <summary>
+        /// The fits of the study.
+        /// </summary>
+        public List<CompletedFitSequence> CompletedFits { get; } = new List<CompletedFitSequence>();
 
         /// <summary>
         /// The topology of the data set's group, or the default one when it has none.
