@@ -27,7 +27,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
             RootModelType = rootModelType;
             Name = name;
             IsEpaFit = isEpaFit;
-            DfopPrimaryMetaboliteNames = dfopMetaboliteNames?.ToList() ?? new List<string>();
+            DfopPrimaryMetaboliteNames = dfopMetaboliteNames.ToList();
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
 
         public override int GetHashCode()
         {
-            return Name?.GetHashCode() ?? 0;
+            return Name.GetHashCode();
         }
 
         public List<PointD> GetObserved(string compartment)

@@ -126,7 +126,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.IO
             compartmentResults.Times.AddRange(new double[] { 0, 7 });
             compartmentResults.Modelled.AddRange(new[] { 0, 1.5, 2 });
             results.DataResults["A1"] = compartmentResults;
-            sequence.Steps.Add(new FitResults(ModelType.SFO, "Parent", model.Data[0], true, null));
+            sequence.Steps.Add(new FitResults(ModelType.SFO, "Parent", model.Data[0], true, new string[0]));
             sequence.Steps.Add(results);
 
             var copy = Reopen(model);
