@@ -101,7 +101,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             var stream = new MemoryStream();
             // The chart is copied by serializing it to a stream and loading that into a new Chart.
             Chart.Serializer.Save(stream);
-            stream.Position = 0;
             var copyChart = new Chart();
             copyChart.Serializer.Load(stream);
             stream.Dispose();
