@@ -10,4 +10,5 @@ runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.conso
 cd tests/CakeApp.Tests/bin/Release/net48
 # The program keeps its settings under the user's data folder; the tests keep theirs apart.
 export XDG_DATA_HOME="$(mktemp -d)"
+trap 'rm -rf "$XDG_DATA_HOME"' EXIT
 MONO_IOMAP=all xvfb-run -a mono "$runner" CakeApp.Tests.dll -noappdomain -parallel none "$@"
