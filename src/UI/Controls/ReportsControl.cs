@@ -766,7 +766,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                     step.Id.GetName(model, fitOptions),
                     model,
                     step.Id.DataIndex,
-                    model.GetTopology(parentForm.SelectedDataGroup).ParentCompartments[step.Id.ModelIndex],
+                    model.GetTopology(model.Data[step.Id.DataIndex]).ParentCompartments[step.Id.ModelIndex],
                     fitOptions,
                     VersionInfo.RVersion,
                     VersionInfo.CakeVersion);

@@ -320,6 +320,22 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
+        public void AFitRecordsTheTopologyOfItsDataSetsGroupWhicheverGroupIsSelected()
+        {
+            Answer<NewDataGroupForm>(x => { Find<CheckBox>(x, "emptyDataSetButton").Checked = true; Find<Button>(x, "createDataGroupButton").PerformClick(); });
+            Menu(form, "newDataGroupMenuItem").PerformClick();
+            Link("Parent", "C1");
+            Find<ComboBox>(form, "dataGroupSelectorCombobox").SelectedItem = model.DataGroups.First();
+
+            var runner = bindings.FitRunnerBindings.Runner;
+            runner.Initialise(new[] { 0 }, new[] { 1 }, ExtraSolverOptions.DoNotUse, false);
+            runner.StartNewFit(new Execution.RecordingRController());
+
+            var fit = Assert.Single(model.CompletedFits);
+            Assert.Equal(new[] { "C1" }, fit.InitialModelState.Metabolites.Select(x => x.Name));
+        }
+
+        [Fact]
         public void StudyDetailsAreEditedFromTheStudyMenu()
         {
             void Type(string text) => Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = text; Find<Button>(x, "ok").PerformClick(); });
