@@ -123,6 +123,8 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
             // Reset first, because every early return below goes through ClearChart, which sets
             // the flag back to true.
             IsBlankChart = false;
+            // Setting the compartment again takes the axis titles from the study's units now.
+            Compartments = Compartments;
             Chart.Titles.Clear(); //Only ever set to a "No data available" title.
             var selectedObject = bindings.SelectedObject as CompartmentDisplayPropertyProvider;
             var compartmentName = selectedObject?.Key;

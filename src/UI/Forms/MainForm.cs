@@ -389,6 +389,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private void MainForm_FormClosed(object sender, FormClosedEventArgs e)
         {
+            // Mono leaves an owned window open when its owner closes; an open log window would
+            // block R's exit message, waiting for this window's ended message loop.
+            logForm?.Close();
             bindings.FitRunnerBindings.Runner.Stop();
             if (rController != null)
             {
@@ -845,12 +848,14 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         }
 
         /// <summary>
-        /// Units appear in the data sheet columns and the fit summary headers.
+        /// Units appear in the data sheet columns, the fit summary headers and the property panel's
+        /// chart axes.
         /// </summary>
         private void SetUnits(Action setUnits)
         {
             setUnits();
             RefreshDataSheets();
+            RefillPropertyPanelLists();
             bindings.FitSummariesPanelBindings.UpdateAll();
             bindings.FitSummariesPanelBindings.UpdateFitSummariesTable();
             bindings.FileBindings.IsDirty = true;

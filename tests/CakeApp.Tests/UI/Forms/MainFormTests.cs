@@ -352,6 +352,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Assert.Equal(new DateTime(2024, 3, 1), model.StudyOptions.Date);
             Assert.Equal("Confidential", model.StudyOptions.SecurityClassifier);
             Assert.Equal("Time (weeks)", Columns(0)[0]);
+            Assert.Equal("Time (weeks)", Find<System.Windows.Forms.DataVisualization.Charting.Chart>(form, "propertyChart").ChartAreas[0].AxisX.Title);
             Assert.True(bindings.FileBindings.IsDirty);
         }
 
@@ -443,6 +444,19 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void ExitEndsWithTheLogWindowOpen()
+        {
+            typeof(Program).GetProperty(nameof(Program.LogWriter)).SetValue(null, new LogWriter(System.IO.TextWriter.Null, 1000));
+            Menu(form, "logMenuItem").PerformClick();
+            Application.DoEvents();
+
+            form.Close();
+
+            // R's wait thread writes its exit to the log once the window's loop has ended.
+            Assert.True(System.Threading.Tasks.Task.Run(() => Program.LogWriter.WriteLine("R has exited.")).Wait(5000));
         }
 
         [Fact]
