@@ -144,6 +144,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 			this.dataSetAssignmentGridView.TabIndex = 0;
 			this.dataSetAssignmentGridView.CellPainting += new System.Windows.Forms.DataGridViewCellPaintingEventHandler(this.DataSetAssignmentGridView_CellPainting);
 			this.dataSetAssignmentGridView.CurrentCellDirtyStateChanged += new System.EventHandler(this.Grid_CurrentCellDirtyStateChanged);
+			this.dataSetAssignmentGridView.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.Grid_CellContentClick);
 			// 
 			// DataSetColumn
 			// 

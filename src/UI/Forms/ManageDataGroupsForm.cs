@@ -351,6 +351,18 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 			this.UpdateDataGroupAssignments();
 		}
 
+		private void Grid_CellContentClick(object sender, DataGridViewCellEventArgs e)
+		{
+			// Mono raises no CurrentCellDirtyStateChanged for these cells, but both platforms raise
+			// this event once a click has toggled a cell (.NET also for a header, at row -1). The
+			// edit is ended first, so that the toggled value cannot overwrite the assignment later.
+			if (e.RowIndex >= 0)
+			{
+				this.dataSetAssignmentGridView.EndEdit();
+				this.UpdateDataGroupAssignments();
+			}
+		}
+
 		private void UpdateDataGroupAssignments()
 		{
 			var selectedRow = this.dataSetAssignmentGridView.CurrentCell.RowIndex;

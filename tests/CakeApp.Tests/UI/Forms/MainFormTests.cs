@@ -320,6 +320,38 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
+        public void ASheetIsMovedToAnotherGroupByAClickInTheGroupsGrid()
+        {
+            Answer<NewDataGroupForm>(x => { Find<CheckBox>(x, "emptyDataSetButton").Checked = true; Find<Button>(x, "createDataGroupButton").PerformClick(); });
+            Menu(form, "newDataGroupMenuItem").PerformClick();
+            var groups = model.DataGroups.ToList();
+
+            object[] ticks = null;
+            Func<string> prompt = null;
+            Answer<ManageDataGroupsForm>(x =>
+            {
+                Find<TabControl>(x, "manageDataGroupsTabControl").SelectedIndex = 1;
+                var grid = Find<DataGridView>(x, "dataSetAssignmentGridView");
+                // A click makes the cell current, then clicks its content, as on Mono. A second
+                // click on the ticked cell keeps it ticked once the cell is left.
+                grid.CurrentCell = grid[1, 1];
+                Call(grid, "OnCellContentClick", new DataGridViewCellEventArgs(1, 1));
+                Call(grid, "OnCellContentClick", new DataGridViewCellEventArgs(1, 1));
+                grid.EndEdit();
+                ticks = new[] { grid[1, 1].Value, grid[2, 1].Value };
+                prompt = AnswerMessageBox(DialogResult.Yes);
+                x.Close();
+            });
+            Menu(form, "manageDataGroupsMenuItem").PerformClick();
+
+            Assert.Equal(new object[] { true, false }, ticks);
+            Assert.Equal("CAKE Warning", prompt());
+            Assert.Same(groups[0], model.DataGroupAssignments[model.Data[1]]);
+            Assert.Equal(new[] { groups[0] }, model.DataGroups);
+            Assert.Equal(groups[0].ColorScheme.TableHighlightColor, Sheet(1).TabColor);
+        }
+
+        [Fact]
         public void StudyDetailsAreEditedFromTheStudyMenu()
         {
             void Type(string text) => Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = text; Find<Button>(x, "ok").PerformClick(); });
