@@ -112,8 +112,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
         }
 
         /// <summary>
-        /// Setting the size also sets SinkOffset to the same value and resizes the control. For 64:
-        /// SinkSize 32, Width = Height = 4 + 1 + 128 + 32 = 165.
+        /// Setting the size also sets SinkOffset to the same value and resizes the control to its
+        /// shapes. For 64: SinkSize 32, a circle 68 px across with its margin and the sink 64 px
+        /// from its centre.
         /// </summary>
         [DefaultValue(64)]
         public int CompartmentSize
@@ -126,11 +127,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             {
                 compartmentSize = value;
                 // The backing field is written directly so the SinkOffset setter does not rebuild
-                // the region before Width and Height are updated.
+                // the region twice.
                 sinkOffset = value;
-                Width = 4 + (int)(1 + 2 * SinkOffset + SinkSize);
-                Height = 4 + (int)(1 + 2 * SinkOffset + SinkSize);
-
                 AdjustRegion();
                 Invalidate();
             }
@@ -250,19 +248,20 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
         }
 
         /// <summary>
-        /// Rebuilds the centre point and the clipping region from the current size, sink position
-        /// and offset. The region is the compartment, sink and arrow shapes, each padded by 2 px,
-        /// so the control is not clickable or painted outside them. It must run after any change to
-        /// Width or Height, because MiddleOffset is derived from them.
+        /// Rebuilds the centre point, the size and the clipping region from the sink position and
+        /// offset. The region is the compartment, sink and arrow shapes, each padded by 2 px, so the
+        /// control is not clickable or painted outside them. Mono uses the region only to clip the
+        /// painting and keeps the control's window rectangular, hiding what lies below it, so the
+        /// control is also sized to the bounds of the shapes.
         /// </summary>
         private void AdjustRegion()
         {
-            MiddleOffset = new PointF(Width * 0.5f, Height * 0.5f);
+            // The shapes are laid out around the origin first, then moved into the control.
+            MiddleOffset = PointF.Empty;
             path = new GraphicsPath { FillMode = FillMode.Winding };
             switch (SinkLocation)
             {
                 case SinkLocation.LowerRight:
-                    MinimumSize = new Size(MinimumSize.Width, Height);
                     // Diagonal band about 6 px wide, running from the centre toward the sink
                     // centre at roughly 45 degrees (cos 45° ≈ 0.707).
                     path.AddPolygon(new PointF[] { new PointF(MiddleOffset.X - 6, MiddleOffset.Y), new PointF(MiddleOffset.X, MiddleOffset.Y - 6), new PointF(MiddleOffset.X + SinkOffset * 0.7f, MiddleOffset.Y + SinkOffset * 0.707F - 6), new PointF(MiddleOffset.X + SinkOffset * 0.7f - 6, MiddleOffset.Y + SinkOffset * 0.707F) });
@@ -291,6 +290,15 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                     break;
             }
             path.AddEllipse(MiddleOffset.X - CompartmentSize * 0.5F - 2, MiddleOffset.Y - CompartmentSize * 0.5F - 2, CompartmentSize + 4, CompartmentSize + 4);
+            var bounds = path.GetBounds();
+            MiddleOffset = new PointF(-bounds.X, -bounds.Y);
+            using (var shift = new Matrix())
+            {
+                shift.Translate(MiddleOffset.X, MiddleOffset.Y);
+                path.Transform(shift);
+            }
+
+            Size = Size.Ceiling(bounds.Size);
             // The figures are joined one by one: libgdiplus fills a region from several figures
             // by the alternate rule whatever the fill mode, which would cut the band out of the
             // circle.
@@ -310,13 +318,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
         }
 
         /// <summary>
-        /// Returns 0 for the compartment circle, 1 for the sink circle, and 2 for anything else
-        /// inside the region, which in practice is the arrow. The sink test assumes a horizontal
-        /// sink (Right when SinkLocation is Right, otherwise to the left), so Top and LowerRight
-        /// sinks are not tested at their drawn positions.
+        /// Returns 0 for the compartment circle, 1 for the sink circle, 2 for anything else
+        /// inside the region, which in practice is the arrow, and 3 outside the region, where Mono
+        /// still reports the mouse. The sink test assumes a horizontal sink (Right when
+        /// SinkLocation is Right, otherwise to the left), so Top and LowerRight sinks are not tested
+        /// at their drawn positions.
         /// </summary>
         private int GetZone(float x, float y)
         {
+            if (!Region.IsVisible(x, y))
+                return 3;
             x -= MiddleOffset.X;
             y -= MiddleOffset.Y;
             if (x * x + y * y <= 0.25F * compartmentSize * compartmentSize)

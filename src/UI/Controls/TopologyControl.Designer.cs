@@ -49,16 +49,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             this.topologyPanel.Controls.Add(this.a2_b2);
             this.topologyPanel.Controls.Add(this.b1_c1);
             this.topologyPanel.Controls.Add(this.p_c1);
+            this.topologyPanel.Controls.Add(this.p_b1);
+            this.topologyPanel.Controls.Add(this.p_a1);
+            this.topologyPanel.Controls.Add(this.a1_b1);
+            this.topologyPanel.Controls.Add(this.b1_b2);
+            this.topologyPanel.Controls.Add(this.a1_a2);
             this.topologyPanel.Controls.Add(this.a3display);
             this.topologyPanel.Controls.Add(this.c1display);
             this.topologyPanel.Controls.Add(this.parentDisplay);
-            this.topologyPanel.Controls.Add(this.p_b1);
-            this.topologyPanel.Controls.Add(this.p_a1);
             this.topologyPanel.Controls.Add(this.a1display);
-            this.topologyPanel.Controls.Add(this.a1_b1);
             this.topologyPanel.Controls.Add(this.b1display);
-            this.topologyPanel.Controls.Add(this.b1_b2);
-            this.topologyPanel.Controls.Add(this.a1_a2);
             this.topologyPanel.Controls.Add(this.b2display);
             this.topologyPanel.Controls.Add(this.a2display);
             this.topologyPanel.Controls.Add(this.topologyCopyButton);
@@ -177,12 +177,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // 
             this.a2display.AutoSize = true;
             this.a2display.Compartment = null;
-            this.a2display.Location = new System.Drawing.Point(-32, 167);
-            this.a2display.MinimumSize = new System.Drawing.Size(0, 115);
+            this.a2display.Location = new System.Drawing.Point(16, 215);
             this.a2display.Name = "a2display";
             this.a2display.Selected = false;
             this.a2display.SinkOffset = 64;
-            this.a2display.Size = new System.Drawing.Size(165, 165);
+            this.a2display.Size = new System.Drawing.Size(98, 98);
             this.a2display.TabIndex = 4;
             this.a2display.SinkClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
             this.a2display.ArrowClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
@@ -192,12 +191,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // 
             this.b1display.AutoSize = true;
             this.b1display.Compartment = null;
-            this.b1display.Location = new System.Drawing.Point(75, 68);
-            this.b1display.MinimumSize = new System.Drawing.Size(0, 115);
+            this.b1display.Location = new System.Drawing.Point(123, 116);
             this.b1display.Name = "b1display";
             this.b1display.Selected = false;
             this.b1display.SinkOffset = 64;
-            this.b1display.Size = new System.Drawing.Size(165, 165);
+            this.b1display.Size = new System.Drawing.Size(98, 98);
             this.b1display.TabIndex = 2;
             this.b1display.SinkClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
             this.b1display.ArrowClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
@@ -218,12 +216,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // 
             this.a3display.AutoSize = true;
             this.a3display.Compartment = null;
-            this.a3display.Location = new System.Drawing.Point(-32, 266);
-            this.a3display.MinimumSize = new System.Drawing.Size(0, 96);
+            this.a3display.Location = new System.Drawing.Point(16, 314);
             this.a3display.Name = "a3display";
             this.a3display.Selected = false;
             this.a3display.SinkOffset = 64;
-            this.a3display.Size = new System.Drawing.Size(165, 165);
+            this.a3display.Size = new System.Drawing.Size(98, 98);
             this.a3display.TabIndex = 6;
             this.a3display.SinkClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
             this.a3display.ArrowClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
@@ -245,12 +242,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // 
             this.b2display.AutoSize = true;
             this.b2display.Compartment = null;
-            this.b2display.Location = new System.Drawing.Point(75, 167);
-            this.b2display.MinimumSize = new System.Drawing.Size(0, 115);
+            this.b2display.Location = new System.Drawing.Point(123, 215);
             this.b2display.Name = "b2display";
             this.b2display.Selected = false;
             this.b2display.SinkOffset = 64;
-            this.b2display.Size = new System.Drawing.Size(165, 165);
+            this.b2display.Size = new System.Drawing.Size(98, 98);
             this.b2display.TabIndex = 5;
             this.b2display.SinkClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
             this.b2display.ArrowClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
@@ -272,12 +268,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // 
             this.c1display.AutoSize = true;
             this.c1display.Compartment = null;
-            this.c1display.Location = new System.Drawing.Point(181, 68);
-            this.c1display.MinimumSize = new System.Drawing.Size(0, 96);
+            this.c1display.Location = new System.Drawing.Point(229, 116);
             this.c1display.Name = "c1display";
             this.c1display.Selected = false;
             this.c1display.SinkOffset = 64;
-            this.c1display.Size = new System.Drawing.Size(165, 165);
+            this.c1display.Size = new System.Drawing.Size(98, 98);
             this.c1display.TabIndex = 3;
             this.c1display.SinkClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
             this.c1display.ArrowClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
@@ -299,13 +294,12 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             this.parentDisplay.AutoSize = true;
             this.parentDisplay.Compartment = null;
             this.parentDisplay.IsRootNode = true;
-            this.parentDisplay.Location = new System.Drawing.Point(76, -31);
-            this.parentDisplay.MinimumSize = new System.Drawing.Size(0, 115);
+            this.parentDisplay.Location = new System.Drawing.Point(124, 17);
             this.parentDisplay.Name = "parentDisplay";
             this.parentDisplay.Selected = false;
             this.parentDisplay.SinkLocation = SinkLocation.Right;
             this.parentDisplay.SinkOffset = 64;
-            this.parentDisplay.Size = new System.Drawing.Size(165, 165);
+            this.parentDisplay.Size = new System.Drawing.Size(116, 68);
             this.parentDisplay.TabIndex = 0;
             this.parentDisplay.SinkClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
             this.parentDisplay.ArrowClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
@@ -337,13 +331,12 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // 
             this.a1display.AutoSize = true;
             this.a1display.Compartment = null;
-            this.a1display.Location = new System.Drawing.Point(-32, 68);
-            this.a1display.MinimumSize = new System.Drawing.Size(0, 115);
+            this.a1display.Location = new System.Drawing.Point(16, 68);
             this.a1display.Name = "a1display";
             this.a1display.Selected = false;
             this.a1display.SinkLocation = SinkLocation.Top;
             this.a1display.SinkOffset = 64;
-            this.a1display.Size = new System.Drawing.Size(165, 165);
+            this.a1display.Size = new System.Drawing.Size(68, 116);
             this.a1display.TabIndex = 1;
             this.a1display.SinkClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);
             this.a1display.ArrowClick += new System.EventHandler(this.CompartmentDisplay_SinkClick);

@@ -591,10 +591,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             string Swapped(string name) => name == first ? second : name == second ? first : name;
 
             var links = topologyControl.Links;
+            // A reversed link has its Source and Destination swapped already.
             var oldFlows = links.Where(x => x.Active)
-                .Select(x => x.IsReversed
-                    ? (From: x.Destination.Compartment.Name, To: x.Source.Compartment.Name)
-                    : (From: x.Source.Compartment.Name, To: x.Destination.Compartment.Name))
+                .Select(x => (From: x.Source.Compartment.Name, To: x.Destination.Compartment.Name))
                 .ToList();
             var newFlows = oldFlows.Select(x => (From: Swapped(x.From), To: Swapped(x.To))).ToList();
             Linkage LinkBetween(string one, string other) => links.SingleOrDefault(x =>

@@ -186,14 +186,19 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         public void SwappingCompartmentsMovesTheirLinksDataAndNames()
         {
             Link("Parent", "A1");
+            Link("Parent", "C1");
+            // B1 is not in the topology yet, so a click on its two-way link with C1 links it from C1,
+            // reversed.
+            Call(form.TopologyControl, "Link_Click", Find<Linkage>(form, "b1_c1"), EventArgs.Empty);
             form.FindCompartment("A1").ExportedName = "M1";
             Paste(0, "Time\tParent\tM1\n0\t100\t5");
 
-            RaiseSwap("A1", "B1");
+            RaiseSwap("A1", "C1");
 
-            Assert.Equal("B1", Assert.Single(Parent.Metabolites).Name);
-            Assert.Equal(5, model.Data[0].Data.Single(x => x.Time == 0).GetValue("B1"));
-            Assert.Equal("M1", form.FindCompartment("B1").ExportedName);
+            Assert.Equal(new[] { "Parent", "A1", "B1", "C1" }, Parent.Names);
+            Assert.Equal("B1", Assert.Single(form.FindCompartment("A1").Metabolites).Name);
+            Assert.Equal(5, model.Data[0].Data.Single(x => x.Time == 0).GetValue("C1"));
+            Assert.Equal("M1", form.FindCompartment("C1").ExportedName);
             Assert.Equal("A1", form.FindCompartment("A1").ExportedName);
         }
 
