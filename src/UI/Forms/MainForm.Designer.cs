@@ -755,7 +755,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "CAKE";
             this.FormClosing += new FormClosingEventHandler(this.MainForm_FormClosing);
-            this.FormClosed += new FormClosedEventHandler(this.MainForm_FormClosed);
+            this.Disposed += new System.EventHandler(this.MainForm_Disposed);
             this.mainMenu.ResumeLayout(false);
             this.mainMenu.PerformLayout();
             this.statusStrip.ResumeLayout(false);

@@ -387,7 +387,12 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             }
         }
 
-        private void MainForm_FormClosed(object sender, FormClosedEventArgs e)
+        /// <summary>
+        /// Runs when the window is disposed rather than on FormClosed: Mono's Application.Exit, which
+        /// it also calls after an unhandled exception, closes and disposes the window without
+        /// raising FormClosed, and a running R would keep the program alive.
+        /// </summary>
+        private void MainForm_Disposed(object sender, EventArgs e)
         {
             // Mono leaves an owned window open when its owner closes; an open log window would
             // block R's exit message, waiting for this window's ended message loop.

@@ -497,6 +497,18 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
+        public void RStopsWhenTheWindowIsDisposedWithoutItsCloseEvents()
+        {
+            // Mono's Application.Exit, which follows an unhandled exception, closes no other way.
+            var exited = new System.Threading.ManualResetEventSlim();
+            Field<CakeApp.Execution.RController>(form, "rController").ProcessExited += (s, e) => exited.Set();
+
+            form.Dispose();
+
+            Assert.True(exited.Wait(5000));
+        }
+
+        [Fact]
         public void TheAdvancedNaftaDialogOpensWithItsHelp()
         {
             string help = null;
