@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Com.Norritor.Cake.CakeApp.Model;
@@ -78,6 +79,20 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
             {
                 return false;
             }
+
+            /// <summary>
+            /// An empty text is an empty value, as .NET's grid makes it before it asks a converter;
+            /// Mono's grid asks the converter, which refuses an empty text.
+            /// </summary>
+            private class EmptyTextConverter : DoubleConverter
+            {
+                public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+                {
+                    return Equals(value, "") ? DBNull.Value : base.ConvertFrom(context, culture, value);
+                }
+            }
+
+            public override TypeConverter Converter => new EmptyTextConverter();
 
             public override Type PropertyType => typeof(double);
             public override Type ComponentType => typeof(ObservationBinding);

@@ -22,6 +22,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 			// last row takes its place (KeepBlankLastRow).
 			this.grid = gridProvider.Create(DockStyle.Fill, false, false, true, DataGridViewAutoSizeColumnsMode.ColumnHeader, DataGridViewClipboardCopyMode.EnableWithAutoHeaderText, false);
 			grid.CellEndEdit += (s, e) => KeepBlankLastRow();
+			// Mono's grid begins a cell edit on Ctrl+letter keys, which .NET's does not; the cell's
+			// editor would then take the keys of Grid_KeyDown's cut and paste.
+			grid.CellBeginEdit += (s, e) => e.Cancel = ModifierKeys.HasFlag(Keys.Control);
 			grid.DataBindingComplete += Grid_DataBindingComplete;
 			grid.KeyDown += Grid_KeyDown;
 			grid.DataError += Grid_DataError;
@@ -79,6 +82,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 		/// are false, so such neighbours never trigger the out-of-order colour.
 		/// </summary>
 		private static double Double(object value) => value as double? ?? double.NaN;
+
+		/// <summary>
+		/// Mono's grid also begins a cell edit on the release of a letter key, which .NET's does
+		/// not; released after Ctrl, the X of Ctrl+X or the V of Ctrl+V would open the cell's
+		/// editor. The grid makes no other use of a key release.
+		/// </summary>
+		protected override bool ProcessKeyPreview(ref Message m) {
+			const int WM_KEYUP = 0x101;
+			return (m.Msg == WM_KEYUP && m.HWnd == grid.Handle) || base.ProcessKeyPreview(ref m);
+		}
 
 		private void Grid_ReadOnlyChanged(object sender, EventArgs e) {
 			// This takes into account the state of the tab, and schedules it for redraw.
@@ -429,6 +442,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 			}
 			bool paste = (e.Modifiers == Keys.Control && e.KeyCode == Keys.V) || (e.Modifiers == Keys.Shift && e.KeyCode == Keys.Insert);
 			bool cut = (e.Modifiers == Keys.Control && e.KeyCode == Keys.X) || (e.Modifiers == Keys.Shift && e.KeyCode == Keys.Delete);
+			// Mono's grid, unlike .NET's, has no copy key of its own.
+			bool copy = e.Modifiers == Keys.Control && e.KeyCode == Keys.C;
 			bool delete = e.Modifiers == Keys.None && (e.KeyCode == Keys.Delete || e.KeyCode == Keys.Back);
 			bool cutRow = e.Modifiers == Keys.Control && (e.KeyCode == Keys.Delete || e.KeyCode == Keys.Back);
 			if (paste) {
@@ -437,7 +452,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 				text = text.Replace("\r\n", "\n");
 				PasteText(text, '\t', '\n');
 			}
-			if (cut) {
+			if (cut || copy) {
 				var clipboard = grid.GetClipboardContent();
 				if (clipboard != null) {
 					Clipboard.SetDataObject(clipboard);

@@ -1,6 +1,7 @@
 namespace Com.Norritor.Cake.CakeApp.Tests.UI
 {
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
@@ -39,6 +40,20 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI
             string text = null;
             Answer<Form>(x => { text = x.Text; x.DialogResult = result; }, "MessageBoxForm");
             return () => text;
+        }
+
+        /// <summary>
+        /// Types keys, written as for SendKeys, into the control through the keyboard of Mono's
+        /// X11 driver. SendKeys itself types into the window the window manager made active, and
+        /// a bare X server has none.
+        /// </summary>
+        public static void Press(Control control, string keys)
+        {
+            typeof(SendKeys).GetMethod("Parse", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { keys });
+            var queue = (Queue)typeof(SendKeys).GetField("keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("SendInput", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { control.Handle, queue });
+            queue.Clear();
+            Application.DoEvents();
         }
 
         public static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();

@@ -272,6 +272,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             }
 
             var blank = grid.Rows.Count - 1;
+            Type(0, blank, "");
             Type(0, blank, "21");
             Type(1, blank, "12");
             Assert.Equal(12, rows.Single(x => x.Time == 21).GetValue("Parent"));
@@ -286,6 +287,36 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             grid[1, rows.IndexOf(rows.Single(x => x.Time == 14))].Selected = true;
             Call(Sheet(0), "Grid_KeyDown", grid, new KeyEventArgs(Keys.Control | Keys.Delete));
             Assert.DoesNotContain(rows, x => x.Time == 14);
+        }
+
+        [Fact]
+        public void CtrlXCopiesTheSelectedValuesAndLeavesThemEmpty()
+        {
+            Paste(0, "Time\tParent\n0\t100\n7\t50");
+            var grid = Sheet(0).Controls.OfType<DataGridView>().Single();
+            grid.CurrentCell = grid[1, 1];
+            grid.Focus();
+
+            Press(grid, "^x");
+
+            Assert.False(grid.IsCurrentCellInEditMode);
+            Assert.True(double.IsNaN(model.Data[0].Data[1].GetValue("Parent")));
+            Assert.Equal("50", Clipboard.GetText());
+        }
+
+        [Fact]
+        public void CtrlVPastesRowsOntoTheBlankLastRow()
+        {
+            Paste(0, "Time\tParent\n0\t100");
+            var grid = Sheet(0).Controls.OfType<DataGridView>().Single();
+            grid.CurrentCell = grid[0, grid.Rows.Count - 1];
+            grid.Focus();
+            Clipboard.SetText("Time\tParent\n7\t50\n14\t25");
+
+            Press(grid, "^v");
+
+            Assert.False(grid.IsCurrentCellInEditMode);
+            Assert.Equal(new[] { 100.0, 50, 25 }, model.Data[0].Data.Where(x => !double.IsNaN(x.Time)).Select(x => x.GetValue("Parent")));
         }
 
         [Fact]
