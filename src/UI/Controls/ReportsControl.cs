@@ -724,6 +724,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             panel.BorderStyle = BorderStyle.FixedSingle;
             panel.Padding = new Padding(5);
             panel.AutoSize = true;
+            panel.WrapContents = false;
 
             panel.Controls.Add(sequenceLabel);
 
@@ -736,7 +737,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                 Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right,
                 Tag = sequence,
                 BorderStyle = BorderStyle.None,
-                AutoSize = true
+                AutoSize = true,
+                // Neither box wraps: under Mono a wrapped row can end beside the title, or below the
+                // bottom of a box that Mono sizes to the row unwrapped.
+                WrapContents = false
             };
 
             panel.Controls.Add(sequencePanel);
@@ -854,8 +858,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                 linkPanel.Text = parentForm.LookupInCompartment(results.Name, results.ModelMapping);
 
                 var isFinalStep = results.Name.Equals("Final", StringComparison.InvariantCulture);
-                linkPanel.Font = new Font(linkPanel.Font.FontFamily, 8.0f, isFinalStep ? FontStyle.Bold : FontStyle.Regular);
-                linkPanel.TextAlign = ContentAlignment.MiddleLeft;
+                linkPanel.Font = new Font(linkPanel.Font.FontFamily, 8.25f, isFinalStep ? FontStyle.Bold : FontStyle.Regular);
                 // Each step link gets its own one-step copy of the sequence, so clicking it
                 // reports only that step.
                 var seqClone = new CompletedFitSequence(sequence.DisplayName, sequence.Model, sequence.DataIndex, sequence.InitialModelState, sequence.Options, sequence.RVersion, sequence.GeneratorCakeVersion);
@@ -866,9 +869,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                 linkPanel.KeyDown += FitStepButton_KeyDown; //For enter and space
                 linkPanel.BackColor = SystemColors.Window;
                 linkPanel.BorderStyle = BorderStyle.FixedSingle;
-                linkPanel.Padding = new Padding(5);
-                linkPanel.Width = linkPanel.PreferredWidth;
-                linkPanel.Height = 30;
+                // No Padding or TextAlign, and 8.25 rather than 8 points: Mono clips link text to an
+                // area that it shifts by Padding and TextAlign a second time, and that at 8 points
+                // is narrower than the text. Mono's preferred size leaves the border out.
+                linkPanel.ClientSize = linkPanel.PreferredSize;
 
                 fitSequencePanel.Controls.Add(linkPanel);
             }
@@ -890,7 +894,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                         Top = linkPanel.Top,
                         Text = WholeSequenceText,
                         Font = new Font(linkPanel.Font.FontFamily, linkPanel.Font.Size, FontStyle.Bold),
-                        TextAlign = ContentAlignment.MiddleLeft,
                         Tag = sequence,
                         Margin = new Padding(2)
                     };
@@ -917,7 +920,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                             Top = finalSequenceButton.Top,
                             Text = @"NAFTA Spreadsheet",
                             Tag = sequence,
-                            Margin = new Padding(5)
+                            Margin = new Padding(5),
+                            // Mono measures a button's text for its preferred size only when the
+                            // button sizes itself.
+                            AutoSize = true
                         };
                         naftaSpreadsheetButton.Width = naftaSpreadsheetButton.PreferredSize.Width;
                         naftaSpreadsheetButton.Height = 24;

@@ -67,6 +67,21 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
 
         private void Link(string source, string destination) => form.TopologyControl.FormLinkBetweenCompartments(form.FindCompartment(source), form.FindCompartment(destination));
 
+        /// <summary>
+        /// Starts the fits the fit dialog offers and waits until they are complete.
+        /// </summary>
+        private void RunFits()
+        {
+            Answer<FitControlForm>(x => Find<Button>(x, "startButton").PerformClick());
+            Menu(form, "runFitsMenuItem").PerformClick();
+
+            var clock = Stopwatch.StartNew();
+            while ((bindings.FitRunnerBindings.Running || !model.CompletedFits.Any()) && clock.Elapsed.TotalSeconds < 60)
+            {
+                Application.DoEvents();
+            }
+        }
+
         [Fact]
         public void StartsWithOneEmptySheetTheParentInThePropertyPanelAndR()
         {
@@ -380,17 +395,10 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         public void AFitChosenInTheFitDialogRunsOnRAndIsReported()
         {
             Paste(0, "Time\tParent\n0\t100\n3\t74\n7\t50\n14\t25\n28\t6");
-            Answer<FitControlForm>(x => Find<Button>(x, "startButton").PerformClick());
             string progress = null;
             bindings.FitRunnerBindings.FitStarted += (s, e) => progress = Find<Label>(form, "fitCurrentFitLabel").Text;
 
-            Menu(form, "runFitsMenuItem").PerformClick();
-
-            var clock = Stopwatch.StartNew();
-            while ((bindings.FitRunnerBindings.Running || !model.CompletedFits.Any()) && clock.Elapsed.TotalSeconds < 60)
-            {
-                Application.DoEvents();
-            }
+            RunFits();
 
             Assert.Equal("Fitting... (0/1 complete)", progress);
             var fit = Assert.Single(model.CompletedFits);
@@ -403,6 +411,35 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             var parentColumn = summaries.Columns.Cast<DataGridViewColumn>().First(x => x.HeaderText.StartsWith("Parent:")).Index;
             Call(form, "FitSummariesGrid_ColumnHeaderMouseClick", summaries, new DataGridViewCellMouseEventArgs(parentColumn, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
             Assert.Contains(summaries.Columns.Cast<DataGridViewColumn>(), x => x.HeaderText == "Parent:- - - -");
+        }
+
+        [Fact]
+        public void AFitsStepLinksShowTheirNamesAndItsCopyButtonMakesTheFittedValuesInitialValues()
+        {
+            Link("Parent", "A1");
+            Paste(0, "Time\tParent\tA1\n0\t100\t0\n3\t74\t10\n7\t50\t18\n14\t25\t25\n28\t6\t20");
+            RunFits();
+
+            var row = Find<FlowLayoutPanel>(form, "seq_" + model.CompletedFits[0].DisplayName);
+            foreach (var link in row.Controls.OfType<LinkLabel>())
+            {
+                using (var picture = new System.Drawing.Bitmap(link.Width, link.Height))
+                {
+                    // Its name is painted over the background; the unpainted border stays transparent.
+                    link.DrawToBitmap(picture, link.ClientRectangle);
+                    var pixels = Enumerable.Range(0, link.Width * link.Height).Select(i => picture.GetPixel(i % link.Width, i / link.Width));
+                    Assert.Contains(pixels, x => x.A == 255 && x.ToArgb() != link.BackColor.ToArgb());
+                }
+            }
+
+            // The row, up to its copy button, lies in its sequence's box below the title.
+            var copy = row.Controls.OfType<Button>().Single();
+            var box = row.Parent;
+            Assert.True(box.Controls["GroupLabel"].Bottom <= row.Top && box.DisplayRectangle.Contains(box.RectangleToClient(copy.RectangleToScreen(copy.ClientRectangle))));
+
+            AnswerMessageBox(DialogResult.Yes);
+            copy.PerformClick();
+            Assert.Equal(model.CompletedFits[0].Steps.Last().FittedMeans["k_A1"], form.FindCompartment("A1").Model.Parameters[ModelParameterNames.k].InitialValue, 6);
         }
 
         [Fact]
