@@ -68,6 +68,15 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         private void Link(string source, string destination) => form.TopologyControl.FormLinkBetweenCompartments(form.FindCompartment(source), form.FindCompartment(destination));
 
         /// <summary>
+        /// Makes a data group with a new empty sheet from the Data menu.
+        /// </summary>
+        private void NewGroupWithEmptySheet()
+        {
+            Answer<NewDataGroupForm>(x => { Find<CheckBox>(x, "emptyDataSetButton").Checked = true; Find<Button>(x, "createDataGroupButton").PerformClick(); });
+            Menu(form, "newDataGroupMenuItem").PerformClick();
+        }
+
+        /// <summary>
         /// Starts the fits the fit dialog offers and waits until they are complete.
         /// </summary>
         private void RunFits()
@@ -342,8 +351,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         [Fact]
         public void DataGroupsAreCreatedSelectedAndDeleted()
         {
-            Answer<NewDataGroupForm>(x => { Find<CheckBox>(x, "emptyDataSetButton").Checked = true; Find<Button>(x, "createDataGroupButton").PerformClick(); });
-            Menu(form, "newDataGroupMenuItem").PerformClick();
+            NewGroupWithEmptySheet();
 
             var groups = model.DataGroups.ToList();
             Assert.Equal(2, groups.Count);
@@ -373,8 +381,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         [Fact]
         public void AFitRecordsTheTopologyOfItsDataSetsGroupWhicheverGroupIsSelected()
         {
-            Answer<NewDataGroupForm>(x => { Find<CheckBox>(x, "emptyDataSetButton").Checked = true; Find<Button>(x, "createDataGroupButton").PerformClick(); });
-            Menu(form, "newDataGroupMenuItem").PerformClick();
+            NewGroupWithEmptySheet();
             Link("Parent", "C1");
             Find<ComboBox>(form, "dataGroupSelectorCombobox").SelectedItem = model.DataGroups.First();
 
@@ -389,8 +396,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         [Fact]
         public void ASheetIsMovedToAnotherGroupByAClickInTheGroupsGrid()
         {
-            Answer<NewDataGroupForm>(x => { Find<CheckBox>(x, "emptyDataSetButton").Checked = true; Find<Button>(x, "createDataGroupButton").PerformClick(); });
-            Menu(form, "newDataGroupMenuItem").PerformClick();
+            NewGroupWithEmptySheet();
             var groups = model.DataGroups.ToList();
 
             object[] ticks = null;
