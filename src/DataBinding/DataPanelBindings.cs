@@ -317,10 +317,11 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
             {
                 topology = new Topology();
                 //copy the metabolites of the data group the data sets are currently assigned to
-                var dataGroup = dataSets
+                var dataGroups = dataSets
                     .Select(x => this.Source.DataGroupAssignments.ContainsKey(x) ? this.Source.DataGroupAssignments[x] : null)
                     .Distinct()
-                    .SingleOrDefault();
+                    .ToList();
+                var dataGroup = dataGroups.Count == 1 ? dataGroups[0] : null;
                 if (dataGroup != null)
                 {
                     topology.CopyMetabolites(this.Source.DataGroupToTopologyDictionary[dataGroup]);

@@ -34,7 +34,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
                 double val;
                 // Column names carry a unit suffix and a display name, so both are mapped back to
                 // the stored compartment name before lookup.
-                var realName = GetRealName(name, myComponent.model.DefaultTopology);
+                var realName = GetRealName(name, myComponent.host.CurrentTopology ?? myComponent.model.DefaultTopology);
                 if (realName == "Time")
                     val = myComponent.Source.Time;
                 else
@@ -52,7 +52,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
             public override void SetValue(object component, object value)
             {
                 var myComponent = (ObservationBinding)component;
-                var realName = GetRealName(name, myComponent.model.DefaultTopology);
+                var realName = GetRealName(name, myComponent.host.CurrentTopology ?? myComponent.model.DefaultTopology);
                 // Anything that is not a double, including DBNull from a cleared cell, is stored
                 // as NaN, the same marker GetValue maps back to blank.
                 var v = value is double ? (double)value : double.NaN;

@@ -82,12 +82,11 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         #region IEnumerable
 
         /// <summary>
-        /// Enumerates the dictionary's values, whose order is not guaranteed to match the source
-        /// order that the indexer uses.
+        /// Enumerates in source order, the order the indexer uses.
         /// </summary>
         public IEnumerator<ObservationBinding> GetEnumerator()
         {
-            return mirror.Values.GetEnumerator();
+            return source.Select(o => mirror[o]).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -142,8 +141,15 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
             get => mirror[source[index]];
             set
             {
-                source[index] = value.Source;
-                mirror[value.Source] = value;
+                lock (SyncRoot)
+                {
+                    mirror[source[index]].PropertyChanged -= BindingPropertyChangedHandler;
+                    mirror.Remove(source[index]);
+                    source[index] = value.Source;
+                    mirror[value.Source] = value;
+                    value.PropertyChanged += BindingPropertyChangedHandler;
+                }
+                InvokeListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, index));
             }
         }
 
@@ -202,7 +208,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
 
         public void CopyTo(ObservationBinding[] target, int index)
         {
-            mirror.Values.CopyTo(target, index);
+            source.Select(o => mirror[o]).ToList().CopyTo(target, index);
         }
 
         void ICollection.CopyTo(Array target, int index)
@@ -229,6 +235,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
                     ob.PropertyChanged -= BindingPropertyChangedHandler;
                 mirror.Clear();
             }
+            InvokeListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
         }
 
         #region Adding observations
@@ -259,7 +266,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         int IList.Add(object obj)
         {
             Add((ObservationBinding)obj);
-            return Count - 1;
+            return IndexOf((ObservationBinding)obj);
         }
 
         public void Insert(int before, ObservationBinding obs)

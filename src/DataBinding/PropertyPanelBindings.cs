@@ -221,7 +221,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
             get
             {
                 return AvailableFits.Where(fitName => !source.CompletedFits
-                                                             .Any(completedFitSequence => completedFitSequence.DisplayName == fitName & 
+                                                             .Any(completedFitSequence => GetFitNamesFromSequence(completedFitSequence).Contains(fitName) & 
                                                                                           completedFitSequence.Steps.Any(z => z.DataResults.ContainsKey(Title))))
                                               .Select(x => AvailableFits.IndexOf(x));
             }

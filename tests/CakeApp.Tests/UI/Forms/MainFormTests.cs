@@ -349,6 +349,51 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
+        public void ASheetsListKeepsItsRowsInOrderAndClearsItsGrid()
+        {
+            Paste(0, "0\t100\n7\t50\n14\t25");
+            var rows = Sheet(0).Bindings.Data;
+
+            Assert.Equal(model.Data[0].Data, rows.Select(x => x.Source));
+            rows.Clear();
+            Assert.Equal(0, Sheet(0).Controls.OfType<DataGridView>().Single().Rows.Count);
+        }
+
+        [Fact]
+        public void ANewGroupTakesSheetsOfTwoGroups()
+        {
+            NewGroupWithEmptySheet();
+
+            bindings.DataPanelBindings.AddDataGroup(model.Data.ToList());
+
+            var group = Assert.Single(model.DataGroups);
+            Assert.All(model.Data, x => Assert.Same(group, model.DataGroupAssignments[x]));
+        }
+
+        [Fact]
+        public void ASecondGroupsRenamedColumnHoldsItsCompartmentsValues()
+        {
+            NewGroupWithEmptySheet();
+            Link("Parent", "A1");
+            form.FindCompartment("A1").ExportedName = "M1";
+
+            Paste(1, "0\t100\t5");
+
+            Assert.Equal(5, model.Data[1].Data[0].GetValue("A1"));
+        }
+
+        [Fact]
+        public void EachModelOfANaftaFitWithResultsCountsAsValid()
+        {
+            var fit = new CompletedFitSequence("Data Set 1 (NAFTA Process)", model, 0, null, new FitOptions(), "R", "1.0");
+            fit.Steps.Add(new FitResults(ModelType.SFO, "SFO", model.Data[0], true, new string[0]) { DataResults = { ["Parent"] = new CompartmentResults("Parent", "Parent") } });
+            model.CompletedFits.Add(fit);
+
+            Assert.Equal(new[] { "Data Set 1 (NAFTA Process) - SFO" }, bindings.PropertyPanelBindings.AvailableFits);
+            Assert.Empty(bindings.PropertyPanelBindings.AvailableFitSequencesWithNoValidFit);
+        }
+
+        [Fact]
         public void DataGroupsAreCreatedSelectedAndDeleted()
         {
             NewGroupWithEmptySheet();
