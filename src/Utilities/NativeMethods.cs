@@ -50,5 +50,8 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
 
         [DllImport("gdi32.dll")]
         public static extern bool DeleteEnhMetaFile(IntPtr hemf);
+
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr hObject);
     }
 }

@@ -1,10 +1,10 @@
 /*
  * Stand-in for the Win32 functions the program calls through platform invoke
  * (src/Utilities/NativeMethods.cs): GetPrivateProfileString (kernel32), SendMessage, SetParent and
- * the clipboard functions (user32), CopyEnhMetaFile and DeleteEnhMetaFile (gdi32). Mono loads it
- * in their place through the <dllmap> lines of src/App.config. GetPrivateProfileString reads the
- * ini file; the other functions do nothing and return what Windows returns when a call has no
- * effect. Strings are UTF-8, as Mono marshals them on Linux.
+ * the clipboard functions (user32), CopyEnhMetaFile, DeleteEnhMetaFile and DeleteObject (gdi32).
+ * Mono loads it in their place through the <dllmap> lines of src/App.config.
+ * GetPrivateProfileString reads the ini file; the other functions do nothing and return what
+ * Windows returns when a call has no effect. Strings are UTF-8, as Mono marshals them on Linux.
  * Build: gcc -shared -fPIC -o libwin32.so win32.c
  */
 #include <ctype.h>
@@ -121,6 +121,11 @@ void *CopyEnhMetaFile(void *source, const char *file)
 }
 
 int DeleteEnhMetaFile(void *emf)
+{
+    return 0;
+}
+
+int DeleteObject(void *object)
 {
     return 0;
 }

@@ -139,9 +139,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             get => myCompartment;
             set
             {
+                // The handler is moved from the previous compartment, so a replaced compartment no
+                // longer invalidates this control and a reassigned one holds it once.
+                if (myCompartment != null)
+                    myCompartment.PropertyChanged -= MyCompartment_PropertyChanged;
                 myCompartment = value;
-                // The handler is never removed from a previously assigned compartment, so a
-                // replaced compartment can still invalidate this control.
                 if (value != null)
                     value.PropertyChanged += MyCompartment_PropertyChanged;
             }
@@ -320,9 +322,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
         /// <summary>
         /// Returns 0 for the compartment circle, 1 for the sink circle, 2 for anything else
         /// inside the region, which in practice is the arrow, and 3 outside the region, where Mono
-        /// still reports the mouse. The sink test assumes a horizontal sink (Right when
-        /// SinkLocation is Right, otherwise to the left), so Top and LowerRight sinks are not tested
-        /// at their drawn positions.
+        /// still reports the mouse. The sink is tested at its drawn position for each SinkLocation.
         /// </summary>
         private int GetZone(float x, float y)
         {
@@ -332,8 +332,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             y -= MiddleOffset.Y;
             if (x * x + y * y <= 0.25F * compartmentSize * compartmentSize)
                 return 0;
-            float sinkX = x - (SinkLocation == SinkLocation.Right ? 1 : -1) * sinkOffset;
-            if (sinkX * sinkX + y * y <= 0.25 * Math.Pow(SinkSize, 2))
+            float sinkX = x - (SinkLocation == SinkLocation.Right ? 1 : SinkLocation == SinkLocation.Left ? -1 : SinkLocation == SinkLocation.LowerRight ? 0.707F : 0) * sinkOffset;
+            float sinkY = y - (SinkLocation == SinkLocation.LowerRight ? 0.707F : SinkLocation == SinkLocation.Top ? -1 : 0) * sinkOffset;
+            if (sinkX * sinkX + sinkY * sinkY <= 0.25 * Math.Pow(SinkSize, 2))
                 return 1;
             return 2;
         }
@@ -411,9 +412,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             string before = toDisplay;
             SizeF dimensions = g.MeasureString(toDisplay, Font);
             // Drops one character at a time and appends "..." until the label fits within the
-            // circle less 4 px. A name that never fits shrinks until Substring throws on an empty
-            // string.
-            while (dimensions.Width > CompartmentSize - 4)
+            // circle less 4 px. A name that never fits shrinks to "..." alone.
+            while (dimensions.Width > CompartmentSize - 4 && before.Length > 0)
             {
                 before = before.Substring(0, before.Length - 1);
                 toDisplay = before + "...";
@@ -493,6 +493,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // These characters are claimed as input so the form does not consume Space or Enter,
             // for example for a default button, before OnKeyPress sees them.
             return charCode == 'S' || charCode == 's' || charCode == ' ' || charCode == '\r' || base.IsInputChar(charCode);
+        }
+
+        protected override bool IsInputKey(Keys keyData)
+        {
+            // The Enter key press reaches the form's default button before IsInputChar is asked,
+            // so it is claimed here too.
+            return keyData == Keys.Enter || base.IsInputKey(keyData);
         }
 
         protected override void OnKeyPress(KeyPressEventArgs e)

@@ -39,6 +39,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // Widest item text plus room for the scrollbar and checkbox glyph. An empty list gives
             // 0 for the text part. Items are cast to string, so a non-string item throws.
             int horizontalExtent = ((from string x in Items select (int)g.MeasureString(x, Font).Width).DefaultIfEmpty(0).Max()) + SystemInformation.VerticalScrollBarWidth + SystemInformation.MenuCheckSize.Width;
+            g.Dispose();
             if (horizontalExtent > Width)
             {
                 HorizontalScrollbar = true;
@@ -62,19 +63,20 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                     CheckBoxRenderer.DrawCheckBox(g, new Point(vert_offset, e.Bounds.Top + vert_offset), GetItemChecked(e.Index) ? System.Windows.Forms.VisualStyles.CheckBoxState.CheckedDisabled : System.Windows.Forms.VisualStyles.CheckBoxState.UncheckedDisabled);
                 else
                     CheckBoxRenderer.DrawCheckBox(g, new Point(vert_offset, e.Bounds.Top + vert_offset), GetItemChecked(e.Index) ? System.Windows.Forms.VisualStyles.CheckBoxState.CheckedNormal : System.Windows.Forms.VisualStyles.CheckBoxState.UncheckedNormal);
-                g.DrawString(Items[e.Index].ToString(), e.Font, new SolidBrush(DataMissingIndices.Contains(e.Index) ? Color.DarkGray : e.ForeColor), new Rectangle(e.Bounds.Height, e.Bounds.Top, e.Bounds.Width - e.Bounds.Height, e.Bounds.Height), StringFormat.GenericDefault);
+                using (var brush = new SolidBrush(DataMissingIndices.Contains(e.Index) ? Color.DarkGray : e.ForeColor))
+                    g.DrawString(Items[e.Index].ToString(), e.Font, brush, new Rectangle(e.Bounds.Height, e.Bounds.Top, e.Bounds.Width - e.Bounds.Height, e.Bounds.Height), StringFormat.GenericDefault);
             }
         }
 
         protected override void OnItemCheck(ItemCheckEventArgs ice)
         {
-            base.OnItemCheck(ice);
             if (DisabledIndices.Contains(ice.Index))
             {
                 // A locked item keeps its state by undoing the requested change, so the ItemCheck
                 // event still fires for it.
                 ice.NewValue = ice.CurrentValue;
             }
+            base.OnItemCheck(ice);
             Invalidate();
         }
 

@@ -29,6 +29,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
         private TextBox tabLabelTextBox;
         private Action releaseFocus;
 
+        /// <summary>
+        /// The native font last sent to the control; it is deleted when replaced or disposed.
+        /// </summary>
+        private IntPtr fontHandle;
+
         /// <summary>Queue actions to update layout. The reason behind this is that resizing has to be done when the <see cref="TabControl"/> are drawn and our event handlers
         /// enqueue while actually being thread-safe this still breaks the readability and flow of the code.</summary>
         private volatile Queue<Action> updateSize =
@@ -54,6 +59,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             {
                 tabLabelTextBox?.Dispose();
             }
+
+            NativeMethods.DeleteObject(fontHandle);
         }
 
         protected override void WndProc(ref Message m)
@@ -75,8 +82,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
         public void BeginEditingDataSetName(TabPage tab)
         {
             // A new edit box is created on every rename. Any earlier one is released through its
-            // LostFocus handler.
-            tabLabelTextBox =
+            // LostFocus handler; the handlers below hold their own box, not the field.
+            TextBox textBox = tabLabelTextBox =
                 new TextBox()
                 {
                     Text = tab.Text,
@@ -95,7 +102,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             int index = TabPages.IndexOf(tab);
             // The index is captured here, so removing or inserting tabs during an edit leaves it
             // pointing at the old position.
-            EventHandler sizeHandler = (obj, sizeEventArgs) => Tab_TextChanged(tab, tabLabelTextBox, index);
+            EventHandler sizeHandler = (obj, sizeEventArgs) => Tab_TextChanged(tab, textBox, index);
             tabLabelTextBox.BorderStyle = BorderStyle.None;
             AdjustEditBoxMetrics(tabTitles[index], tab, tabLabelTextBox);
             tabLabelTextBox.BackColor = tab.BackColor;
@@ -103,10 +110,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             tabLabelTextBox.TextAlign = HorizontalAlignment.Center;
             // Losing focus by any route, or the control regaining focus through releaseFocus, ends
             // the edit and disposes the box.
-            tabLabelTextBox.LostFocus += (a, __) => Value_LostFocus(tab, tabLabelTextBox, sizeHandler);
-            releaseFocus = () => Value_LostFocus(tab, tabLabelTextBox, sizeHandler);
+            tabLabelTextBox.LostFocus += (a, __) => Value_LostFocus(tab, textBox, sizeHandler);
+            releaseFocus = () => Value_LostFocus(tab, textBox, sizeHandler);
             tabLabelTextBox.KeyPress += (a, key) => Value_KeyPress(tab, key);
-            tabLabelTextBox.TextChanged += (a, __) => Value_TextChanged(tab, tabLabelTextBox, index);
+            tabLabelTextBox.TextChanged += (a, __) => Value_TextChanged(tab, textBox, index);
             // Changing the tab text resizes the tab, so the box is realigned on the next paint.
             tab.TextChanged += sizeHandler;
             tabLabelTextBox.Visible = true;
@@ -447,12 +454,14 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 
             // 0x0030 is WM_SETFONT; LParam -1 requests a redraw. Message 29 is then sent directly
             // to refresh the font in the native control.
+            IntPtr oldFontHandle = fontHandle;
             Message msg = new Message();
             msg.Msg = 0x0030;
             msg.HWnd = Handle;
-            msg.WParam = Font.ToHfont();
+            msg.WParam = fontHandle = Font.ToHfont();
             msg.LParam = (IntPtr)(-1);
             WndProc(ref msg);
+            NativeMethods.DeleteObject(oldFontHandle);
 
             msg = new Message();
             msg.Msg = 29;

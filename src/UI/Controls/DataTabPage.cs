@@ -287,7 +287,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 								}
 							} else {
 								string compartmentName = Bindings.Model.DefaultTopology.CompartmentDisplayNames[cell.ColumnIndex - 1];
-								int targetIndex = targetColumns.IndexOf(targetColumns.FirstOrDefault(x => x == compartmentName || Regex.Match(x, $"\\s*{compartmentName}\\s*\\(.*?\\)").Success));
+								int targetIndex = targetColumns.IndexOf(targetColumns.FirstOrDefault(x => x == compartmentName || Regex.Match(x, $"\\s*{Regex.Escape(compartmentName)}\\s*\\(.*?\\)").Success));
 								// targetColumns leaves out the time column, so an index at or
 								// after timeCol is one short of the position in the pasted line.
 								// For example, with headers "Time, A, B", timeCol is 0 and
@@ -332,7 +332,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 							ok = true;
 						} else {
 							string compartmentName = Bindings.Model.DefaultTopology.CompartmentDisplayNames[i + selectedColumn - 1];
-							if (targetColumns.IndexOf(targetColumns.FirstOrDefault(x => x == compartmentName || Regex.Match(x, $"\\s*{compartmentName}\\s*\\(.*?\\)").Success)) >= 0) {
+							if (targetColumns.IndexOf(targetColumns.FirstOrDefault(x => x == compartmentName || Regex.Match(x, $"\\s*{Regex.Escape(compartmentName)}\\s*\\(.*?\\)").Success)) >= 0) {
 								ok = true;
 							}
 						}
@@ -358,7 +358,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 									target = timeCol;
 								} else {
 									string compartmentName = Bindings.Model.DefaultTopology.CompartmentDisplayNames[j + selectedColumn - 1];
-									target = targetColumns.IndexOf(targetColumns.FirstOrDefault(x => x == compartmentName || Regex.Match(x, $"\\s*{compartmentName}\\s*\\(.*?\\)").Success));
+									target = targetColumns.IndexOf(targetColumns.FirstOrDefault(x => x == compartmentName || Regex.Match(x, $"\\s*{Regex.Escape(compartmentName)}\\s*\\(.*?\\)").Success));
 									// Same shift as in the multi-cell branch: targetColumns
 									// excludes the time column, so move past it to reach the field
 									// in the pasted line.

@@ -306,11 +306,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             var link =
                 Links.Single(
                     x => (x.Source == source && x.Destination == destination) || (x.Source == destination && x.Destination == source));
-            // At most two toggles end a two-way link; the loop can spin if the data warning is
-            // cancelled, since the link then stays active.
+            // At most two toggles end a two-way link; the loop stops when a toggle changes nothing,
+            // as when the data warning is cancelled or the source is inactive.
             while (link.Active)
             {
+                var reversed = link.IsReversed;
                 ToggleLink(link);
+                if (link.Active && link.IsReversed == reversed)
+                {
+                    break;
+                }
             }
         }
 
@@ -654,6 +659,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             {
                 MessageBox.Show("Compartment names must be unique.", "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 e.Cancel = true;
+                return;
             }
 
             var trimmedFriendlyNameIsColumnAlias = FocusConstants.ReservedAliases.SingleOrDefault(x => x.Equals(trimmedFriendlyName, StringComparison.InvariantCultureIgnoreCase));

@@ -207,6 +207,32 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
+        public void BreakingALinkStopsWhenTheDataWarningIsCancelled()
+        {
+            Link("Parent", "C1");
+            Paste(0, "Time\tParent\tC1\n0\t100\t5");
+            Answer<TopologyChangeWillDeleteDataForm>(x => { Find<CheckBox>(x, "dontWarnAgainCheckBox").Checked = true; x.DialogResult = DialogResult.Cancel; });
+
+            form.TopologyControl.BreakLinkBetweenCompartments(Field<CompartmentDisplay>(form.TopologyControl, "parentDisplay"), Field<CompartmentDisplay>(form.TopologyControl, "c1display"));
+
+            Assert.Equal("C1", Assert.Single(Parent.Metabolites).Name);
+        }
+
+        [Fact]
+        public void AClickOnASinkDrawnAboveItsCompartmentIsASinkClick()
+        {
+            var a1 = Field<CompartmentDisplay>(form.TopologyControl, "a1display");
+            var sinkClicks = 0;
+            a1.SinkClick += (s, e) => sinkClicks++;
+            var sink = new MouseEventArgs(MouseButtons.Left, 1, 34, 18, 0);
+
+            Call(a1, "OnMouseDown", sink);
+            Call(a1, "OnMouseUp", sink);
+
+            Assert.Equal(1, sinkClicks);
+        }
+
+        [Fact]
         public void SwappingCompartmentsMovesTheirLinksDataAndNames()
         {
             Link("Parent", "A1");
@@ -316,6 +342,31 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             grid[1, rows.IndexOf(rows.Single(x => x.Time == 14))].Selected = true;
             Call(Sheet(0), "Grid_KeyDown", grid, new KeyEventArgs(Keys.Control | Keys.Delete));
             Assert.DoesNotContain(rows, x => x.Time == 14);
+        }
+
+        [Fact]
+        public void APastedColumnIsFoundUnderANameWithBracketsAndAUnit()
+        {
+            Link("Parent", "A1");
+            form.FindCompartment("A1").ExportedName = "M1 (acid)";
+
+            Paste(0, "Time\tParent\tM1 (acid) (%)\n0\t100\t5");
+
+            Assert.Equal(5, model.Data[0].Data.Single(x => x.Time == 0).GetValue("A1"));
+        }
+
+        [Fact]
+        public void ASheetRenameBegunWhileAnotherIsOpenEndsTheOpenOne()
+        {
+            Find<TabControl>(form, "mainTabs").SelectedIndex = 1;
+            Application.DoEvents();
+            Sheets.BeginEditingDataSetName(Sheet(0));
+            var open = Field<TextBox>(Sheets, "tabLabelTextBox");
+
+            Sheets.BeginEditingDataSetName(Sheet(0));
+
+            Assert.True(open.IsDisposed);
+            Assert.False(Field<TextBox>(Sheets, "tabLabelTextBox").IsDisposed);
         }
 
         [Fact]
