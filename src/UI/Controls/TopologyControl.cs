@@ -658,6 +658,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                 && !currentExportedName.Equals(formattedNewFriendlyName, StringComparison.InvariantCulture))
             {
                 MessageBox.Show("Compartment names must be unique.", "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                // The refused name is put back: Mono validates the cell again when the window is
+                // activated after the message, which would otherwise repeat the message for good.
+                ((DataGridView)sender).EditingControl.Text = currentExportedName;
                 e.Cancel = true;
                 return;
             }
@@ -672,6 +675,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             if (!sameAsKey && !sameAsEquivalentColumnAlias && notAllowedNames.Any(x => x.Equals(trimmedFriendlyName, StringComparison.InvariantCultureIgnoreCase)))
             {
                 MessageBox.Show(string.Format(CultureInfo.CurrentCulture, "The compartment keys ({0}) are reserved names.", notAllowedNames.NaturalLanguageJoin()), "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                ((DataGridView)sender).EditingControl.Text = currentExportedName;
                 e.Cancel = true;
             }
 

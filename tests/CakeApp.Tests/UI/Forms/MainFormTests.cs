@@ -672,6 +672,21 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
+        public void ARefusedCompartmentNameIsPutBackAfterItsMessage()
+        {
+            var names = Find<DataGridView>(form, "topologyNameMapping");
+            names.CurrentCell = names.Rows.Cast<DataGridViewRow>().Single(x => x.Cells[0].Value.ToString() == "A2").Cells[1];
+            names.BeginEdit(true);
+            names.EditingControl.Text = "B1";
+            var message = AnswerMessageBox(DialogResult.OK);
+
+            names.EndEdit();
+
+            Assert.Equal("CAKE", message());
+            Assert.Equal("A2", names.EditingControl.Text);
+        }
+
+        [Fact]
         public void ImportingADataFileAddsASheetNamedAfterItOrSaysWhyNot()
         {
             var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
