@@ -306,11 +306,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             var link =
                 Links.Single(
                     x => (x.Source == source && x.Destination == destination) || (x.Source == destination && x.Destination == source));
-            // At most two toggles end a two-way link; the loop can spin if the data warning is
-            // cancelled, since the link then stays active.
+            // At most two toggles end a two-way link; the loop stops when a toggle changes nothing,
+            // as when the data warning is cancelled or the source is inactive.
             while (link.Active)
             {
+                var reversed = link.IsReversed;
                 ToggleLink(link);
+                if (link.Active && link.IsReversed == reversed)
+                {
+                    break;
+                }
             }
         }
 
@@ -653,7 +658,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                 && !currentExportedName.Equals(formattedNewFriendlyName, StringComparison.InvariantCulture))
             {
                 MessageBox.Show("Compartment names must be unique.", "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                // The refused name is put back: Mono validates the cell again when the window is
+                // activated after the message, which would otherwise repeat the message for good.
+                ((DataGridView)sender).EditingControl.Text = currentExportedName;
                 e.Cancel = true;
+                return;
             }
 
             var trimmedFriendlyNameIsColumnAlias = FocusConstants.ReservedAliases.SingleOrDefault(x => x.Equals(trimmedFriendlyName, StringComparison.InvariantCultureIgnoreCase));
@@ -666,6 +675,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             if (!sameAsKey && !sameAsEquivalentColumnAlias && notAllowedNames.Any(x => x.Equals(trimmedFriendlyName, StringComparison.InvariantCultureIgnoreCase)))
             {
                 MessageBox.Show(string.Format(CultureInfo.CurrentCulture, "The compartment keys ({0}) are reserved names.", notAllowedNames.NaturalLanguageJoin()), "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                ((DataGridView)sender).EditingControl.Text = currentExportedName;
                 e.Cancel = true;
             }
 
