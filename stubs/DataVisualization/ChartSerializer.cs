@@ -38,12 +38,10 @@ namespace System.Windows.Forms.DataVisualization.Charting
         }
 
         /// <summary>
-        /// Reads XML written by Save from the start of the stream: the program saves into a stream
-        /// and loads it back without rewinding it.
+        /// Reads XML written by Save from the stream's position.
         /// </summary>
         public void Load(Stream stream)
         {
-            stream.Position = 0;
             var root = XElement.Load(stream);
             chart.BackColor = (Color)TypeDescriptor.GetConverter(typeof(Color))
                 .ConvertFromInvariantString((string)root.Attribute("BackColor"));

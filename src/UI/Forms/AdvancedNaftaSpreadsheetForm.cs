@@ -71,17 +71,17 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 		}
 
 		/// <summary>
-		/// Only single-step fits are offered. HaveSameData depends on this.
+		/// Only single-step fits of one data compartment are offered. HaveSameData depends on this.
 		/// </summary>
 		private static bool IsSuitableFitSequence(CompletedFitSequence completedFitSequence)
 		{
-			return completedFitSequence.Steps.Count == 1;
+			return completedFitSequence.Steps.Count == 1 && completedFitSequence.Steps[0].DataResults.Count == 1;
 		}
 
 		/// <summary>
 		/// Both sequences must have exactly one step and exactly one data compartment, or Single()
 		/// throws. Callers test IsSuitableFitSequence first, and &amp;&amp; short-circuits, so this
-		/// only ever sees single-step sequences.
+		/// only ever sees single-step sequences of one data compartment.
 		/// </summary>
 		private static bool HaveSameData(CompletedFitSequence x, CompletedFitSequence y)
 		{

@@ -267,11 +267,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
             var previousCheckedFlags = new Dictionary<string, bool>();
 
-            // Keyed by the displayed Text, which may already be truncated with "...". A name is
-            // only matched again if it truncates the same way.
+            // Keyed by the box's Name, which holds the data set's full name; the displayed Text
+            // may be truncated with "...".
             foreach (CheckBox control in this.dataSets.Controls)
             {
-                previousCheckedFlags[control.Text] = control.Checked;
+                previousCheckedFlags[control.Name] = control.Checked;
             }
 
             this.dataSets.Controls.Clear(true);
@@ -293,6 +293,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
                 {
                     Left = currentLeft,
                     Top = currentTop,
+                    Name = dataSet.Name,
                     Text = dataSet.Name,
                     Tag = dataSetIndex,
                     BackColor = Color.Transparent,
@@ -310,7 +311,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
                 // there.
                 this.dataSets.Controls.Add(cb);
 
-                cb.Checked = previousCheckedFlags.ContainsKey(cb.Text) ? previousCheckedFlags[cb.Text] : true;
+                cb.Checked = previousCheckedFlags.ContainsKey(cb.Name) ? previousCheckedFlags[cb.Name] : true;
 
                 string text = dataSet.Name;
 

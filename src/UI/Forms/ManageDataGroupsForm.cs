@@ -38,9 +38,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && components != null)
+			if (disposing)
 			{
-				this.components.Dispose();
+				this.components?.Dispose();
 				this.topologyChangeWillDeleteDataForm?.Dispose();
 				this.toolTip?.Dispose();
 				this.renameTextBox?.Dispose();
@@ -414,6 +414,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 				if (MessageBox.Show(this, message, "CAKE Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.No)
 				{
 					e.Cancel = true;
+					return;
 				}
 			}
 

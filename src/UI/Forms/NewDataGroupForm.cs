@@ -97,9 +97,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         /// <param name="disposing">True if managed resources should be disposed</param>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && components != null)
+            if (disposing)
             {
-                components.Dispose();
+                components?.Dispose();
                 // The tooltip is created in a field initializer rather than added to components,
                 // so it has to be disposed here.
                 dataSetSelectorListBoxToolTip?.Dispose();

@@ -78,21 +78,21 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         {
             if (saveChartDialog.ShowDialog(this) == DialogResult.OK)
             {
-                var exportChart = CopyAndFormatChart();
-                // FilterIndex is 1-based and follows the filter order "PNG|*.png|EMF|*.emf".
-                switch (saveChartDialog.FilterIndex)
+                using (var exportChart = CopyAndFormatChart())
                 {
-                    case 1:
-                        exportChart.SaveImage(saveChartDialog.FileName, ChartImageFormat.Png);
-                        break;
-                    case 2:
-                        exportChart.SaveImage(saveChartDialog.FileName, ChartImageFormat.Emf);
-                        break;
-                    default:
-                        throw new InvalidOperationException("Expected only 2 options for save format (PNG and EMF).");
+                    // FilterIndex is 1-based and follows the filter order "PNG|*.png|EMF|*.emf".
+                    switch (saveChartDialog.FilterIndex)
+                    {
+                        case 1:
+                            exportChart.SaveImage(saveChartDialog.FileName, ChartImageFormat.Png);
+                            break;
+                        case 2:
+                            exportChart.SaveImage(saveChartDialog.FileName, ChartImageFormat.Emf);
+                            break;
+                        default:
+                            throw new InvalidOperationException("Expected only 2 options for save format (PNG and EMF).");
+                    }
                 }
-                // The copy is not disposed when SaveImage throws.
-                exportChart.Dispose();
             }
         }
 
@@ -101,6 +101,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             var stream = new MemoryStream();
             // The chart is copied by serializing it to a stream and loading that into a new Chart.
             Chart.Serializer.Save(stream);
+            stream.Position = 0;
             var copyChart = new Chart();
             copyChart.Serializer.Load(stream);
             stream.Dispose();

@@ -15,6 +15,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private static readonly object StartupLockObject = new object();
 
+        private readonly ManualResetEventSlim minimumDisplayTimeStarted = new ManualResetEventSlim();
+
         private SplashScreen()
         {
             this.InitializeComponent();
@@ -29,11 +31,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             BringToFront();
 
             // The task holds StartupLockObject for the whole sleep, and CloseStartUpSplashScreen
-            // takes the same lock, so a close request waits until the 2000 ms have passed.
+            // waits until the task has taken it before taking the same lock, so a close request
+            // waits until the 2000 ms have passed.
             Task.Factory.StartNew(() =>
                 {
                     lock (StartupLockObject)
                     {
+                        this.minimumDisplayTimeStarted.Set();
                         Thread.Sleep(MinimumSplashScreenDisplayTime);
                     }
                 });
@@ -47,6 +51,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             singletonSplashScreen.ShowInTaskbar = false;
             singletonSplashScreen.UseWaitCursor = false;
             singletonSplashScreen.ShowDialog(parent);
+            singletonSplashScreen.Dispose();
         }
 
         public static SplashScreen ShowSplashScreen()
@@ -70,6 +75,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         public static void CloseStartUpSplashScreen()
         {
+            singletonSplashScreen.minimumDisplayTimeStarted.Wait();
             lock (StartupLockObject)
             {
                 // Closing the form ends the Application.Run loop started in ShowSplashScreen.

@@ -425,6 +425,41 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         }
 
         [Fact]
+        public void NoToDeletingAnEmptiedGroupKeepsTheDataItsTopologyShowed()
+        {
+            NewGroupWithEmptySheet();
+            Link("Parent", "A1");
+            Find<TabControl>(form, "mainTabs").SelectedIndex = 1;
+            var grid = Sheet(1).Controls.OfType<DataGridView>().Single();
+            foreach (var (column, text) in new[] { (0, "0"), (2, "5") })
+            {
+                grid.CurrentCell = grid[column, 0];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = text;
+                grid.EndEdit();
+            }
+
+            var kept = 0.0;
+            Answer<ManageDataGroupsForm>(x =>
+            {
+                Find<TabControl>(x, "manageDataGroupsTabControl").SelectedIndex = 1;
+                var groups = Find<DataGridView>(x, "dataSetAssignmentGridView");
+                groups.CurrentCell = groups[1, 1];
+                Call(groups, "OnCellContentClick", new DataGridViewCellEventArgs(1, 1));
+                groups.EndEdit();
+                Answer<TopologyChangeWillDeleteDataForm>(d => { Find<CheckBox>(d, "dontWarnAgainCheckBox").Checked = true; Find<Button>(d, "continueButton").PerformClick(); });
+                AnswerMessageBox(DialogResult.No);
+                x.Close();
+                kept = model.Data[1].Data[0].GetValue("A1");
+                AnswerMessageBox(DialogResult.Yes);
+                x.Close();
+            });
+            Menu(form, "manageDataGroupsMenuItem").PerformClick();
+
+            Assert.Equal(5, kept);
+        }
+
+        [Fact]
         public void StudyDetailsAreEditedFromTheStudyMenu()
         {
             void Type(string text) => Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = text; Find<Button>(x, "ok").PerformClick(); });
@@ -502,6 +537,25 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             var parentColumn = summaries.Columns.Cast<DataGridViewColumn>().First(x => x.HeaderText.StartsWith("Parent:")).Index;
             Call(form, "FitSummariesGrid_ColumnHeaderMouseClick", summaries, new DataGridViewCellMouseEventArgs(parentColumn, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
             Assert.Contains(summaries.Columns.Cast<DataGridViewColumn>(), x => x.HeaderText == "Parent:- - - -");
+        }
+
+        [Fact]
+        public void TheFitDialogShownAgainKeepsALongNamedDataSetUnchecked()
+        {
+            model.Data[0].Name = "Soil A, northern field site, 2019";
+            Paste(0, "Time\tParent\n0\t100\n7\t50");
+            CheckBox Box(FitControlForm x) => Find<GroupBox>(x, "dataSets").Controls.OfType<CheckBox>().Single();
+
+            var ticked = true;
+            using (var fit = new FitControlForm())
+            {
+                Answer<FitControlForm>(x => { Box(x).Checked = false; x.Close(); });
+                fit.ShowDialog(form, bindings.DataPanelBindings);
+                Answer<FitControlForm>(x => { ticked = Box(x).Checked; x.Close(); });
+                fit.ShowDialog(form, bindings.DataPanelBindings);
+            }
+
+            Assert.False(ticked);
         }
 
         [Fact]
@@ -591,6 +645,36 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Menu(form, "advancedNaftaMenuItem").PerformClick();
 
             Assert.StartsWith("Choose up to three", help);
+        }
+
+        [Fact]
+        public void TheAdvancedNaftaDialogOffersOnlyFitsOfOneCompartment()
+        {
+            foreach (var names in new[] { new[] { "Parent", "A1" }, new[] { "Parent" } })
+            {
+                var fit = new CompletedFitSequence(string.Join("+", names), model, 0, null, model.FitOptions, null, null);
+                fit.Steps.Add(new FitResults(ModelType.SFO, "Final", model.Data[0], false, new string[0]));
+                foreach (var name in names)
+                {
+                    fit.Steps[0].DataResults[name] = new CompartmentResults(name, name);
+                }
+
+                model.CompletedFits.Add(fit);
+            }
+
+            string[] offered = null;
+            Exception error = null;
+            Answer<AdvancedNaftaSpreadsheetForm>(x =>
+            {
+                var first = Find<ComboBox>(x, "FirstFitComboBox");
+                offered = first.Items.Cast<object>().Select(i => i.ToString()).ToArray();
+                error = Record.Exception(() => first.SelectedIndex = first.Items.Count - 1);
+                x.Close();
+            });
+            Menu(form, "advancedNaftaMenuItem").PerformClick();
+
+            Assert.Equal(new[] { "", "Parent" }, offered);
+            Assert.Null(error);
         }
 
         [Fact]
