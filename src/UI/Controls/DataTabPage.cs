@@ -181,7 +181,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 			List<string> targetColumns = new List<string>();
 			int timeCol = -1;
 			for (int i = 0; i < columnNames.Length; i++) {
-				columnNames[i] = DataSetCsvIo.DeAlias(columnNames[i], Bindings.Model.DefaultTopology.CompartmentNamesAgainstExportedNames);
+				columnNames[i] = DataSetCsvIo.DeAlias(columnNames[i], (Bindings.Data.CurrentTopology ?? Bindings.Model.DefaultTopology).CompartmentNamesAgainstExportedNames);
 				// Accepts "Time" exactly, or "Time" followed by a parenthesised suffix such as a
 				// unit. The names have already been de-aliased so exported names match.
 				if (columnNames[i] == "Time" || Regex.Match(columnNames[i], $"\\s*{"Time"}\\s*\\(.*?\\)").Success) {
@@ -286,7 +286,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 									cell.Selected = false;
 								}
 							} else {
-								string compartmentName = Bindings.Model.DefaultTopology.CompartmentDisplayNames[cell.ColumnIndex - 1];
+								string compartmentName = (Bindings.Data.CurrentTopology ?? Bindings.Model.DefaultTopology).CompartmentDisplayNames[cell.ColumnIndex - 1];
 								int targetIndex = targetColumns.IndexOf(targetColumns.FirstOrDefault(x => x == compartmentName || Regex.Match(x, $"\\s*{Regex.Escape(compartmentName)}\\s*\\(.*?\\)").Success));
 								// targetColumns leaves out the time column, so an index at or
 								// after timeCol is one short of the position in the pasted line.
@@ -331,7 +331,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 						if (i + selectedColumn == 0) {
 							ok = true;
 						} else {
-							string compartmentName = Bindings.Model.DefaultTopology.CompartmentDisplayNames[i + selectedColumn - 1];
+							string compartmentName = (Bindings.Data.CurrentTopology ?? Bindings.Model.DefaultTopology).CompartmentDisplayNames[i + selectedColumn - 1];
 							if (targetColumns.IndexOf(targetColumns.FirstOrDefault(x => x == compartmentName || Regex.Match(x, $"\\s*{Regex.Escape(compartmentName)}\\s*\\(.*?\\)").Success)) >= 0) {
 								ok = true;
 							}
@@ -357,7 +357,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 								if (j + selectedColumn == 0) {
 									target = timeCol;
 								} else {
-									string compartmentName = Bindings.Model.DefaultTopology.CompartmentDisplayNames[j + selectedColumn - 1];
+									string compartmentName = (Bindings.Data.CurrentTopology ?? Bindings.Model.DefaultTopology).CompartmentDisplayNames[j + selectedColumn - 1];
 									target = targetColumns.IndexOf(targetColumns.FirstOrDefault(x => x == compartmentName || Regex.Match(x, $"\\s*{Regex.Escape(compartmentName)}\\s*\\(.*?\\)").Success));
 									// Same shift as in the multi-cell branch: targetColumns
 									// excludes the time column, so move past it to reach the field
@@ -440,7 +440,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls {
 			if (grid.ReadOnly) {
 				return;
 			}
-			bool paste = (e.Modifiers == Keys.Control && e.KeyCode == Keys.V) || (e.Modifiers == Keys.Shift && e.KeyCode == Keys.Insert);
+			// A cut row leaves no current cell, and a paste needs one to start from.
+			bool paste = grid.CurrentCell != null && ((e.Modifiers == Keys.Control && e.KeyCode == Keys.V) || (e.Modifiers == Keys.Shift && e.KeyCode == Keys.Insert));
 			bool cut = (e.Modifiers == Keys.Control && e.KeyCode == Keys.X) || (e.Modifiers == Keys.Shift && e.KeyCode == Keys.Delete);
 			// Mono's grid, unlike .NET's, has no copy key of its own.
 			bool copy = e.Modifiers == Keys.Control && e.KeyCode == Keys.C;

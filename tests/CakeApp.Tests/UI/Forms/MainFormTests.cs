@@ -338,10 +338,11 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Call(Sheet(0), "Grid_KeyDown", grid, new KeyEventArgs(Keys.Delete));
             Assert.True(double.IsNaN(rows.Single(x => x.Time == 7).GetValue("Parent")));
 
-            grid.ClearSelection();
-            grid[1, rows.IndexOf(rows.Single(x => x.Time == 14))].Selected = true;
+            grid.CurrentCell = grid[1, rows.IndexOf(rows.Single(x => x.Time == 14))];
             Call(Sheet(0), "Grid_KeyDown", grid, new KeyEventArgs(Keys.Control | Keys.Delete));
             Assert.DoesNotContain(rows, x => x.Time == 14);
+            Clipboard.SetText("Time\tParent\n14\t25");
+            Call(Sheet(0), "Grid_KeyDown", grid, new KeyEventArgs(Keys.Control | Keys.V));
         }
 
         [Fact]
@@ -428,7 +429,7 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             Link("Parent", "A1");
             form.FindCompartment("A1").ExportedName = "M1";
 
-            Paste(1, "0\t100\t5");
+            Paste(1, "Time\tParent\tM1\n0\t100\t5");
 
             Assert.Equal(5, model.Data[1].Data[0].GetValue("A1"));
         }
