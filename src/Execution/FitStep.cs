@@ -530,6 +530,11 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             TextResults = new List<string>();
             Results = new FitResults(RootModelType, Name(), newData, IsEpaFitStep, root.GetDfopMetaboliteNames());
             data = newData;
+            if (controller != null)
+            {
+                controller.ProcessExited -= Controller_ProcessExited;
+            }
+
             controller = newController;
             // This step becomes the parser for the controller's output. Exit of the R process is
             // reported as an error, even when it follows normal completion.

@@ -59,6 +59,8 @@ namespace Com.Norritor.Cake.CakeApp.Execution
         {
             if (disposing)
             {
+                this.SuppressAutoRestart = true;
+                this.Stop();
                 this.process?.Dispose();
             }
         }
@@ -85,8 +87,8 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                                     };
             if (!string.IsNullOrWhiteSpace(this.rLibsDirectory))
             {
-                // Add throws if R_LIBS_USER is already present in the inherited environment.
-                this.processStartInfo.EnvironmentVariables.Add("R_LIBS_USER", this.rLibsDirectory);
+                // Replaces any R_LIBS_USER inherited from this process's environment.
+                this.processStartInfo.EnvironmentVariables["R_LIBS_USER"] = this.rLibsDirectory;
             }
 
 
@@ -197,12 +199,12 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                 Console.WriteLine(@"R has exited.");
                 NotifyClosed();
 
-                // When restart is suppressed, the process field is left set, so IsRRunning stays
-                // true after exit.
                 if (SuppressAutoRestart)
                 {
                     // If we suppress the restart, stop here, but allow the thread
                     // to complete gracefully.
+                    processToQuery.Dispose();
+                    process = null;
                     return;
                 }
 
@@ -214,6 +216,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                     {
                         // Same core process - close and restart or not?
 
+                        process.Dispose();
                         process = null;
                         if (Restarting)
                         {

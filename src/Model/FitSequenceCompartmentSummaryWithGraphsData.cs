@@ -196,6 +196,8 @@ namespace Com.Norritor.Cake.CakeApp.Model
                 // The same placeholder image is written to both streams, so the report still has
                 // both images. The streams are not rewound, so their positions remain at the end.
                 mainChart.SaveImage(residualMemoryStream, Drawing.Imaging.ImageFormat.Png);
+                mainChart.Dispose();
+                title.Font.Dispose();
             }
 
             return (fitMemoryStream, residualMemoryStream);

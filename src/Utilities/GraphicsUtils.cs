@@ -41,8 +41,11 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
                 // size scales with the pen width.
                 path.AddLine(-3, -3, 0, 0);
                 path.AddLine(3, -3, 0, 0);
-                arrowPen.CustomEndCap = new CustomLineCap(null, path);
-                g.DrawLine(arrowPen, source, destination);
+                using (var endCap = new CustomLineCap(null, path))
+                {
+                    arrowPen.CustomEndCap = endCap;
+                    g.DrawLine(arrowPen, source, destination);
+                }
             }
         }
     }
@@ -70,11 +73,14 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
             var hEmfClipboard = NativeMethods.CopyEnhMetaFile(hEmf, IntPtr.Zero);
             if (!hEmfClipboard.Equals(IntPtr.Zero))
             {
-                if (NativeMethods.OpenClipboard(hWnd) &&
-                    NativeMethods.EmptyClipboard())
+                if (NativeMethods.OpenClipboard(hWnd))
                 {
-                    var hRes = NativeMethods.SetClipboardData(14 /* CF_ENHMETAFILE */, hEmfClipboard);
-                    bResult = hRes.Equals(hEmfClipboard);
+                    if (NativeMethods.EmptyClipboard())
+                    {
+                        var hRes = NativeMethods.SetClipboardData(14 /* CF_ENHMETAFILE */, hEmfClipboard);
+                        bResult = hRes.Equals(hEmfClipboard);
+                    }
+
                     NativeMethods.CloseClipboard();
                 }
             }

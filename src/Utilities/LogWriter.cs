@@ -41,10 +41,7 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
 
         public override void WriteLine(string value)
         {
-            this.WriteToStringBuilder(value);
-            // The text and the newline are appended under separate locks, so another thread's text
-            // can land between them.
-            this.WriteToStringBuilder(Environment.NewLine);
+            this.WriteToStringBuilder(value + Environment.NewLine);
             ConsoleWriter.WriteLine(value);
             WriteLineEvent?.Invoke(this, new LogWriterEventArgs(value, newLine: true));
         }

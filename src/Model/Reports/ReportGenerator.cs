@@ -72,7 +72,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                 sb.AppendLine(StringFormatter.WrapAsHeading(seq.DisplayName, 1));
             }
 
-            string topologyImage = ImageGenerator.GetImageRtf(TopologyImageGenerator.DrawTopology(seq.InitialModelState.FlattenedTree, new TopologyGraphicsProvider()));
+            string topologyImage = seq.InitialModelState == null ? string.Empty : ImageGenerator.GetImageRtf(TopologyImageGenerator.DrawTopology(seq.InitialModelState.FlattenedTree, new TopologyGraphicsProvider()));
 
             sb.AppendLine("{" + StringFormatter.StyleText(4) + "Model Setup:\\par}" +
                           @"Topology:\line" + topologyImage + @"\line Optimiser: " + seq.Options.OptimiserType.ToString() + " (" + OptimiserText(seq.Options) + @")\line Extra Solver Option: " +

@@ -120,5 +120,21 @@ Data:
             Assert.Equal(new[] { 0.0, 3 }, results.DataResults["Parent"].Times);
             Assert.Equal(new[] { 0.9558954, 0.277459 }, results.DataResults["Parent"].Residuals);
         }
+
+        [Fact]
+        public void AStepFittedAgainOnTheSameControllerReportsTheExitOfROnce()
+        {
+            var controller = new RecordingRController();
+            var step = new FitStep(ParentWithMetabolite(), new Dictionary<string, FitState> { { "Parent", FitState.FIT }, { "A1", FitState.FIT } });
+            var errors = 0;
+            step.ErrorOccurred += (s, e) => errors++;
+            var names = new Dictionary<string, string> { { "Parent", "Parent" }, { "A1", "M1" } };
+            step.Fit(new Dictionary<string, double>(), new DataSet(new DataModel()), controller, new FitOptions(), names, new FitStepOptions(false, false, null, null));
+            step.Fit(new Dictionary<string, double>(), new DataSet(new DataModel()), controller, new FitOptions(), names, new FitStepOptions(true, false, null, null));
+
+            controller.Exit();
+
+            Assert.Equal(1, errors);
+        }
     }
 }

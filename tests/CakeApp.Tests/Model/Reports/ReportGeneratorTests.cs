@@ -50,5 +50,13 @@ namespace Com.Norritor.Cake.CakeApp.Tests.Model.Reports
                 Assert.Contains("running on R version 4.2.2", text);
             }
         }
+
+        [Fact]
+        public void ASequenceWithNoInitialStateHasAHeader()
+        {
+            var sequence = new CompletedFitSequence("Soil A (NAFTA Process)", CapturedFits.ParentA1Model(), 0, null, new FitOptions(), "R", "1.0");
+
+            Assert.Contains("Extra Solver Option", ReportGenerator.GetSequenceHeader(sequence, CultureInfo.InvariantCulture));
+        }
     }
 }
