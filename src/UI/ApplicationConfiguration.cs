@@ -61,9 +61,8 @@ namespace Com.Norritor.Cake.CakeApp.UI
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    // A value containing '=' is split too, so only the text before its second '='
-                    // is kept.
-                    var keyValue = line.Split('=');
+                    // Only the first '=' splits, so a value may contain '='.
+                    var keyValue = line.Split(new[] { '=' }, 2);
 
                     if (keyValue.Length >= 2)
                     {

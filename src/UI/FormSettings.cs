@@ -112,10 +112,10 @@ namespace Com.Norritor.Cake.CakeApp.UI
             using (var writer = new StreamWriter(Filename))
             {
                 // A null field writes "Left=" with no number, which Load then fails to parse.
-                writer.WriteLine("Left=" + left);
-                writer.WriteLine("Top=" + top);
-                writer.WriteLine("Width=" + width);
-                writer.WriteLine("Height=" + height);
+                writer.WriteLine("Left=" + left?.ToString(CultureInfo.InvariantCulture));
+                writer.WriteLine("Top=" + top?.ToString(CultureInfo.InvariantCulture));
+                writer.WriteLine("Width=" + width?.ToString(CultureInfo.InvariantCulture));
+                writer.WriteLine("Height=" + height?.ToString(CultureInfo.InvariantCulture));
             }
         }
     }

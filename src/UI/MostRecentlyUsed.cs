@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Com.Norritor.Cake.CakeApp.UI
@@ -26,7 +27,7 @@ namespace Com.Norritor.Cake.CakeApp.UI
         public string File { get; }
 
         /// <summary>
-        /// SaveLimit is not applied when saving, so the file keeps every name.
+        /// At most SaveLimit names, the most recent, are saved.
         /// </summary>
         public int SaveLimit { get; set; } = 50;
 
@@ -118,7 +119,8 @@ namespace Com.Norritor.Cake.CakeApp.UI
             {
                 sep = new ToolStripSeparator
                 {
-                    Name = MruSeparatorName + "_end"
+                    Name = MruSeparatorName + "_end",
+                    Visible = Names.Count > 0
                 };
 
                 menu.DropDownItems.Insert(position, sep);
@@ -157,7 +159,7 @@ namespace Com.Norritor.Cake.CakeApp.UI
 
             using (var writer = new StreamWriter(File))
             {
-                foreach (var name in Names)
+                foreach (var name in Names.Take(SaveLimit))
                 {
                     writer.WriteLine(name);
                 }

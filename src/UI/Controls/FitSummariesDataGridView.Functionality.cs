@@ -77,23 +77,26 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 
             e.PaintBackground(cellRectangle, true);
 
-            var format = new StringFormat();
-            format.Alignment = StringAlignment.Center;
-            format.LineAlignment = StringAlignment.Center;
+            using (var format = new StringFormat())
+            using (var brush = new SolidBrush(ColumnHeadersDefaultCellStyle.ForeColor))
+            {
+                format.Alignment = StringAlignment.Center;
+                format.LineAlignment = StringAlignment.Center;
 
-            // Only the part after the last ':' is shown, so "A1:k" shows as "k"; the compartment
-            // prefix appears once in the band above.
-            e.Graphics
-               .DrawString(
-                    e
-                       .Value?
-                       .ToString()
-                       .Split(':')
-                       .Last(),
-                    ColumnHeadersDefaultCellStyle.Font,
-                    new SolidBrush(ColumnHeadersDefaultCellStyle.ForeColor),
-                    cellRectangle,
-                    format);
+                // Only the part after the last ':' is shown, so "A1:k" shows as "k"; the compartment
+                // prefix appears once in the band above.
+                e.Graphics
+                   .DrawString(
+                        e
+                           .Value?
+                           .ToString()
+                           .Split(':')
+                           .Last(),
+                        ColumnHeadersDefaultCellStyle.Font,
+                        brush,
+                        cellRectangle,
+                        format);
+            }
 
             using (var pen = new Pen(SystemColors.ControlLight))
             {
@@ -158,76 +161,69 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                     boundingBox.Height = (maxHeight / 2) - 1;
                     boundingBox.X -= 1;
 
-                    e
-                       .Graphics
-                       .FillRectangle(
-                           new SolidBrush(
-                              compartmentHeaderColours[compartment]),
-                           boundingBox);
+                    using (var bandBrush = new SolidBrush(compartmentHeaderColours[compartment]))
+                    using (var pen = new Pen(SystemColors.ControlLight))
+                    using (var textBrush = new SolidBrush(ColumnHeadersDefaultCellStyle.ForeColor))
+                    using (var format = new StringFormat())
+                    using (var format2 = new StringFormat())
+                    using (var font = new Font(FontFamily.GenericSansSerif, 14, FontStyle.Regular))
+                    {
+                        e
+                           .Graphics
+                           .FillRectangle(
+                               bandBrush,
+                               boundingBox);
 
-                    e
-                       .Graphics
-                       .DrawRectangle(
-                           new Pen(
-                              SystemColors.ControlLight),
-                           boundingBox);
+                        e
+                           .Graphics
+                           .DrawRectangle(
+                               pen,
+                               boundingBox);
 
-                    StringFormat format =
-                       new StringFormat();
+                        format.Alignment =
+                           StringAlignment.Center;
 
-                    format.Alignment =
-                       StringAlignment.Center;
+                        format.LineAlignment =
+                           StringAlignment.Center;
 
-                    format.LineAlignment =
-                       StringAlignment.Center;
+                        format.FormatFlags =
+                           StringFormatFlags.NoWrap;
 
-                    format.FormatFlags =
-                       StringFormatFlags.NoWrap;
+                        e.
+                           Graphics
+                           .DrawString(
+                                compartment,
+                                ColumnHeadersDefaultCellStyle.Font,
+                                textBrush,
+                                boundingBox,
+                                format);
 
-                    e.
-                       Graphics
-                       .DrawString(
-                            compartment,
-                            ColumnHeadersDefaultCellStyle.Font,
-                            new SolidBrush(ColumnHeadersDefaultCellStyle.ForeColor),
-                            boundingBox,
-                            format);
+                        // A single column shows "+" and several show "−", drawn at the right end of
+                        // the band.
+                        String text =
+                           correspondingColumns
+                              .Count()==1
+                              ? "+"
+                              : "−";
 
-                                        
-                    // A single column shows "+" and several show "−", drawn at the right end of
-                    // the band.
-                    String text =
-                       correspondingColumns
-                          .Count()==1
-                          ? "+"
-                          : "−";
+                        format2.Alignment =
+                           StringAlignment.Far;
 
-                    StringFormat format2 =
-                       new StringFormat();
+                        format2.LineAlignment =
+                           StringAlignment.Center;
 
-                    format2.Alignment =
-                       StringAlignment.Far;
+                        format2.FormatFlags =
+                           StringFormatFlags.NoWrap;
 
-                    format2.LineAlignment =
-                       StringAlignment.Center;
-
-                    format2.FormatFlags =
-                       StringFormatFlags.NoWrap;
-
-                    Font font =
-                       new Font(
-                          FontFamily.GenericSansSerif,
-                          14,
-                          FontStyle.Regular);
-
-                    e.
-                       Graphics
-                       .DrawString(
-                            text,
-                            font,
-                            new SolidBrush(ColumnHeadersDefaultCellStyle.ForeColor),
-                            boundingBox,
-                            format2);
+                        e.
+                           Graphics
+                           .DrawString(
+                                text,
+                                font,
+                                textBrush,
+                                boundingBox,
+                                format2);
+                    }
                 }
             }
         }

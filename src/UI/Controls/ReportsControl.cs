@@ -301,10 +301,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                 // that is followed by a final segment with no underscore.
                 var compartmentName = Regex.Match(ffOptimized.Keys.FirstOrDefault(), @"^f_(.*?)_to_[^_]+$").Groups[1].Value;
                 ffOptimizedCompartments.Add(compartmentName);
-                ffOptimized.Keys.ToList().Sort(Compartment.NameSortComparer);
-                // The group's last fraction is dropped. Only the remaining ones are listed and
-                // transferred as initial values, because the group summed to 1.
-                ffOptimized.Remove(ffOptimized.LastOrDefault());
+                var sortedKeys = ffOptimized.Keys.ToList();
+                sortedKeys.Sort(Compartment.NameSortComparer);
+                // The group's last fraction by name is dropped. Only the remaining ones are listed
+                // and transferred as initial values, because the group summed to 1.
+                ffOptimized.Remove(sortedKeys.Last());
                 foreach (var ffPair in ffOptimized)
                     ffInitialValues.Add(ffPair.Key, ffPair.Value);
             }
@@ -685,7 +686,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                     ? new List<string> { modelParameter.Key + "_" + compartment.Name, modelParameter.Key }
                     : new List<string> { compartment.Name + "_0" };
 
-                var valueKey = listOfKeysToTry.SingleOrDefault(fittedValues.ContainsKey);
+                var valueKey = listOfKeysToTry.FirstOrDefault(fittedValues.ContainsKey);
                 if (valueKey != null)
                     SetModelParameterInitialValue(modelParameter.Value, fittedValues[valueKey]);
             }
@@ -1249,7 +1250,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
         private void SetExtraMetaboliteOptionsVisible(bool visible)
         {
             ExtraMetaboliteCurvesGroup.Visible = visible;
+            var oldImage = ExtraMetaboliteCurvesBtn.Image;
             ExtraMetaboliteCurvesBtn.Image = new Bitmap(visible ? DownArrowImageStream : UpArrowImageStream);
+            oldImage?.Dispose();
         }
 
         private void UpdateExtraMetabolitesButtonTitle()

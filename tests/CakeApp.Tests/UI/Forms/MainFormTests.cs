@@ -79,9 +79,13 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         /// <summary>
         /// Starts the fits the fit dialog offers and waits until they are complete.
         /// </summary>
-        private void RunFits()
+        private void RunFits(string parentModel = "SFO")
         {
-            Answer<FitControlForm>(x => Find<Button>(x, "startButton").PerformClick());
+            Answer<FitControlForm>(x =>
+            {
+                Find<GroupBox>(x, "ParentModels").Controls.OfType<CheckBox>().ToList().ForEach(y => y.Checked = y.Text == parentModel);
+                Find<Button>(x, "startButton").PerformClick();
+            });
             Menu(form, "runFitsMenuItem").PerformClick();
 
             var clock = Stopwatch.StartNew();
@@ -111,14 +115,20 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
         [Fact]
         public void ClosingKeepsTheWindowBoundsForTheNextStart()
         {
-            form.Bounds = new System.Drawing.Rectangle(30, 40, 1000, 700);
+            // Also where the culture's minus sign is not '-'.
+            var thread = System.Threading.Thread.CurrentThread;
+            var culture = thread.CurrentCulture;
+            thread.CurrentCulture = (System.Globalization.CultureInfo)culture.Clone();
+            thread.CurrentCulture.NumberFormat.NegativeSign = "\u2212";
+            form.Bounds = new System.Drawing.Rectangle(-30, 40, 1000, 700);
             form.Close();
+            thread.CurrentCulture = culture;
 
             var settings = new FormSettings(new Form { Name = "MainForm" });
             Assert.True(settings.Load());
             var next = new Form();
             settings.ApplyTo(next);
-            Assert.Equal(new System.Drawing.Rectangle(30, 40, 1000, 700), next.Bounds);
+            Assert.Equal(new System.Drawing.Rectangle(-30, 40, 1000, 700), next.Bounds);
         }
 
         [Fact]
@@ -454,14 +464,14 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             {
                 Menu(form, "epaMenuItem").PerformClick();
                 Menu(form, "usLetterMenuItem").PerformClick();
-                Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = "Public"; Find<Button>(x, "ok").PerformClick(); });
+                Answer<StringInputForm>(x => { Find<TextBox>(x, "answer").Text = "Level=Public"; Find<Button>(x, "ok").PerformClick(); });
                 Menu(form, "defaultSecurityClassifierMenuItem").PerformClick();
 
                 var saved = new ApplicationConfiguration();
                 Assert.True(saved.Load());
                 Assert.Equal(KineticsGuidelines.Epa, saved.ApplicationMode);
                 Assert.Equal(CakeApp.Model.Reports.PreferredPaperSize.USLetter, saved.PreferredPaperSize);
-                Assert.Equal("Public", saved.SecurityClassifier);
+                Assert.Equal("Level=Public", saved.SecurityClassifier);
                 Assert.DoesNotContain(Find<ComboBox>(form, "paramModelChoice").Items.Cast<object>(), x => x.ToString().Contains("FOMC"));
             }
             finally
@@ -531,6 +541,32 @@ namespace Com.Norritor.Cake.CakeApp.Tests.UI.Forms
             AnswerMessageBox(DialogResult.Yes);
             copy.PerformClick();
             Assert.Equal(model.CompletedFits[0].Steps.Last().FittedMeans["k_A1"], form.FindCompartment("A1").Model.Parameters[ModelParameterNames.k].InitialValue, 6);
+        }
+
+        [Fact]
+        public void CopyingFittedValuesTakesACompartmentsOwnValueBeforeTheSharedOne()
+        {
+            // HS fits k1 as "k1", the DFOP metabolite A1 as "k1_A1".
+            Link("Parent", "A1");
+            var models = Find<ComboBox>(form, "paramModelChoice");
+            models.SelectedItem = models.Items.Cast<object>().Single(x => x.ToString().Contains("HS"));
+            form.parametersControl.SetPrimaryMetaboliteModelType("A1", ModelType.DFOP);
+            Paste(0, "Time\tParent\tA1\n0\t100\t0\n3\t74\t10\n7\t50\t18\n14\t25\t25\n28\t6\t20\n56\t1\t12");
+            RunFits("HS");
+
+            AnswerMessageBox(DialogResult.Yes);
+            Find<FlowLayoutPanel>(form, "seq_" + model.CompletedFits[0].DisplayName).Controls.OfType<Button>().Single().PerformClick();
+            Assert.Equal(model.CompletedFits[0].Steps.Last().FittedMeans["k1_A1"], form.FindCompartment("A1").Model.Parameters[ModelParameterNames.k1].InitialValue, 6);
+        }
+
+        [Fact]
+        public void TheRecentFilesFileKeepsTheSaveLimitsMostRecentNames()
+        {
+            var recent = new MostRecentlyUsed(null, null) { SaveLimit = 1 };
+            recent.UsedFile("a.cake");
+            recent.UsedFile("b.cake");
+
+            Assert.Equal(new[] { "b.cake" }, new MostRecentlyUsed(null, null).Names);
         }
 
         [Fact]
