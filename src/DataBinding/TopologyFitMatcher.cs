@@ -24,17 +24,17 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
                 return false;
             }
 
-            var parentCompartment	          = currentParentCompartment.FlattenedTree;
+            var currentCompartments = currentParentCompartment.FlattenedTree;
             var fitSequenceCompartments = completedFitSequence.InitialModelState.FlattenedTree;
             // The count check together with the name check means equal name sets, as long as names
             // are unique within a tree.
-            if (parentCompartment.Count != fitSequenceCompartments.Count ||
-                parentCompartment.Any(x => !fitSequenceCompartments.Any(y => y.Name == x.Name)))
+            if (currentCompartments.Count != fitSequenceCompartments.Count ||
+                currentCompartments.Any(x => !fitSequenceCompartments.Any(y => y.Name == x.Name)))
             {
                 return false;
             }
 
-            foreach (var currentCompartment in parentCompartment)
+            foreach (var currentCompartment in currentCompartments)
             {
                 var fitSequenceCompartment = fitSequenceCompartments.First(x => x.Name == currentCompartment.Name);
                 if (currentCompartment.HasMetabolites != fitSequenceCompartment.HasMetabolites)
