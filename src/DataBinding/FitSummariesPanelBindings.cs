@@ -18,7 +18,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         public const string ParentModelColHeader = "Parent Model";
         public const string ExtraSolverColHeader   = "Extra Solver";
         public const string ChiSquaredColHeader    = "Chi-Squared";
-        public const string ConfidenceMeasureColHeader = "Rate Parameters";
+        public const string RateParametersColHeader = "Rate Parameters";
 
         /// <summary>
         /// The set of fit identifiers held here is shared by every instance because the field is
@@ -66,7 +66,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         /// The order here is the order of the per-compartment columns. A header built here must
         /// match one of the keys that PopulateFitSummaryRow writes.
         /// </summary>
-        private List<string> FitSummariesTableHeaders => new List<string> { ChiSquaredColHeader, ConfidenceMeasureColHeader, Dt50ColHeader, Dt90ColHeader, RepresentativeDt50ColHeader};
+        private List<string> FitSummariesTableHeaders => new List<string> { ChiSquaredColHeader, RateParametersColHeader, Dt50ColHeader, Dt90ColHeader, RepresentativeDt50ColHeader};
 
         public IList<string> CollapsedCompartments { get; private set; }
 
