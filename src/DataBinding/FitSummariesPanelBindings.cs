@@ -298,8 +298,8 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
                 var data      = new FitSequenceCompartmentSummaryData(fitSequence.DisplayName, fitSequence.InitialModelState, fitStep, modelType, compartment);
                 // These key suffixes must equal the headers in FitSummariesTableHeaders, or the
                 // indexer throws because the column does not exist.
-                row[compartment + ":Chi-Squared"     ] = data.ChiSq;
-                row[compartment + ":Rate Parameters"] = data.RateParametersEstimateAndProbability;
+                row[compartment + ":" + ChiSquaredColHeader] = data.ChiSq;
+                row[compartment + ":" + RateParametersColHeader] = data.RateParametersEstimateAndProbability;
                 row[compartment + ":" + this.Dt50ColHeader] = data.Dt50;
                 row[compartment + ":" + this.Dt90ColHeader] = data.Dt90;
                 row[compartment + ":" + this.RepresentativeDt50ColHeader] = data.RepresentativeDt50;
