@@ -151,7 +151,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
             return ffs
                 .OrderBy(x => x.Name, comparer)
                 .TakeWhile((_, i) => parent.HasSink || (i != ffs.Length - 1))
-                .Select(metabolite => (IModelParamBinding) GetFfBinding(parent, metabolite, prefix))
+                .Select(metabolite => GetFfBinding(parent, metabolite, prefix))
                 .ToList();
         }
 
