@@ -22,7 +22,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         /// <summary>
         /// Nesting depth of BeginUpdate; notifications fire only at zero.
         /// </summary>
-        private volatile int notifyCount;
+        private volatile int updateDepth;
 
         public ObservationBindingCollection(IList<Observation> source, DataModel model)
         {
@@ -118,7 +118,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         /// </summary>
         public void BeginUpdate()
         {
-            notifyCount++;
+            updateDepth++;
         }
 
         /// <summary>
@@ -126,15 +126,15 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         /// </summary>
         public void EndUpdate()
         {
-            if (notifyCount <= 0)
+            if (updateDepth <= 0)
                 throw new InvalidOperationException("Can't EndUpdate, no updates in progress");
-            notifyCount--;
+            updateDepth--;
             // Only the outermost EndUpdate raises one Reset covering all suppressed changes.
-            if (notifyCount == 0)
+            if (updateDepth == 0)
                 InvokeListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
         }
 
-        public bool IsUpdating => notifyCount > 0;
+        public bool IsUpdating => updateDepth > 0;
 
         public ObservationBinding this[int index]
         {
@@ -352,7 +352,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
 
         private void InvokeListChanged(ListChangedEventArgs e)
         {
-            if (notifyCount == 0)
+            if (updateDepth == 0)
                 ListChanged?.Invoke(this, e);
         }
 
