@@ -429,9 +429,9 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
         {
             base.UpdateAll();
 
-            var pagesWithBinidingsToDelete = this.dataPanel.DataTabPages.OfType<DataTabPage>().ToList(); 
+            var pagesWithBindingsToClear = this.dataPanel.DataTabPages.OfType<DataTabPage>().ToList(); 
 
-            foreach (var page in pagesWithBinidingsToDelete)
+            foreach (var page in pagesWithBindingsToClear)
             {
                 page.ClearBindings();
             }
