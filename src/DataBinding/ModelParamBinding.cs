@@ -113,7 +113,7 @@ namespace Com.Norritor.Cake.CakeApp.DataBinding
 
         public int CompareTo(object obj)
         {
-            // Anything that is not a parameter binding sorts before this one.
+            // Anything that is not a parameter binding sorts after this one.
             return obj is IModelParamBinding b ? string.Compare(Name, b.Name, StringComparison.InvariantCulture) : -1;
         }
 
