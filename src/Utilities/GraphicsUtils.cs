@@ -24,10 +24,10 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
         /// </summary>
         public static void DrawFilledCircle(this Graphics g, Point location, int diameter, Color fillColor)
         {
-            using (var blackPen = new Pen(Color.DarkGray, 30))
+            using (var outlinePen = new Pen(Color.DarkGray, 30))
             using (var fillBrush = new SolidBrush(fillColor))
             {
-                g.DrawEllipse(blackPen, location.X, location.Y, diameter, diameter);
+                g.DrawEllipse(outlinePen, location.X, location.Y, diameter, diameter);
                 g.FillEllipse(fillBrush, location.X, location.Y, diameter, diameter);
             }
         }
