@@ -39,28 +39,28 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
             // For IRLS optimiser <dataset> (<model_selection>)
             // For OLS or MCMC optimiser <dataset> (<model_selection>) with <optimiser>
             Match eurMatch = Regex.Match(fitName, @"^(.+) \((.+?)\)$");
-            Match eurWithMcmcMatch = Regex.Match(fitName, @"^(.+) \((.+?)\) with (OLS|MCMC)$");
+            Match eurWithOptimiserMatch = Regex.Match(fitName, @"^(.+) \((.+?)\) with (OLS|MCMC)$");
             // For IRLS optimiser with a NAFTA process <dataset> (<model_selection>) - <NAFTA_Process>
             // For OLS or MCMC optimiser with a NAFTA process <dataset> (<model_selection>) with <optimiser> - <NAFTA_Process>
             Match naftaMatch = Regex.Match(fitName, @"^(.+) \((.+?)\) - (.+?)$");
-            Match naftaWithMcmcMatch = Regex.Match(fitName, @"^(.+) \((.+?)\) with (OLS|MCMC) - (.+?)$");
+            Match naftaWithOptimiserMatch = Regex.Match(fitName, @"^(.+) \((.+?)\) with (OLS|MCMC) - (.+?)$");
 
             // A non-short-circuit OR is used, but both matches are already computed, so the result
             // is the same as ||.
-            if (eurMatch.Success | eurWithMcmcMatch.Success)
+            if (eurMatch.Success | eurWithOptimiserMatch.Success)
             {
                 // The plain pattern also matches "... with OLS" names when the text before " with"
                 // ends in ')', so it is checked first and the optimiser then defaults to IRLS.
-                var m = eurMatch.Success ? eurMatch : eurWithMcmcMatch;
+                var m = eurMatch.Success ? eurMatch : eurWithOptimiserMatch;
                 DataSet = m.Groups[1].Value;
                 SetModelType(m.Groups[2].Value);
                 if (eurMatch.Success) OptimiserType = OptimiserType.IRLS;
                 else SetOptimiserType(m.Groups[3].Value);
             }
-            else if (naftaMatch.Success | naftaWithMcmcMatch.Success)
+            else if (naftaMatch.Success | naftaWithOptimiserMatch.Success)
             {
                 IsNafta = true;
-                var m = naftaMatch.Success ? naftaMatch : naftaWithMcmcMatch;
+                var m = naftaMatch.Success ? naftaMatch : naftaWithOptimiserMatch;
                 DataSet = m.Groups[1].Value;
                 // In NAFTA names the model types come from the last group (the process), not from
                 // the parenthesised selection.
