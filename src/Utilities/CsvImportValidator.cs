@@ -119,7 +119,7 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
             var headers = lines.First().Split(DataSetCsvIo.AllowedDelimiters.ToArray());
 
             // If header is of numeric values, it's default header.
-            if (IsAnyElementValidNumeric(headers, invariantLocaleOnly: false))
+            if (AreAllElementsValidNumeric(headers, invariantLocaleOnly: false))
             {
                 // Missing headers are fine, since we use default values for them.
                 return MissingHeaderWarning;
@@ -139,7 +139,7 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
 
         public static CsvImportMessage ValidateHeader(DataModel model, string[] firstRowOfContent)
         {
-            if (IsAnyElementValidNumeric(firstRowOfContent, invariantLocaleOnly: false))
+            if (AreAllElementsValidNumeric(firstRowOfContent, invariantLocaleOnly: false))
             {
                 // Missing headers are fine, since we use default values for them.
                 return MissingHeaderWarning;
@@ -176,7 +176,7 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
         /// <summary>
         /// All elements must be numeric or NA, not just one; an empty row also returns true.
         /// </summary>
-        private static bool IsAnyElementValidNumeric(string[] row, bool invariantLocaleOnly)
+        private static bool AreAllElementsValidNumeric(string[] row, bool invariantLocaleOnly)
         {
             return row.All(x =>
                 IoUtils.IsNA(x) ||
