@@ -68,7 +68,7 @@ namespace Com.Norritor.Cake.CakeApp.Utilities
                     // With the 100,000,000 cap this removes at least 1,000,000 characters, or the
                     // incoming length if that is larger. A single value longer than the cap still
                     // overflows MaxCapacity on Append.
-                    LogStringBuilder.Remove(startIndex: 0, length: Math.Max(value.Length, Convert.ToInt32(LogStringBuilder.MaxCapacity / 100)));
+                    LogStringBuilder.Remove(startIndex: 0, length: Math.Max(value.Length, LogStringBuilder.MaxCapacity / 100));
                 }
 
                 LogStringBuilder.Append(value);
