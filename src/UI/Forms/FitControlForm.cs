@@ -142,24 +142,23 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         }
 
         /// <summary>
-        /// Despite its name, this scales a 96-DPI pixel value to the current DPI. For example, 20
-        /// at 144 DPI gives 30.
+        /// Scales a 96-DPI pixel value to the current DPI. For example, 20 at 144 DPI gives 30.
         /// </summary>
-        private int ConvertPixelsToPoints(int pixels)
+        private int ScaleToCurrentDpi(int pixels)
         {
             // At 96 DPI this ratio is 1.0. At 120 DPI it is 1.25. The form scales by DPI, so its
             // current scale dimensions are the DPI (Mono has no DeviceDpi).
-            double pixelsInAnInch = this.CurrentAutoScaleDimensions.Width / 96d;
+            double dpiScale = this.CurrentAutoScaleDimensions.Width / 96d;
 
-            return (int)(Math.Round((double)pixels * pixelsInAnInch));
+            return (int)(Math.Round(pixels * dpiScale));
         }
 
         private void RebuildParentModelControls(DataPanelBindings bindings)
         {
-            int currentTop = this.ConvertPixelsToPoints(18);
-            int currentLeft = this.ConvertPixelsToPoints(12);
-            int scaledRowHeight = this.ConvertPixelsToPoints(20);
-            int scaledHeightMargin = this.ConvertPixelsToPoints(8);
+            int currentTop = this.ScaleToCurrentDpi(18);
+            int currentLeft = this.ScaleToCurrentDpi(12);
+            int scaledRowHeight = this.ScaleToCurrentDpi(20);
+            int scaledHeightMargin = this.ScaleToCurrentDpi(8);
 
 
             // Check states are remembered by the check box Text, so a rebuild keeps the user's
@@ -259,11 +258,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private void RebuildDataSetControls(DataPanelBindings bindings)
         {
-            int currentTop = this.ConvertPixelsToPoints(18);
-            int currentLeft = this.ConvertPixelsToPoints(12);
-            int rightMargin = this.ConvertPixelsToPoints(5);
-            int scaledRowHeight = this.ConvertPixelsToPoints(20);
-            int scaledHeightMargin = this.ConvertPixelsToPoints(8);
+            int currentTop = this.ScaleToCurrentDpi(18);
+            int currentLeft = this.ScaleToCurrentDpi(12);
+            int rightMargin = this.ScaleToCurrentDpi(5);
+            int scaledRowHeight = this.ScaleToCurrentDpi(20);
+            int scaledHeightMargin = this.ScaleToCurrentDpi(8);
 
             var previousCheckedFlags = new Dictionary<string, bool>();
 
