@@ -411,16 +411,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
                                                                .Where(x => x.Checked)
                                                                .Select(x => this.model.Data[(int)x.Tag]);
             // True only when every checked data set's topology has no parent compartment with
-            // metabolites. Despite the variable name, this is a "parent-only" test.
-            bool areAnyOfTheSelectedDataSetsReferenced = this.model.GetTopologies(selectedDataSetModels).All(x => x.ParentCompartments.All(y => !y.HasMetabolites));
+            // metabolites.
+            bool selectedTopologiesAreParentOnly = this.model.GetTopologies(selectedDataSetModels).All(x => x.ParentCompartments.All(y => !y.HasMetabolites));
 
             this.UpdatePrimaryMetaboliteWarning();
 
-            this.TopologyHasMetabolites = !areAnyOfTheSelectedDataSetsReferenced;
+            this.TopologyHasMetabolites = !selectedTopologiesAreParentOnly;
             // Recomputes NAFTA availability from the data sets that are checked now. Unlike the
             // rebuild, this gives NAFTA only in the Epa and FocusEpa modes, not in the default
             // branch. With nothing checked, All returns true, so NAFTA is enabled in those modes.
-            this.naftaCheckBox.Enabled = areAnyOfTheSelectedDataSetsReferenced &&
+            this.naftaCheckBox.Enabled = selectedTopologiesAreParentOnly &&
                                          ((CAKEConfigurationManager.ApplicationConfiguration.ApplicationMode == KineticsGuidelines.Epa) || (CAKEConfigurationManager.ApplicationConfiguration.ApplicationMode == KineticsGuidelines.FocusEpa));
         }
 
