@@ -398,8 +398,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             else
             {
                 this.MetaboliteModelWarningLabel.Visible = false;
-                // This line follows the file's own note: the label gets a non-zero Top before it
-                // is shown again.
                 this.MetaboliteModelWarningLabel.Top = 1; // Give this a non-zero offset before showing on the form to try to mitigate race condition with the extra solver group box being removed early due to warning label overlap
                 this.metaboliteModelWarningTooltip.SetToolTip(this.MetaboliteModelWarningLabel, string.Empty);
             }
