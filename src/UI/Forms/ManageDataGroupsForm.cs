@@ -113,13 +113,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 		{
 			// The previous selection is restored by reference after rebinding. If there is none,
 			// the first item is selected, which assumes at least one group exists.
-			var oldIndex = (DataGroup)this.dataGroupsListBox.SelectedItem;
+			var oldSelection = (DataGroup)this.dataGroupsListBox.SelectedItem;
 
 			this.dataGroupsListBox.DataSource = this.dataPanelBindings.DataGroups;
 
-			if ((oldIndex != null) && this.dataGroupsListBox.Items.Contains(oldIndex))
+			if ((oldSelection != null) && this.dataGroupsListBox.Items.Contains(oldSelection))
 			{
-				this.dataGroupsListBox.SelectedItem = oldIndex;
+				this.dataGroupsListBox.SelectedItem = oldSelection;
 			}
 			else
 			{
