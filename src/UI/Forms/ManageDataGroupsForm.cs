@@ -453,16 +453,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
 			// The data sets of the deleted group are checked against the topology of the first
 			// remaining group.
-			var affectedDataGroups = this.dataPanelBindings.Source.Data.Where(x => this.dataPanelBindings.DataGroupDictionary[x] == dataGroup);
+			var dataSetsOfGroup = this.dataPanelBindings.Source.Data.Where(x => this.dataPanelBindings.DataGroupDictionary[x] == dataGroup);
 			var sourceTopology = this.dataPanelBindings.Source.GetTopology(otherGroup);
 			var newCompartments = sourceTopology.ParentCompartments[0].FlattenedTree;
 			var newCompartmentNames = newCompartments.Select(y => y.Name);
 			var affectedDataSets = new List<DataSet>();
-			foreach (var dataGroupItem in affectedDataGroups)
+			foreach (var dataSet in dataSetsOfGroup)
 			{
-				if (dataGroupItem.Data.Any(x => x.Concentrations.Keys.Any(y => !newCompartmentNames.Contains(y) && !double.IsNaN(x.Concentrations[y]))))
+				if (dataSet.Data.Any(x => x.Concentrations.Keys.Any(y => !newCompartmentNames.Contains(y) && !double.IsNaN(x.Concentrations[y]))))
 				{
-					affectedDataSets.Add(dataGroupItem);
+					affectedDataSets.Add(dataSet);
 				}
 			}
 
