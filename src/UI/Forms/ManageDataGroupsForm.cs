@@ -401,7 +401,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 			// check has run.
 			var emptyDataGroups = this.dataPanelBindings.DataGroups.Where(x => !this.dataPanelBindings.DataGroupDictionary.ContainsValue(x));
 
-			if (!this.CheckWhetherDataLossDueToGroupResssignmentsIsAcceptable())
+			if (!this.CheckWhetherDataLossDueToGroupReassignmentsIsAcceptable())
 			{
 				e.Cancel = true;
 				return;
@@ -421,7 +421,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 			this.dataPanelBindings.RemoveHiddenDataFromObservations();
 		}
 
-		private bool CheckWhetherDataLossDueToGroupResssignmentsIsAcceptable()
+		private bool CheckWhetherDataLossDueToGroupReassignmentsIsAcceptable()
 		{
 			var affectedDataSets = new List<DataSet>();
 			foreach (var dataSet in this.dataPanelBindings.Source.Data)
