@@ -90,10 +90,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             {
                 // The result holds the measured size; only its height is used, and the width stays
                 // fixed.
-                var stringWidth = graphics.MeasureString(message, warningTextBox.Font, warningTextBox.Size.Width, StringFormat.GenericDefault);
+                var stringSize = graphics.MeasureString(message, warningTextBox.Font, warningTextBox.Size.Width, StringFormat.GenericDefault);
                 // The height is cut to an integer, so it can fall short of the measured value by
                 // up to one pixel.
-                warningTextBox.Size = new Size(warningTextBox.Size.Width, (int)stringWidth.Height);
+                warningTextBox.Size = new Size(warningTextBox.Size.Width, (int)stringSize.Height);
                 warningTextBox.Text = message;
             }
         }
