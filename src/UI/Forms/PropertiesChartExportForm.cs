@@ -29,7 +29,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         /// The scale is 0.5 * sqrt(2)^value, so trackbar values 0 to 4 give 0.5, about 0.71, 1,
         /// about 1.41 and 2. At value 4 the image is 1200x800; at value 0 it is 300x200.
         /// </summary>
-        private double ExportScale => 0.5 * Math.Pow(Math.Sqrt(2), (double)imageSizeTrackBar.Value);
+        private double ExportScale => 0.5 * Math.Pow(Math.Sqrt(2), imageSizeTrackBar.Value);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PropertiesChartExportForm" /> class.
