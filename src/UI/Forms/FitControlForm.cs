@@ -142,24 +142,23 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
         }
 
         /// <summary>
-        /// Despite its name, this scales a 96-DPI pixel value to the current DPI. For example, 20
-        /// at 144 DPI gives 30.
+        /// Scales a 96-DPI pixel value to the current DPI. For example, 20 at 144 DPI gives 30.
         /// </summary>
-        private int ConvertPixelsToPoints(int pixels)
+        private int ScaleToCurrentDpi(int pixels)
         {
             // At 96 DPI this ratio is 1.0. At 120 DPI it is 1.25. The form scales by DPI, so its
             // current scale dimensions are the DPI (Mono has no DeviceDpi).
-            double pixelsInAnInch = this.CurrentAutoScaleDimensions.Width / 96d;
+            double dpiScale = this.CurrentAutoScaleDimensions.Width / 96d;
 
-            return (int)(Math.Round((double)pixels * pixelsInAnInch));
+            return (int)(Math.Round(pixels * dpiScale));
         }
 
         private void RebuildParentModelControls(DataPanelBindings bindings)
         {
-            int currentTop = this.ConvertPixelsToPoints(18);
-            int currentLeft = this.ConvertPixelsToPoints(12);
-            int scaledRowHeight = this.ConvertPixelsToPoints(20);
-            int scaledHeightMargin = this.ConvertPixelsToPoints(8);
+            int currentTop = this.ScaleToCurrentDpi(18);
+            int currentLeft = this.ScaleToCurrentDpi(12);
+            int scaledRowHeight = this.ScaleToCurrentDpi(20);
+            int scaledHeightMargin = this.ScaleToCurrentDpi(8);
 
 
             // Check states are remembered by the check box Text, so a rebuild keeps the user's
@@ -259,11 +258,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
         private void RebuildDataSetControls(DataPanelBindings bindings)
         {
-            int currentTop = this.ConvertPixelsToPoints(18);
-            int currentLeft = this.ConvertPixelsToPoints(12);
-            int rightMargin = this.ConvertPixelsToPoints(5);
-            int scaledRowHeight = this.ConvertPixelsToPoints(20);
-            int scaledHeightMargin = this.ConvertPixelsToPoints(8);
+            int currentTop = this.ScaleToCurrentDpi(18);
+            int currentLeft = this.ScaleToCurrentDpi(12);
+            int rightMargin = this.ScaleToCurrentDpi(5);
+            int scaledRowHeight = this.ScaleToCurrentDpi(20);
+            int scaledHeightMargin = this.ScaleToCurrentDpi(8);
 
             var previousCheckedFlags = new Dictionary<string, bool>();
 
@@ -399,8 +398,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
             else
             {
                 this.MetaboliteModelWarningLabel.Visible = false;
-                // This line follows the file's own note: the label gets a non-zero Top before it
-                // is shown again.
                 this.MetaboliteModelWarningLabel.Top = 1; // Give this a non-zero offset before showing on the form to try to mitigate race condition with the extra solver group box being removed early due to warning label overlap
                 this.metaboliteModelWarningTooltip.SetToolTip(this.MetaboliteModelWarningLabel, string.Empty);
             }
@@ -412,16 +409,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
                                                                .Where(x => x.Checked)
                                                                .Select(x => this.model.Data[(int)x.Tag]);
             // True only when every checked data set's topology has no parent compartment with
-            // metabolites. Despite the variable name, this is a "parent-only" test.
-            bool areAnyOfTheSelectedDataSetsReferenced = this.model.GetTopologies(selectedDataSetModels).All(x => x.ParentCompartments.All(y => !y.HasMetabolites));
+            // metabolites.
+            bool selectedTopologiesAreParentOnly = this.model.GetTopologies(selectedDataSetModels).All(x => x.ParentCompartments.All(y => !y.HasMetabolites));
 
             this.UpdatePrimaryMetaboliteWarning();
 
-            this.TopologyHasMetabolites = !areAnyOfTheSelectedDataSetsReferenced;
+            this.TopologyHasMetabolites = !selectedTopologiesAreParentOnly;
             // Recomputes NAFTA availability from the data sets that are checked now. Unlike the
             // rebuild, this gives NAFTA only in the Epa and FocusEpa modes, not in the default
             // branch. With nothing checked, All returns true, so NAFTA is enabled in those modes.
-            this.naftaCheckBox.Enabled = areAnyOfTheSelectedDataSetsReferenced &&
+            this.naftaCheckBox.Enabled = selectedTopologiesAreParentOnly &&
                                          ((CAKEConfigurationManager.ApplicationConfiguration.ApplicationMode == KineticsGuidelines.Epa) || (CAKEConfigurationManager.ApplicationConfiguration.ApplicationMode == KineticsGuidelines.FocusEpa));
         }
 

@@ -113,13 +113,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 		{
 			// The previous selection is restored by reference after rebinding. If there is none,
 			// the first item is selected, which assumes at least one group exists.
-			var oldIndex = (DataGroup)this.dataGroupsListBox.SelectedItem;
+			var oldSelection = (DataGroup)this.dataGroupsListBox.SelectedItem;
 
 			this.dataGroupsListBox.DataSource = this.dataPanelBindings.DataGroups;
 
-			if ((oldIndex != null) && this.dataGroupsListBox.Items.Contains(oldIndex))
+			if ((oldSelection != null) && this.dataGroupsListBox.Items.Contains(oldSelection))
 			{
-				this.dataGroupsListBox.SelectedItem = oldIndex;
+				this.dataGroupsListBox.SelectedItem = oldSelection;
 			}
 			else
 			{
@@ -401,7 +401,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 			// check has run.
 			var emptyDataGroups = this.dataPanelBindings.DataGroups.Where(x => !this.dataPanelBindings.DataGroupDictionary.ContainsValue(x));
 
-			if (!this.CheckWhetherDataLossDueToGroupResssignmentsIsAcceptable())
+			if (!this.CheckWhetherDataLossDueToGroupReassignmentsIsAcceptable())
 			{
 				e.Cancel = true;
 				return;
@@ -421,7 +421,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 			this.dataPanelBindings.RemoveHiddenDataFromObservations();
 		}
 
-		private bool CheckWhetherDataLossDueToGroupResssignmentsIsAcceptable()
+		private bool CheckWhetherDataLossDueToGroupReassignmentsIsAcceptable()
 		{
 			var affectedDataSets = new List<DataSet>();
 			foreach (var dataSet in this.dataPanelBindings.Source.Data)
@@ -453,16 +453,16 @@ namespace Com.Norritor.Cake.CakeApp.UI.Forms
 
 			// The data sets of the deleted group are checked against the topology of the first
 			// remaining group.
-			var affectedDataGroups = this.dataPanelBindings.Source.Data.Where(x => this.dataPanelBindings.DataGroupDictionary[x] == dataGroup);
+			var dataSetsOfGroup = this.dataPanelBindings.Source.Data.Where(x => this.dataPanelBindings.DataGroupDictionary[x] == dataGroup);
 			var sourceTopology = this.dataPanelBindings.Source.GetTopology(otherGroup);
 			var newCompartments = sourceTopology.ParentCompartments[0].FlattenedTree;
 			var newCompartmentNames = newCompartments.Select(y => y.Name);
 			var affectedDataSets = new List<DataSet>();
-			foreach (var dataGroupItem in affectedDataGroups)
+			foreach (var dataSet in dataSetsOfGroup)
 			{
-				if (dataGroupItem.Data.Any(x => x.Concentrations.Keys.Any(y => !newCompartmentNames.Contains(y) && !double.IsNaN(x.Concentrations[y]))))
+				if (dataSet.Data.Any(x => x.Concentrations.Keys.Any(y => !newCompartmentNames.Contains(y) && !double.IsNaN(x.Concentrations[y]))))
 				{
-					affectedDataSets.Add(dataGroupItem);
+					affectedDataSets.Add(dataSet);
 				}
 			}
 
