@@ -1,0 +1,4 @@
+namespace Com.Norritor.Cake.CakeApp.Execution
+{
+    public delegate void FitRunnerStepEventHandler(FitRunner source, FitStepIdentifier step);
+}
