@@ -26,8 +26,8 @@ namespace Com.Norritor.Cake.CakeApp.Execution
         public event EventHandler ProcessExited;
         private readonly object lockObject = new object();
         private readonly string initCommands;
-        private readonly string initCommandsPath;
-        private readonly string initCommandsWorkingDirectory;
+        private readonly string rPath;
+        private readonly string workingDirectory;
         private Process process;
         private ProcessStartInfo processStartInfo;
 
@@ -40,8 +40,8 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             this.initCommands = initCommands;
             // Relative paths resolve against the assembly's folder, not the current directory, and
             // an absolute path passes through Combine unchanged.
-            this.initCommandsPath = string.IsNullOrWhiteSpace(path) ? null : Path.GetFullPath(Path.Combine(assemblyLocationDirName, path));
-            this.initCommandsWorkingDirectory = workingDirectory;
+            this.rPath = string.IsNullOrWhiteSpace(path) ? null : Path.GetFullPath(Path.Combine(assemblyLocationDirName, path));
+            this.workingDirectory = workingDirectory;
             this.rLibsDirectory = string.IsNullOrWhiteSpace(rUserLibDir) ? null : Path.GetFullPath(Path.Combine(assemblyLocationDirName, rUserLibDir));
 
             // The process is launched and the init commands sent during construction, so a bad
@@ -72,9 +72,9 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                 return;
             }
 
-            // When initCommandsPath is null, the file name becomes "/Rterm.exe" and the process
+            // When rPath is null, the file name becomes "/Rterm.exe" and the process
             // start fails.
-            this.processStartInfo = new ProcessStartInfo(this.initCommandsPath + "/Rterm.exe")
+            this.processStartInfo = new ProcessStartInfo(this.rPath + "/Rterm.exe")
                                     {
                                         Arguments = "--vanilla --slave",
                                         UseShellExecute = false,
@@ -83,7 +83,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                                         RedirectStandardError = true,
                                         RedirectStandardInput = true,
                                         RedirectStandardOutput = true,
-                                        WorkingDirectory = this.initCommandsWorkingDirectory
+                                        WorkingDirectory = this.workingDirectory
                                     };
             if (!string.IsNullOrWhiteSpace(this.rLibsDirectory))
             {
