@@ -72,9 +72,9 @@ namespace Com.Norritor.Cake.CakeApp.Execution
         protected override void ApplyInitialValues(int stepNumber)
         {
             // remove the implicit flow fractions from the initial values dictionary
-            foreach (var insert in rootCompartment.FlattenedTree.SelectMany(x => x.ImplicitFlowFractionsMap.Keys).Distinct())
-                if (InitialValues.ContainsKey(insert))
-                    InitialValues.Remove(insert);
+            foreach (var implicitFlowFraction in rootCompartment.FlattenedTree.SelectMany(x => x.ImplicitFlowFractionsMap.Keys).Distinct())
+                if (InitialValues.ContainsKey(implicitFlowFraction))
+                    InitialValues.Remove(implicitFlowFraction);
             // Implicit flow fractions are removed before the base class applies values, so they
             // are never set as initial values.
             base.ApplyInitialValues(stepNumber);
