@@ -658,9 +658,8 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             }
             else
             {
-                double value = double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult2) ? parseResult2 : double.NaN;
-
-                Results.DataResults[fields[0]].Dt50K2 = value;
+                Results.DataResults[fields[0]].Dt50K2 =
+                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult) ? parseResult : double.NaN;
             }
         }
 
@@ -800,8 +799,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
                 if (fields.Length == 2)
                 {
-                    double value = double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
-                    Results.IoreRepresentativeHalfLife = value;
+                    Results.IoreRepresentativeHalfLife = double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
                 }
             }
 
@@ -811,8 +809,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
                 if (fields.Length == 2)
                 {
-                    double value = double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
-                    Results.FomcRepresentativeHalfLife = value;
+                    Results.FomcRepresentativeHalfLife = double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
                 }
             }
 
@@ -923,9 +920,8 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
             for (int i = 1; i < fields.Length; i++)
             {
-                double value = double.TryParse(fields[i], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
-
-                Results.ParamCorrelations[fields[0]][headers[i]] = value;
+                Results.ParamCorrelations[fields[0]][headers[i]] =
+                    double.TryParse(fields[i], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
             }
         }
 
