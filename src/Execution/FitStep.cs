@@ -673,9 +673,9 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             if (fields[0] == "all")
             {
                 Results.ObservedPredictedR2 =
-                    double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult) ? parseResult : double.NaN;
+                    double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedR2) ? parsedR2 : double.NaN;
                 Results.ModelEfficiency =
-                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult2) ? parseResult2 : double.NaN;
+                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedEfficiency) ? parsedEfficiency : double.NaN;
             }
             else
             {
@@ -685,9 +685,9 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                 }
 
                 Results.DataResults[fields[0]].ObservedPredictedR2 =
-                    double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult3) ? parseResult3 : double.NaN;
+                    double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedR2) ? parsedR2 : double.NaN;
                 Results.DataResults[fields[0]].ModelEfficiency =
-                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult4) ? parseResult4 : double.NaN;
+                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedEfficiency) ? parsedEfficiency : double.NaN;
             }
         }
 
@@ -789,7 +789,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                         fields[3],
                         NumberStyles.Any,
                         CultureInfo.InvariantCulture,
-                        out double parseDataset) ? parseDataset : double.NaN;
+                        out double parsedError) ? parsedError : double.NaN;
                 }
             }
 
@@ -1002,13 +1002,13 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                     if (fields.Length > 8)
                     {
                         double lower90CI =
-                            double.TryParse(fields[5], NumberStyles.Any, CultureInfo.InvariantCulture, out double parse90ConfidenceInterval) ? parse90ConfidenceInterval : double.NaN;
+                            double.TryParse(fields[5], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedLower90) ? parsedLower90 : double.NaN;
                         double upper90CI =
-                            double.TryParse(fields[6], NumberStyles.Any, CultureInfo.InvariantCulture, out double parse90ConfidenceInterval1) ? parse90ConfidenceInterval1 : double.NaN;
+                            double.TryParse(fields[6], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedUpper90) ? parsedUpper90 : double.NaN;
                         double lower95CI =
-                            double.TryParse(fields[7], NumberStyles.Any, CultureInfo.InvariantCulture, out double parse95ConfidenceInterval) ? parse95ConfidenceInterval : double.NaN;
+                            double.TryParse(fields[7], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedLower95) ? parsedLower95 : double.NaN;
                         double upper95CI =
-                            double.TryParse(fields[8], NumberStyles.Any, CultureInfo.InvariantCulture, out double parse95ConfidenceInterval1) ? parse95ConfidenceInterval1 : double.NaN;
+                            double.TryParse(fields[8], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedUpper95) ? parsedUpper95 : double.NaN;
 
                         Results.FittedLower90CI.Add(fields[0], lower90CI);
                         Results.FittedUpper90CI.Add(fields[0], upper90CI);
