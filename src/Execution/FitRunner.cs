@@ -204,16 +204,16 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                             // onto a limit strictly inside it: a lower limit of 1 with an estimate
                             // of 0.9999999 gives 1 plus the six-figure epsilon at 1.
                             if (lowerLimit != null
-                                && MoreMath.RoundToSignificantFigures(estimatedBreakPoint, 6) <=
-                                    MoreMath.RoundToSignificantFigures(lowerLimit.Value, 6))
+                                && MoreMath.RoundToSignificantFigures(estimatedBreakPoint, ModelToR.BoundMarginSignificantFigures) <=
+                                    MoreMath.RoundToSignificantFigures(lowerLimit.Value, ModelToR.BoundMarginSignificantFigures))
                             {
-                                estimatedBreakPoint = lowerLimit.Value + MoreMath.GetEpsilonAtSignificantFigures(lowerLimit.Value, 6);
+                                estimatedBreakPoint = lowerLimit.Value + MoreMath.GetEpsilonAtSignificantFigures(lowerLimit.Value, ModelToR.BoundMarginSignificantFigures);
                             }
                             else if (upperLimit != null
-                                && MoreMath.RoundToSignificantFigures(estimatedBreakPoint, 6) >=
-                                    MoreMath.RoundToSignificantFigures(upperLimit.Value, 6))
+                                && MoreMath.RoundToSignificantFigures(estimatedBreakPoint, ModelToR.BoundMarginSignificantFigures) >=
+                                    MoreMath.RoundToSignificantFigures(upperLimit.Value, ModelToR.BoundMarginSignificantFigures))
                             {
-                                estimatedBreakPoint = upperLimit.Value - MoreMath.GetEpsilonAtSignificantFigures(upperLimit.Value, 6);
+                                estimatedBreakPoint = upperLimit.Value - MoreMath.GetEpsilonAtSignificantFigures(upperLimit.Value, ModelToR.BoundMarginSignificantFigures);
                             }
                             compartmentToRun.Model.Parameters[ModelParameterNames.tb].InitialValue = estimatedBreakPoint;
                         }
@@ -228,16 +228,16 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                         if (!double.IsNaN(estimatedN))
                         {
                             if (lowerLimit != null
-                                && MoreMath.RoundToSignificantFigures(estimatedN, 6) <=
-                                    MoreMath.RoundToSignificantFigures(lowerLimit.Value, 6))
+                                && MoreMath.RoundToSignificantFigures(estimatedN, ModelToR.BoundMarginSignificantFigures) <=
+                                    MoreMath.RoundToSignificantFigures(lowerLimit.Value, ModelToR.BoundMarginSignificantFigures))
                             {
-                                estimatedN = lowerLimit.Value + MoreMath.GetEpsilonAtSignificantFigures(lowerLimit.Value, 6);
+                                estimatedN = lowerLimit.Value + MoreMath.GetEpsilonAtSignificantFigures(lowerLimit.Value, ModelToR.BoundMarginSignificantFigures);
                             }
                             else if (upperLimit != null
-                                && MoreMath.RoundToSignificantFigures(estimatedN, 6) >=
-                                    MoreMath.RoundToSignificantFigures(upperLimit.Value, 6))
+                                && MoreMath.RoundToSignificantFigures(estimatedN, ModelToR.BoundMarginSignificantFigures) >=
+                                    MoreMath.RoundToSignificantFigures(upperLimit.Value, ModelToR.BoundMarginSignificantFigures))
                             {
-                                estimatedN = upperLimit.Value - MoreMath.GetEpsilonAtSignificantFigures(upperLimit.Value, 6);
+                                estimatedN = upperLimit.Value - MoreMath.GetEpsilonAtSignificantFigures(upperLimit.Value, ModelToR.BoundMarginSignificantFigures);
                             }
                             compartmentToRun.Model.Parameters[ModelParameterNames.N].InitialValue = estimatedN;
                         }
