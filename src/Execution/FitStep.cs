@@ -556,7 +556,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             parseTables.Clear();
             parseTables.Add(new ParseTable(ParseDecayTimes, OutputDisappearanceTimesStart, null, 3));
             parseTables.Add(new ParseTable(ParseHalfLife, OutputHalfLivesStart, null, 2));
-            parseTables.Add(new ParseTable(ParseModelFit, "<PLOT MODEL START>", "<PLOT MODEL END>", 2));
+            parseTables.Add(new ParseTable(ParseModelFit, ModelToR.PLOT_MODEL_START, ModelToR.PLOT_MODEL_END, 2));
             parseTables.Add(new ParseTable(ParseChi2, OutputChi2Start, null, 3));
             parseTables.Add(new ParseTable(ParseCorrelation, OutputParameterCorrelationStart, null, 3));
             parseTables.Add(new ParseTable(ParseFitToData, OutputFitDataStart, null, 6));
