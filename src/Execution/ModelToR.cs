@@ -699,15 +699,13 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
             // The commands run inside try(), so an R error is printed as text and does not stop
             // the session; quotes in the messages are not escaped.
-            var result = fnName + @"<-function(){" + "\n" +            // local functions
+            return fnName + @"<-function(){" + "\n" +            // local functions
                 (string.IsNullOrEmpty(startMessage) ? string.Empty : @" cat('" + startMessage + @"\n')" + "\n") +
                 @" tres<-try({" + "\n" +                 // estimation
                 commands + "})\n" +
                 @" if ( inherits(tres, 'try-error') ) { cat('Error in fit code:', encodeString(tres), '\n'); }" + "\n" +
                 (string.IsNullOrEmpty(endMessage) ? string.Empty : @" cat('" + endMessage + @"\n')" + "\n") +
                 "}\n";
-
-            return result;
         }
         #endregion
 
