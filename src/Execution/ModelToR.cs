@@ -306,7 +306,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             {
                 case ModelType.SFO:
                     {
-                        var value = parsingDelegate(nodeModels["k"]);
+                        var value = parsingDelegate(nodeModels[ModelParameterNames.k]);
                         if (!string.IsNullOrEmpty(value))
                         {
                             // Names follow the pattern k_<compartment>, e.g. k_P=0.1,; IORE's N
@@ -319,12 +319,12 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
                 case ModelType.IORE:
                     {
-                        var value = parsingDelegate(nodeModels["k"]);
+                        var value = parsingDelegate(nodeModels[ModelParameterNames.k]);
                         if (!string.IsNullOrEmpty(value))
                         {
                             result += "k_" + node.Name + "=" + value + ",";
                         }
-                        value = parsingDelegate(nodeModels["N"]);
+                        value = parsingDelegate(nodeModels[ModelParameterNames.N]);
                         if (!string.IsNullOrEmpty(value))
                         {
                             result += "N=" + value + ",";
@@ -334,17 +334,17 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
                 case ModelType.DFOP:
                     {
-                        var value = parsingDelegate(nodeModels["k1"]);
+                        var value = parsingDelegate(nodeModels[ModelParameterNames.k1]);
                         if (!string.IsNullOrEmpty(value))
                         {
                             result += "k1_" + node.Name + "=" + value + ",";
                         }
-                        value = parsingDelegate(nodeModels["k2"]);
+                        value = parsingDelegate(nodeModels[ModelParameterNames.k2]);
                         if (!string.IsNullOrEmpty(value))
                         {
                             result += "k2_" + node.Name + "=" + value + ",";
                         }
-                        value = parsingDelegate(nodeModels["g"]);
+                        value = parsingDelegate(nodeModels[ModelParameterNames.g]);
                         if (!string.IsNullOrEmpty(value))
                         {
                             result += "g_" + node.Name + "=" + value + ",";
@@ -357,7 +357,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                     // belongs to state.ini.
                     foreach (var modelParamKey in nodeModels.Keys)
                     {
-                        if (modelParamKey != "M0")
+                        if (modelParamKey != ModelParameterNames.M0)
                         {
                             var value = parsingDelegate(nodeModels[modelParamKey]);
                             if (!string.IsNullOrEmpty(value))
