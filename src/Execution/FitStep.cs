@@ -556,7 +556,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             parseTables.Clear();
             parseTables.Add(new ParseTable(ParseDecayTimes, OutputDisappearanceTimesStart, null, 3));
             parseTables.Add(new ParseTable(ParseHalfLife, OutputHalfLivesStart, null, 2));
-            parseTables.Add(new ParseTable(ParseModelFit, "<PLOT MODEL START>", "<PLOT MODEL END>", 2));
+            parseTables.Add(new ParseTable(ParseModelFit, ModelToR.PLOT_MODEL_START, ModelToR.PLOT_MODEL_END, 2));
             parseTables.Add(new ParseTable(ParseChi2, OutputChi2Start, null, 3));
             parseTables.Add(new ParseTable(ParseCorrelation, OutputParameterCorrelationStart, null, 3));
             parseTables.Add(new ParseTable(ParseFitToData, OutputFitDataStart, null, 6));
@@ -658,9 +658,8 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             }
             else
             {
-                double value = double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult2) ? parseResult2 : double.NaN;
-
-                Results.DataResults[fields[0]].Dt50K2 = value;
+                Results.DataResults[fields[0]].Dt50K2 =
+                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult) ? parseResult : double.NaN;
             }
         }
 
@@ -674,9 +673,9 @@ namespace Com.Norritor.Cake.CakeApp.Execution
             if (fields[0] == "all")
             {
                 Results.ObservedPredictedR2 =
-                    double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult) ? parseResult : double.NaN;
+                    double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedR2) ? parsedR2 : double.NaN;
                 Results.ModelEfficiency =
-                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult2) ? parseResult2 : double.NaN;
+                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedEfficiency) ? parsedEfficiency : double.NaN;
             }
             else
             {
@@ -686,9 +685,9 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                 }
 
                 Results.DataResults[fields[0]].ObservedPredictedR2 =
-                    double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult3) ? parseResult3 : double.NaN;
+                    double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedR2) ? parsedR2 : double.NaN;
                 Results.DataResults[fields[0]].ModelEfficiency =
-                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parseResult4) ? parseResult4 : double.NaN;
+                    double.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedEfficiency) ? parsedEfficiency : double.NaN;
             }
         }
 
@@ -790,7 +789,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                         fields[3],
                         NumberStyles.Any,
                         CultureInfo.InvariantCulture,
-                        out double parseDataset) ? parseDataset : double.NaN;
+                        out double parsedError) ? parsedError : double.NaN;
                 }
             }
 
@@ -800,8 +799,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
                 if (fields.Length == 2)
                 {
-                    double value = double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
-                    Results.IoreRepresentativeHalfLife = value;
+                    Results.IoreRepresentativeHalfLife = double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
                 }
             }
 
@@ -811,8 +809,7 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
                 if (fields.Length == 2)
                 {
-                    double value = double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
-                    Results.FomcRepresentativeHalfLife = value;
+                    Results.FomcRepresentativeHalfLife = double.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
                 }
             }
 
@@ -923,9 +920,8 @@ namespace Com.Norritor.Cake.CakeApp.Execution
 
             for (int i = 1; i < fields.Length; i++)
             {
-                double value = double.TryParse(fields[i], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
-
-                Results.ParamCorrelations[fields[0]][headers[i]] = value;
+                Results.ParamCorrelations[fields[0]][headers[i]] =
+                    double.TryParse(fields[i], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedValue) ? parsedValue : double.NaN;
             }
         }
 
@@ -1006,13 +1002,13 @@ namespace Com.Norritor.Cake.CakeApp.Execution
                     if (fields.Length > 8)
                     {
                         double lower90CI =
-                            double.TryParse(fields[5], NumberStyles.Any, CultureInfo.InvariantCulture, out double parse90ConfidenceInterval) ? parse90ConfidenceInterval : double.NaN;
+                            double.TryParse(fields[5], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedLower90) ? parsedLower90 : double.NaN;
                         double upper90CI =
-                            double.TryParse(fields[6], NumberStyles.Any, CultureInfo.InvariantCulture, out double parse90ConfidenceInterval1) ? parse90ConfidenceInterval1 : double.NaN;
+                            double.TryParse(fields[6], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedUpper90) ? parsedUpper90 : double.NaN;
                         double lower95CI =
-                            double.TryParse(fields[7], NumberStyles.Any, CultureInfo.InvariantCulture, out double parse95ConfidenceInterval) ? parse95ConfidenceInterval : double.NaN;
+                            double.TryParse(fields[7], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedLower95) ? parsedLower95 : double.NaN;
                         double upper95CI =
-                            double.TryParse(fields[8], NumberStyles.Any, CultureInfo.InvariantCulture, out double parse95ConfidenceInterval1) ? parse95ConfidenceInterval1 : double.NaN;
+                            double.TryParse(fields[8], NumberStyles.Any, CultureInfo.InvariantCulture, out double parsedUpper95) ? parsedUpper95 : double.NaN;
 
                         Results.FittedLower90CI.Add(fields[0], lower90CI);
                         Results.FittedUpper90CI.Add(fields[0], upper90CI);
