@@ -47,9 +47,9 @@ namespace Com.Norritor.Cake.CakeApp.Model
             {
                 // Sorts the list returned by Names in place; whether that touches shared state
                 // depends on Names returning a fresh list.
-                var exportedNames = ParentCompartments[0].Names;
-                exportedNames.Sort(Compartment.NameSortComparer);
-                return exportedNames;
+                var names = ParentCompartments[0].Names;
+                names.Sort(Compartment.NameSortComparer);
+                return names;
             }
         }
 
