@@ -19,9 +19,9 @@ namespace Com.Norritor.Cake.CakeApp.Model
 
             // OrderBy is a stable sort, so compartments the comparer ranks as equal keep their
             // relative order.
-            var sortedAttributes = list.OrderBy(m => m.Name, parentThenAlphabeticallyComparer).ToList();
+            var sortedCompartments = list.OrderBy(m => m.Name, parentThenAlphabeticallyComparer).ToList();
             list.Clear();
-            list.AddRange(sortedAttributes);
+            list.AddRange(sortedCompartments);
         }
 
         public bool Exists(Predicate<Compartment> match)
