@@ -172,9 +172,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
                 extendedString = string.Empty;
             }
 
-            var result = $"{parameterShortName}: {initValuestring}{Environment.NewLine}σ: {sigmaString}{extendedString}";
-
-            return result;
+            return $"{parameterShortName}: {initValuestring}{Environment.NewLine}σ: {sigmaString}{extendedString}";
         }
     }
 }

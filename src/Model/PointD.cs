@@ -75,8 +75,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
         public object Read(string msg)
         {
             var list = msg.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(IoUtils.ReadNumber);
-            var p = new PointD(list.ElementAt(0), list.ElementAt(1));
-            return p;
+            return new PointD(list.ElementAt(0), list.ElementAt(1));
         }
     }
 }
