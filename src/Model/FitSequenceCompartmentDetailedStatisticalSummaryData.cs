@@ -67,7 +67,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
         public IEnumerable<string> ExportColumn { get; }
         public string InitialValueData { get; }
 
-        public (string RateParamter1, string RateParameter2, string RateParameter3) RateParametersData { get; private set; }
+        public (string RateParameter1, string RateParameter2, string RateParameter3) RateParametersData { get; private set; }
 
         public string CakeOutputLocation => string.Empty;
         public string VisualFit => string.Empty;
