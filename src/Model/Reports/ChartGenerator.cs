@@ -39,8 +39,8 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             stream.Position = 0;
             // Treats the chart's pixel size as thousandths of an inch and scales it to 95%, then
             // to twips. For example, a width of 3000 gives 3 * 0.95 * 1440 = 4104 twips.
-            int widthTwips = (int) ((c.Chart.Width / 1000f) * 0.95 * 1440);
-            int heightTwips = (int) ((c.Chart.Height / 1000f) * 0.95 * 1440);
+            int widthTwips = (int) ((c.Chart.Width / 1000f) * 0.95 * TwipsPerInch);
+            int heightTwips = (int) ((c.Chart.Height / 1000f) * 0.95 * TwipsPerInch);
             return ImageGenerator.GetImageRtf(stream, widthTwips, heightTwips);
         }
 

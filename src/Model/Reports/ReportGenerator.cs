@@ -237,7 +237,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
         {
             // Converts centimetres to twips, rounding up so a margin is never narrower than asked.
             // 21 cm gives 11907 and 29.7 cm gives 16839.9, which rounds up to 16840.
-            Func<float, int> ToTwips = x => (int)Math.Ceiling(567f * x); // From http://www.biblioscape.com/rtf15_spec.htm. 567 twips is 1cm.
+            Func<float, int> ToTwips = x => (int)Math.Ceiling(ChartGenerator.TwipsPerCm * x); // From http://www.biblioscape.com/rtf15_spec.htm. 567 twips is 1cm.
 
             // We're going to assume that if the paper size is A4, then the printer's hard and soft margins are such that
             // we have access to a printable area, even though those are based on the printer and not the paper size.
