@@ -251,8 +251,8 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             // right, 1441 top and 2807 bottom.
             RectangleF hardMargin = new RectangleF(3.17f, 2.54f, 1.95f, 4.95f);
 
-            return @"\paperw" + ToTwips(21f) + @"\paperh" + ToTwips(29.7f) + @"\margl" + ToTwips((float)hardMargin.Left) + @"\margr" + ToTwips((float)hardMargin.Width) + @"\margt" +
-                   ToTwips((float)hardMargin.Top) + @"\margb" + ToTwips((float)hardMargin.Height) + " ";
+            return @"\paperw" + ToTwips(21f) + @"\paperh" + ToTwips(29.7f) + @"\margl" + ToTwips(hardMargin.Left) + @"\margr" + ToTwips(hardMargin.Width) + @"\margt" +
+                   ToTwips(hardMargin.Top) + @"\margb" + ToTwips(hardMargin.Height) + " ";
         }
 
         private static string EstimatedValueFormatter(EstimatedValue estimatedValue, bool withConfidenceIntervals, CultureInfo locale)
