@@ -82,7 +82,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             FitChart fitChart = new FitChart(model, GetChartObject(), compartments, FitChartMode.ObservedAndFit, curves)
                 { Chart = { Width = width, Height = height } };
 
-            FitCurveModel fitCurver = new FitCurveModel(results);
+            FitCurveModel fitCurveModel = new FitCurveModel(results);
 
             List<string> compartmentsTooBigToBePlotted = new List<string>();
 
@@ -92,7 +92,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                 fitChart.SetSeries(compartment, 1, results.GetFit(compartment));
                 foreach (FitMetCurve c in curves)
                 {
-                    (List<PointD> data, bool tooBigToBePlotted) = fitCurver.GetFitMetCurve(compartment, c, showLegend);
+                    (List<PointD> data, bool tooBigToBePlotted) = fitCurveModel.GetFitMetCurve(compartment, c, showLegend);
                     fitChart.SetMetCurve(c, data);
                     if (tooBigToBePlotted)
                     {
