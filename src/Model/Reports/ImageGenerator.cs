@@ -42,9 +42,8 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
         public static string GetImageRtf(MemoryStream stream, int width, int height)
         {
             stream.Position = 0;
-            // ToArray copies the whole buffer whatever the position; the name notwithstanding,
-            // this is every byte of the metafile.
-            byte[] header = stream.ToArray();
+            // ToArray copies the whole buffer whatever the position: every byte of the metafile.
+            byte[] metafileBytes = stream.ToArray();
 
             StringBuilder imageRtf = new StringBuilder();
 
@@ -55,11 +54,11 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             //		1 inch = 1440 twips.
             imageRtf.Append("{" + @"\pict\emfblip" + @"\picw" + 15240 + @"\pich" + 10160 + @"\picwgoal" + width + @"\pichgoal" + height + " ");
 
-            for (int i = 0; i < header.Length; i++)
+            for (int i = 0; i < metafileBytes.Length; i++)
             {
                 // Each byte becomes two hex digits, so the output grows to about twice the
                 // metafile size.
-                imageRtf.Append(header[i].ToString("X2"));
+                imageRtf.Append(metafileBytes[i].ToString("X2"));
                 // A line break every 1024 bytes (2048 hex characters) keeps lines short; RTF
                 // readers ignore the line breaks inside hex picture data.
                 if (i % 1024 == 1023)
