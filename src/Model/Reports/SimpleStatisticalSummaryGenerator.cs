@@ -82,7 +82,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             MainDocumentPart mainPart,
             string timeUnits)
         {
-            List<List<string>> statsColumns = summaryData.Select(x => x.ExportRow).ToList();
+            List<List<string>> statsRows = summaryData.Select(x => x.ExportRow).ToList();
 
             Table table = OpenXmlDocumentBuildingHelper.StartNewFormattedTable();
 
@@ -92,7 +92,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
 
             table.AppendRowToTable(headersAndWidths.Keys, bold: true, widths: headersAndWidths.Values);
 
-            foreach (var row in statsColumns)
+            foreach (var row in statsRows)
             {
                 table.AppendRowToTable(row, bold: false, widths: headersAndWidths.Values);
             }
