@@ -193,11 +193,11 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                     for (int i = 0; i < FitsPerPage; i++)
                     {
                         // The rate parameter header spans several rows, merged vertically.
-                        TableCell cell1 = OpenXmlDocumentBuildingHelper.BuildTextTableCell(header, bold: true, width: NarrowCellWidth);
+                        TableCell cell = OpenXmlDocumentBuildingHelper.BuildTextTableCell(header, bold: true, width: NarrowCellWidth);
                         // Only the first row starts the vertical merge; the rest continue it, so
                         // the header shows once across FitsPerPage rows.
-                        OpenXmlDocumentBuildingHelper.MergeCellVertically(cell1, i == 0);
-                        table.AppendChild(new TableRow(cell1));
+                        OpenXmlDocumentBuildingHelper.MergeCellVertically(cell, i == 0);
+                        table.AppendChild(new TableRow(cell));
                     }
                 }
                 else
