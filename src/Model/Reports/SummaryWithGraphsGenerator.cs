@@ -112,7 +112,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                 }
                 
                 Table statsTable = StartNewStatsTable(compartment == "Parent", timeUnits);
-                bool yields = false;
+                bool anyMissing = false;
                 // The last page may hold fewer than FitsPerPage columns. For example, 3 fits give
                 // pages of 2 and 1.
                 for (int column = 0; column < FitsPerPage && fit + column < cellLines.Count; column++)
@@ -120,7 +120,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                     statsTable.AppendStringColumnToTable(cellLines.ElementAt(fit + column), WideCellWidth, mergeTableHeader);
                     // Set when any fit on this page lacks the compartment, which adds the dagger
                     // note below this page's charts.
-                    yields |= summaryData.ElementAt(fit + column).CompartmentMissingFromFitResults;
+                    anyMissing |= summaryData.ElementAt(fit + column).CompartmentMissingFromFitResults;
                 }
                 mainPart.Document.Body.AppendChild(statsTable);
 
@@ -139,7 +139,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                                                                                                WideCellWidth, mainPart));
                 }
                 mainPart.Document.Body.AppendChild(chartsTable);
-                if (yields)
+                if (anyMissing)
                 {
                     Paragraph noteOnDagger = new Paragraph(new Run(new Text("Note: some exported fits did not complete successfully. " +
                                                                             "These are indicated by a \"†\".")));
