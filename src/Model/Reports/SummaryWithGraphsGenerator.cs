@@ -141,8 +141,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                 mainPart.Document.Body.AppendChild(chartsTable);
                 if (anyMissing)
                 {
-                    Paragraph noteOnDagger = new Paragraph(new Run(new Text("Note: some exported fits did not complete successfully. " +
-                                                                            "These are indicated by a \"†\".")));
+                    Paragraph noteOnDagger = new Paragraph(new Run(new Text(FitSummaryExportConstants.FitFailedWarningText)));
                     mainPart.Document.Body.AppendChild(noteOnDagger);
                 }
             }
