@@ -87,8 +87,8 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             System.Diagnostics.Process.Start(fileName);
             if (anyTooBig)
             {
-                MessageBox.Show("Some of the selected fits could not be charted.\nTheir charts will be missing from the export." +
-                                "", "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("Some of the selected fits could not be charted.\nTheir charts will be missing from the export.",
+                                "CAKE", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
