@@ -40,6 +40,6 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
         /// <summary>
         /// "Predicted Curve Data" sheet: the first modelled value of each fit.
         /// </summary>
-        public static readonly string[] PredictedDataValueValueStartingCells = { "B3", "D3", "F3" };
+        public static readonly string[] PredictedDataValueStartingCells = { "B3", "D3", "F3" };
     }
 }

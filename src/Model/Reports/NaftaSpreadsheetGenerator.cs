@@ -463,7 +463,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             {
                 ExcelRange timeColumnStartingCell = sheet.Cells[NaftaSpreadsheetConstants.PredictedDataTimeStartingCells[i]];
                 ExcelRange valueColumnStartingCell =
-                    sheet.Cells[NaftaSpreadsheetConstants.PredictedDataValueValueStartingCells[i]];
+                    sheet.Cells[NaftaSpreadsheetConstants.PredictedDataValueStartingCells[i]];
                 ExcelRange resultsNameStartingCell =
                     sheet.Cells[NaftaSpreadsheetConstants.PredictedSheetResultsNames[i]];
                 if (i < resultsForSpreadsheet.Count)
