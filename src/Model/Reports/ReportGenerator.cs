@@ -336,12 +336,12 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
 
             // Distinct pairs of compartment name and export name, ordered with Parent first and
             // then alphabetically, the same order used by every other per-compartment table.
-            var model = results.DataResults.Values.Select(o => Tuple.Create(o.Name, o.ExportName)).Distinct().OrderBy(x => x.Item1, CompartmentNameComparer);
+            var compartmentNames = results.DataResults.Values.Select(o => Tuple.Create(o.Name, o.ExportName)).Distinct().OrderBy(x => x.Item1, CompartmentNameComparer);
 
-            if (model.Any())
+            if (compartmentNames.Any())
             {
                 reportStringBuilder.AppendLine("{" + StringFormatter.StyleText(4) + "Reference Table:\\par}");
-                reportStringBuilder.Append(TableGenerator.MakeTable(model.ToList(), new[] { "Compartment", "Name" }, kvp => @"\ql " + StringFormatter.EscapeRtf(kvp.Item1) + @"\cell\qr " + StringFormatter.EscapeRtf(kvp.Item2) + @"\cell", new[] { 1843, 4800 }));
+                reportStringBuilder.Append(TableGenerator.MakeTable(compartmentNames.ToList(), new[] { "Compartment", "Name" }, kvp => @"\ql " + StringFormatter.EscapeRtf(kvp.Item1) + @"\cell\qr " + StringFormatter.EscapeRtf(kvp.Item2) + @"\cell", new[] { 1843, 4800 }));
             }
         }
 
