@@ -753,31 +753,31 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
 
             bool isParentFomcFit = false;
 
-            foreach (var kvp in results.DataResults.Keys.OrderBy(x => x, CompartmentNameComparer))
+            foreach (var compartmentName in results.DataResults.Keys.OrderBy(x => x, CompartmentNameComparer))
             {
-                List<double?> distKvp = new List<double?>();
+                List<double?> decayTimes = new List<double?>();
 
-                CompartmentResults compartmentResults = results.DataResults[kvp];
-                distKvp.Add(compartmentResults.Dt50);
-                distKvp.Add(compartmentResults.Dt90);
+                CompartmentResults compartmentResults = results.DataResults[compartmentName];
+                decayTimes.Add(compartmentResults.Dt50);
+                decayTimes.Add(compartmentResults.Dt90);
 
                 if (includesK1andK2HalfLives)
                 {
-                    distKvp.Add(double.IsNaN(compartmentResults.Dt50K1) ? null : (double?)compartmentResults.Dt50K1);
-                    distKvp.Add(double.IsNaN(compartmentResults.Dt50K2) ? null : (double?)compartmentResults.Dt50K2);
+                    decayTimes.Add(double.IsNaN(compartmentResults.Dt50K1) ? null : (double?)compartmentResults.Dt50K1);
+                    decayTimes.Add(double.IsNaN(compartmentResults.Dt50K2) ? null : (double?)compartmentResults.Dt50K2);
                 }
                 if (!double.IsNaN(results.IoreRepresentativeHalfLife))
                 {
                     double? tIore = null;
-                    if (kvp.Equals("Parent", StringComparison.InvariantCulture))
+                    if (compartmentName.Equals("Parent", StringComparison.InvariantCulture))
                         tIore = results.IoreRepresentativeHalfLife;
-                    distKvp.Add(tIore);
+                    decayTimes.Add(tIore);
                 }
 
                 if (!double.IsNaN(results.FomcRepresentativeHalfLife))
                 {
                     double? dt90Fomc = null;
-                    if (kvp.Equals("Parent", StringComparison.InvariantCulture))
+                    if (compartmentName.Equals("Parent", StringComparison.InvariantCulture))
                     {
                         dt90Fomc = results.FomcRepresentativeHalfLife;
                     }
@@ -788,10 +788,10 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                         // cells.
                         isParentFomcFit = true;
                     }
-                    distKvp.Add(dt90Fomc);
+                    decayTimes.Add(dt90Fomc);
                 }
 
-                decayKvps.Add(kvp, distKvp);
+                decayKvps.Add(compartmentName, decayTimes);
             }
 
             rtfStringBuilder.AppendLine("{" + StringFormatter.StyleText(4) + "Decay Times:" + @"\par}");
