@@ -25,7 +25,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.TopologyImage
         private const string B1String = "B1";
         private const string B2String = "B2";
         private const string C1String = "C1";
-        public static readonly int SinkDiameter = Convert.ToInt32(CompartmentSeparation);
+        public static readonly int SinkDiameter = CompartmentSeparation;
         /// <summary>
         /// Three columns of compartments with four gaps plus room for a sink: 4*300 + 3*600 + 300 =
         /// 3300 wide.
@@ -213,7 +213,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.TopologyImage
                     offsetY = endAnchorOffset;
                     break;
                 case 1:
-                    offsetX = Convert.ToInt32(CompartmentSeparation);
+                    offsetX = CompartmentSeparation;
                     offsetY = -endAnchorOffset;
                     break;
                 case 2:
@@ -222,14 +222,14 @@ namespace Com.Norritor.Cake.CakeApp.Model.TopologyImage
                     break;
                 case 3:
                     offsetX = CompartmentDiameter + endAnchorOffset;
-                    offsetY = Convert.ToInt32(CompartmentSeparation);
+                    offsetY = CompartmentSeparation;
                     break;
                 case 4:
                     offsetX = CompartmentDiameter - endAnchorOffset;
                     offsetY = CompartmentDiameter - endAnchorOffset;
                     break;
                 case 5:
-                    offsetX = Convert.ToInt32(CompartmentSeparation);
+                    offsetX = CompartmentSeparation;
                     offsetY = CompartmentDiameter + endAnchorOffset;
                     break;
                 case 6:
@@ -238,7 +238,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.TopologyImage
                     break;
                 case 7:
                     offsetX = -endAnchorOffset;
-                    offsetY = Convert.ToInt32(CompartmentSeparation);
+                    offsetY = CompartmentSeparation;
                     break;
                 default:
                     throw new ArgumentException(string.Format("Expected {0} to be an integer (0-7), got {1}.", "anchor", anchor));
