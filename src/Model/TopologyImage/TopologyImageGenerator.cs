@@ -252,11 +252,11 @@ namespace Com.Norritor.Cake.CakeApp.Model.TopologyImage
 	    /// </summary>
 	    private static IEnumerable<IDrawableCompartment> AddMissingCompartmentsAsDisabled(this IEnumerable<IDrawableCompartment> compartments)
 	    {
-		    var compartmentList = compartments.Select(x => x.Name);
+		    var compartmentNames = compartments.Select(x => x.Name);
 		    var missingCompartments = new List<Compartment>();
 		    foreach (var compartmentName in CompartmentLocations.Keys)
 		    {
-			    if (!compartmentList.Contains(compartmentName))
+			    if (!compartmentNames.Contains(compartmentName))
 			    {
 				    var compartment = new Compartment(compartmentName,
 					    new CompModel(ModelType.SFO, false));
