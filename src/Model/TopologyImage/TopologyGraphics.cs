@@ -117,16 +117,16 @@ namespace Com.Norritor.Cake.CakeApp.Model.TopologyImage
 
             var compartmentPosition = TopologyImageGenerator.CompartmentLocations[compartment.Name];
             var name = compartment.ExportedName;
-            var stringWidth = internalGraphics.MeasureString(name, TopologyImageGenerator.Font);
+            var stringSize = internalGraphics.MeasureString(name, TopologyImageGenerator.Font);
             // Trims one character at a time until the text plus "..." fits inside the circle's
-            // diameter; stringWidth then holds the width of the truncated text with the ellipsis,
+            // diameter; stringSize then holds the size of the truncated text with the ellipsis,
             // which the centring below relies on.
-            if (stringWidth.Width > width)
+            if (stringSize.Width > width)
             {
-                while (stringWidth.Width > width)
+                while (stringSize.Width > width)
                 {
                     name = name.Substring(0, name.Length - 1);
-                    stringWidth = internalGraphics.MeasureString(name + "...", TopologyImageGenerator.Font);
+                    stringSize = internalGraphics.MeasureString(name + "...", TopologyImageGenerator.Font);
                 }
 
                 name += "...";
@@ -135,8 +135,8 @@ namespace Com.Norritor.Cake.CakeApp.Model.TopologyImage
             // Centres the text box inside the compartment's bounding square.
             var textPosition =
                 new Point(
-                    Convert.ToInt32(compartmentPosition.X + (width / 2) - (stringWidth.Width / 2)),
-                    Convert.ToInt32(compartmentPosition.Y + (width / 2) - (stringWidth.Height / 2)));
+                    Convert.ToInt32(compartmentPosition.X + (width / 2) - (stringSize.Width / 2)),
+                    Convert.ToInt32(compartmentPosition.Y + (width / 2) - (stringSize.Height / 2)));
 
             internalGraphics.DrawString(name, TopologyImageGenerator.Font, Brushes.Black, textPosition);
         }
