@@ -39,8 +39,8 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             stream.Position = 0;
             // Treats the chart's pixel size as thousandths of an inch and scales it to 95%, then
             // to twips. For example, a width of 3000 gives 3 * 0.95 * 1440 = 4104 twips.
-            int widthTwips = (int) ((c.Chart.Width / 1000f) * 0.95 * 1440);
-            int heightTwips = (int) ((c.Chart.Height / 1000f) * 0.95 * 1440);
+            int widthTwips = (int) ((c.Chart.Width / 1000f) * 0.95 * TwipsPerInch);
+            int heightTwips = (int) ((c.Chart.Height / 1000f) * 0.95 * TwipsPerInch);
             return ImageGenerator.GetImageRtf(stream, widthTwips, heightTwips);
         }
 
@@ -82,7 +82,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             FitChart fitChart = new FitChart(model, GetChartObject(), compartments, FitChartMode.ObservedAndFit, curves)
                 { Chart = { Width = width, Height = height } };
 
-            FitCurveModel fitCurver = new FitCurveModel(results);
+            FitCurveModel fitCurveModel = new FitCurveModel(results);
 
             List<string> compartmentsTooBigToBePlotted = new List<string>();
 
@@ -92,7 +92,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                 fitChart.SetSeries(compartment, 1, results.GetFit(compartment));
                 foreach (FitMetCurve c in curves)
                 {
-                    (List<PointD> data, bool tooBigToBePlotted) = fitCurver.GetFitMetCurve(compartment, c, showLegend);
+                    (List<PointD> data, bool tooBigToBePlotted) = fitCurveModel.GetFitMetCurve(compartment, c, showLegend);
                     fitChart.SetMetCurve(c, data);
                     if (tooBigToBePlotted)
                     {

@@ -237,7 +237,7 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
         {
             // Converts centimetres to twips, rounding up so a margin is never narrower than asked.
             // 21 cm gives 11907 and 29.7 cm gives 16839.9, which rounds up to 16840.
-            Func<float, int> ToTwips = x => (int)Math.Ceiling(567f * x); // From http://www.biblioscape.com/rtf15_spec.htm. 567 twips is 1cm.
+            Func<float, int> ToTwips = x => (int)Math.Ceiling(ChartGenerator.TwipsPerCm * x); // From http://www.biblioscape.com/rtf15_spec.htm. 567 twips is 1cm.
 
             // We're going to assume that if the paper size is A4, then the printer's hard and soft margins are such that
             // we have access to a printable area, even though those are based on the printer and not the paper size.
@@ -251,8 +251,8 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
             // right, 1441 top and 2807 bottom.
             RectangleF hardMargin = new RectangleF(3.17f, 2.54f, 1.95f, 4.95f);
 
-            return @"\paperw" + ToTwips(21f) + @"\paperh" + ToTwips(29.7f) + @"\margl" + ToTwips((float)hardMargin.Left) + @"\margr" + ToTwips((float)hardMargin.Width) + @"\margt" +
-                   ToTwips((float)hardMargin.Top) + @"\margb" + ToTwips((float)hardMargin.Height) + " ";
+            return @"\paperw" + ToTwips(21f) + @"\paperh" + ToTwips(29.7f) + @"\margl" + ToTwips(hardMargin.Left) + @"\margr" + ToTwips(hardMargin.Width) + @"\margt" +
+                   ToTwips(hardMargin.Top) + @"\margb" + ToTwips(hardMargin.Height) + " ";
         }
 
         private static string EstimatedValueFormatter(EstimatedValue estimatedValue, bool withConfidenceIntervals, CultureInfo locale)
@@ -336,12 +336,12 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
 
             // Distinct pairs of compartment name and export name, ordered with Parent first and
             // then alphabetically, the same order used by every other per-compartment table.
-            var model = results.DataResults.Values.Select(o => Tuple.Create(o.Name, o.ExportName)).Distinct().OrderBy(x => x.Item1, CompartmentNameComparer);
+            var compartmentNames = results.DataResults.Values.Select(o => Tuple.Create(o.Name, o.ExportName)).Distinct().OrderBy(x => x.Item1, CompartmentNameComparer);
 
-            if (model.Any())
+            if (compartmentNames.Any())
             {
                 reportStringBuilder.AppendLine("{" + StringFormatter.StyleText(4) + "Reference Table:\\par}");
-                reportStringBuilder.Append(TableGenerator.MakeTable(model.ToList(), new[] { "Compartment", "Name" }, kvp => @"\ql " + StringFormatter.EscapeRtf(kvp.Item1) + @"\cell\qr " + StringFormatter.EscapeRtf(kvp.Item2) + @"\cell", new[] { 1843, 4800 }));
+                reportStringBuilder.Append(TableGenerator.MakeTable(compartmentNames.ToList(), new[] { "Compartment", "Name" }, kvp => @"\ql " + StringFormatter.EscapeRtf(kvp.Item1) + @"\cell\qr " + StringFormatter.EscapeRtf(kvp.Item2) + @"\cell", new[] { 1843, 4800 }));
             }
         }
 
@@ -753,31 +753,31 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
 
             bool isParentFomcFit = false;
 
-            foreach (var kvp in results.DataResults.Keys.OrderBy(x => x, CompartmentNameComparer))
+            foreach (var compartmentName in results.DataResults.Keys.OrderBy(x => x, CompartmentNameComparer))
             {
-                List<double?> distKvp = new List<double?>();
+                List<double?> decayTimes = new List<double?>();
 
-                CompartmentResults compartmentResults = results.DataResults[kvp];
-                distKvp.Add(compartmentResults.Dt50);
-                distKvp.Add(compartmentResults.Dt90);
+                CompartmentResults compartmentResults = results.DataResults[compartmentName];
+                decayTimes.Add(compartmentResults.Dt50);
+                decayTimes.Add(compartmentResults.Dt90);
 
                 if (includesK1andK2HalfLives)
                 {
-                    distKvp.Add(double.IsNaN(compartmentResults.Dt50K1) ? null : (double?)compartmentResults.Dt50K1);
-                    distKvp.Add(double.IsNaN(compartmentResults.Dt50K2) ? null : (double?)compartmentResults.Dt50K2);
+                    decayTimes.Add(double.IsNaN(compartmentResults.Dt50K1) ? null : (double?)compartmentResults.Dt50K1);
+                    decayTimes.Add(double.IsNaN(compartmentResults.Dt50K2) ? null : (double?)compartmentResults.Dt50K2);
                 }
                 if (!double.IsNaN(results.IoreRepresentativeHalfLife))
                 {
                     double? tIore = null;
-                    if (kvp.Equals("Parent", StringComparison.InvariantCulture))
+                    if (compartmentName.Equals("Parent", StringComparison.InvariantCulture))
                         tIore = results.IoreRepresentativeHalfLife;
-                    distKvp.Add(tIore);
+                    decayTimes.Add(tIore);
                 }
 
                 if (!double.IsNaN(results.FomcRepresentativeHalfLife))
                 {
                     double? dt90Fomc = null;
-                    if (kvp.Equals("Parent", StringComparison.InvariantCulture))
+                    if (compartmentName.Equals("Parent", StringComparison.InvariantCulture))
                     {
                         dt90Fomc = results.FomcRepresentativeHalfLife;
                     }
@@ -788,10 +788,10 @@ namespace Com.Norritor.Cake.CakeApp.Model.Reports
                         // cells.
                         isParentFomcFit = true;
                     }
-                    distKvp.Add(dt90Fomc);
+                    decayTimes.Add(dt90Fomc);
                 }
 
-                decayKvps.Add(kvp, distKvp);
+                decayKvps.Add(compartmentName, decayTimes);
             }
 
             rtfStringBuilder.AppendLine("{" + StringFormatter.StyleText(4) + "Decay Times:" + @"\par}");
