@@ -56,7 +56,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // the compartment zone.
             SetStyle(ControlStyles.StandardClick, false);
             SetStyle(ControlStyles.FixedWidth | ControlStyles.FixedHeight | ControlStyles.Selectable, true);
-            MouseMove += Linkage_MouseMove;
+            MouseMove += CompartmentDisplay_MouseMove;
         }
 
         public CompartmentDisplay(Compartment c, SinkLocation sinkLocation) : this()
@@ -68,7 +68,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             AdjustRegion();
         }
 
-        private void Linkage_MouseMove(object sender, MouseEventArgs e)
+        private void CompartmentDisplay_MouseMove(object sender, MouseEventArgs e)
         {
             // The hand cursor follows the outline path, which includes the sink and arrow, not
             // only the compartment circle.
@@ -507,7 +507,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             if (e.KeyChar == 'S' || e.KeyChar == 's')
             {
                 // S or s acts as a sink click. Space and Enter act as a compartment click.
-                SinkClick?.Invoke(this, (KeyPressEventArgs)e);
+                SinkClick?.Invoke(this, e);
             }
             else if (e.KeyChar == ' ' || e.KeyChar == '\r')
                 OnClick(e);
