@@ -15,8 +15,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 {
 	public class ParametersControl : UserControl
 	{
-		private const int WmMouseMove = 0x0200;
-
 		private readonly IEnumerable<RadioButton> sfoRadioButtons;
 		private readonly IDictionary<RadioButton, Boolean> sfoCheckStateBeforeDisabling;
 		private readonly IEnumerable<RadioButton> dfopRadioButtons;
@@ -133,14 +131,12 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 
 		private static DataGridViewColumn MakeNumericColumn(string name, string title)
 		{
-			var column = new DataGridViewTextBoxColumn
+			return new DataGridViewTextBoxColumn
 			{
 				Name = name,
 				HeaderText = title,
 				DataPropertyName = name
 			};
-
-			return column;
 		}
 
 		/// <summary>
@@ -473,9 +469,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 
 			using (SolidBrush textBrush = new SolidBrush(this.bindings.ParameterPanelBindings.DataGroupColorScheme?.CompartmentFillColor ?? Color.Black))
 			{
-				using (SolidBrush graphicsEraser = new SolidBrush(this.bindings.ParameterPanelBindings.DataGroupColorScheme?.CompartmentFillColor ?? Color.Black))
+				using (SolidBrush lineBrush = new SolidBrush(this.bindings.ParameterPanelBindings.DataGroupColorScheme?.CompartmentFillColor ?? Color.Black))
 				{
-					using (Pen boxLines = new Pen(graphicsEraser))
+					using (Pen boxLines = new Pen(lineBrush))
 					{
 						Graphics g = e.Graphics;
 						SizeF stringSize = g.MeasureString(groupBox.Text, groupBox.Font);
@@ -575,12 +571,12 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 			if (childControl != null)
 			{
 				NativeMethods.NativePoint nativePoint = new NativeMethods.NativePoint { x = panelPoint.X, y = panelPoint.Y };
-				NativeMethods.SendMessageWithPointLParam(childControl.Handle, WmMouseMove, 0, nativePoint);
+				NativeMethods.SendMessageWithPointLParam(childControl.Handle, NativeMethods.WM_MOUSEMOVE, 0, nativePoint);
 			}
 			else
 			{
 				NativeMethods.NativePoint nativePoint = new NativeMethods.NativePoint { x = point.X, y = point.Y };
-				NativeMethods.SendMessageWithPointLParam(modelPanel.Handle, WmMouseMove, 0, nativePoint);
+				NativeMethods.SendMessageWithPointLParam(modelPanel.Handle, NativeMethods.WM_MOUSEMOVE, 0, nativePoint);
 			}
 		}
 
@@ -592,9 +588,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 		{
 			var radioButton = (RadioButton)sender;
 
-			foreach (Object dataBinding in radioButton.DataBindings)
+			foreach (Binding binding in radioButton.DataBindings)
 			{
-				var binding = (Binding)dataBinding;
 				binding.WriteValue();
 			}
 
