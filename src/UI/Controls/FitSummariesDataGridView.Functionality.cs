@@ -29,21 +29,19 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
         {
             InitializeComponent();
 
-            // The handlers share names with the base events, so base. is needed to subscribe them
-            // to the events and not to the methods.
-            base.CellFormatting += CellFormatting;
-            base.CellPainting += CellPainting;
+            CellFormatting += FitSummariesDataGridView_CellFormatting;
+            CellPainting += FitSummariesDataGridView_CellPainting;
 
-            base.Paint += Paint;
+            Paint += FitSummariesDataGridView_Paint;
             // Scrolling moves the column bands, so the band strip has to be repainted.
-            Scroll += OnScroll;
+            Scroll += FitSummariesDataGridView_Scroll;
 
-            base.ColumnAdded += ColumnAdded;
+            ColumnAdded += FitSummariesDataGridView_ColumnAdded;
 
             DoubleBuffered = true;
         }
 
-        private void CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        private void FitSummariesDataGridView_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
             // Empty values, stored as DBNull, get a distinct background so they stand apart from
             // real numbers.
@@ -53,7 +51,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             }
         }
 
-        private void CellPainting(object sender, DataGridViewCellPaintingEventArgs e)
+        private void FitSummariesDataGridView_CellPainting(object sender, DataGridViewCellPaintingEventArgs e)
         {
             // Only header cells (row index -1) are custom drawn; data cells keep default painting.
             if (e.RowIndex > -1)
@@ -107,7 +105,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             e.Handled = true;
         }
 
-        private void Paint(object sender, PaintEventArgs e)
+        private void FitSummariesDataGridView_Paint(object sender, PaintEventArgs e)
         {
             // Compartments are the distinct prefixes of headers that contain ':'. Headers without
             // ':' get no band.
@@ -165,7 +163,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                     using (var pen = new Pen(SystemColors.ControlLight))
                     using (var textBrush = new SolidBrush(ColumnHeadersDefaultCellStyle.ForeColor))
                     using (var format = new StringFormat())
-                    using (var format2 = new StringFormat())
+                    using (var markerFormat = new StringFormat())
                     using (var font = new Font(FontFamily.GenericSansSerif, 14, FontStyle.Regular))
                     {
                         e
@@ -206,13 +204,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                               ? "+"
                               : "−";
 
-                        format2.Alignment =
+                        markerFormat.Alignment =
                            StringAlignment.Far;
 
-                        format2.LineAlignment =
+                        markerFormat.LineAlignment =
                            StringAlignment.Center;
 
-                        format2.FormatFlags =
+                        markerFormat.FormatFlags =
                            StringFormatFlags.NoWrap;
 
                         e.
@@ -222,13 +220,13 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                                 font,
                                 textBrush,
                                 boundingBox,
-                                format2);
+                                markerFormat);
                     }
                 }
             }
         }
 
-        private void OnScroll(object sender, ScrollEventArgs e)
+        private void FitSummariesDataGridView_Scroll(object sender, ScrollEventArgs e)
         {
             var rectangle = DisplayRectangle;
             // Only the top half of the header, where the bands are, is invalidated.
@@ -236,7 +234,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             Invalidate(rectangle);
         }
 
-        private void ColumnAdded(object sender, DataGridViewColumnEventArgs e)
+        private void FitSummariesDataGridView_ColumnAdded(object sender, DataGridViewColumnEventArgs e)
         {
             // Sorting is turned off for every column, which keeps grouped columns in their fixed
             // order.
