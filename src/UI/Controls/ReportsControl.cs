@@ -176,8 +176,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
 
         public void ActivateReport(UniqueFitIdentifier fitIdentifier)
         {
-            var link = GetFitLinkForSelectedFit(fitIdentifier, this.Controls);
-            ActivateReport(link);
+            ActivateReport(GetFitLinkForSelectedFit(fitIdentifier, this.Controls));
         }
 
         #endregion
@@ -1057,8 +1056,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                     ExtraMetabolitesEnabled = completedFitSequence.Steps.Any(s => s.ExtraDataResults.Any());
                     rtf = GetSequenceRtf(completedFitSequenceObj, null, false);
                     break;
-                case IList<CompletedFitSequence> sequence:
-                    rtf = ConcatenatedReportRtf(sequence, null);
+                case IList<CompletedFitSequence> sequences:
+                    rtf = ConcatenatedReportRtf(sequences, null);
                     break;
                 case Tuple<Func<FitResults, bool>, List<CompletedFitSequence>> tuple:
                     var filter = tuple.Item1;
@@ -1075,7 +1074,7 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             var securityClassifierToUse = model.StudyOptions.SecurityClassifier ?? CAKEConfigurationManager.ApplicationConfiguration.SecurityClassifier;
             // The raw wrapped RTF is kept in Tag. Copy and Save use it rather than the text box
             // contents.
-            reportText.Tag = rtf = ReportGenerator.WrapReport(rtf, completedFitSequence, model, securityClassifierToUse, ReportLocale, new DateTimeProvider()); ;
+            reportText.Tag = rtf = ReportGenerator.WrapReport(rtf, completedFitSequence, model, securityClassifierToUse, ReportLocale, new DateTimeProvider());
             UpdateReportRtf(rtf);
             reportText.Select(0, 0);
 
@@ -1326,10 +1325,10 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                 }
                 if (control.Controls.Count > 0)
                 {
-                    var ll = GetFitLinkForSelectedFit(fitNameParsed, control.Controls);
-                    if (ll != null)
+                    var nestedLink = GetFitLinkForSelectedFit(fitNameParsed, control.Controls);
+                    if (nestedLink != null)
                     {
-                        linkLabelWithFitName = ll;
+                        linkLabelWithFitName = nestedLink;
                     }
                 }
             }
