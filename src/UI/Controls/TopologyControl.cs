@@ -76,24 +76,24 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                 link.Destination.Active = true;
             }
 
-            var notActiveActiveDestinations =
+            var orphanedDisplays =
                 topologyPanel.Controls.OfType<CompartmentDisplay>().Where(CompartmentNotChild);
             // Repeats until no active, non-parent compartment is left without an active incoming
             // link, because breaking one compartment's outgoing links can orphan its children;
             // each pass deactivates at least one compartment, so the loop ends.
-            while (notActiveActiveDestinations.Any())
+            while (orphanedDisplays.Any())
             {
                 // ToList is needed because the body changes Active and Links, which the lazy query
                 // reads.
-                foreach (var compartmentNotActiveDestination in notActiveActiveDestinations.ToList())
+                foreach (var orphanedDisplay in orphanedDisplays.ToList())
                 {
                     foreach (
-                        var badLink in Links.Where(x => x.Active && x.Source == compartmentNotActiveDestination).ToList())
+                        var badLink in Links.Where(x => x.Active && x.Source == orphanedDisplay).ToList())
                     {
                         ToggleLinkState(badLink);
                     }
 
-                    compartmentNotActiveDestination.Active = false;
+                    orphanedDisplay.Active = false;
                 }
             }
 
@@ -235,17 +235,17 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             {
                 if (mapping == null || mapping.Count == 0)
                 {
-                    var comp = false;
+                    var matched = false;
                     foreach (var compartment in compartmentMapping)
                     {
                         if (compartment.Name.Equals(op, StringComparison.InvariantCulture))
                         {
                             units.Add(compartment.ExportedName);
-                            comp = true;
+                            matched = true;
                         }
                     }
 
-                    if (!comp)
+                    if (!matched)
                     {
                         units.Add(op);
                     }
@@ -607,9 +607,8 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
                                 new MenuItem("Swap with compartment:") { Enabled = false },
                             };
 
-            menuItems.AddRange(from CompartmentDisplay showCompartment in ActiveCompartmentDisplays()
-                where showCompartment != compartmentDisplay
-                let dest = showCompartment
+            menuItems.AddRange(from dest in ActiveCompartmentDisplays()
+                where dest != compartmentDisplay
                 select
                     new MenuItem(dest.Compartment.ExportedName,
                         (o, e) =>
@@ -642,11 +641,11 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             // Column 0 is the read-only key; only the name column is checked.
             if (e.ColumnIndex == 0) return;
 
-            var currentRow = ((DataGridView)sender)[0, e.RowIndex];
+            var keyCell = ((DataGridView)sender)[0, e.RowIndex];
 
-            var oldName = currentRow.Value;
-            if (oldName == null) return;
-            var currentCompartmentName = oldName.ToString();
+            var key = keyCell.Value;
+            if (key == null) return;
+            var currentCompartmentName = key.ToString();
 
             var currentExportedName = model.ComponentNameMap[currentCompartmentName];
             var formattedNewFriendlyName = Compartment.AdjustCompartmentName(e.FormattedValue.ToString());
@@ -757,9 +756,9 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             using (var blackPen = new Pen(Brushes.Black))
             {
                 g.FillRectangle(brush, e.Bounds);
-                var strLength = g.MeasureString(dataGroup.DisplayName, font);
+                var textSize = g.MeasureString(dataGroup.DisplayName, font);
                 // Centres the text vertically within the item bounds.
-                var drawPoint = new Point(e.Bounds.Location.X, Convert.ToInt32(e.Bounds.Location.Y + (e.Bounds.Height - strLength.Height) / 2));
+                var drawPoint = new Point(e.Bounds.Location.X, Convert.ToInt32(e.Bounds.Location.Y + (e.Bounds.Height - textSize.Height) / 2));
                 e.Graphics.DrawString(dataGroup.DisplayName, font, Brushes.Black, drawPoint);
             }
             e.DrawFocusRectangle();
