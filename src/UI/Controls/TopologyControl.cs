@@ -753,7 +753,6 @@ namespace Com.Norritor.Cake.CakeApp.UI.Controls
             var g = e.Graphics;
             using (var brush = new SolidBrush(dataGroup.ColorScheme.CompartmentFillColor))
             using (var font = new Font("Microsoft Sans Serif", 12, FontStyle.Regular))
-            using (var blackPen = new Pen(Brushes.Black))
             {
                 g.FillRectangle(brush, e.Bounds);
                 var textSize = g.MeasureString(dataGroup.DisplayName, font);
