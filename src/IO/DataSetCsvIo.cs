@@ -33,7 +33,8 @@ namespace Com.Norritor.Cake.CakeApp.IO
         }
 
         /// <summary>
-        /// Reads a delimited data set file as a new data set named after the file. The checks of
+        /// Reads a delimited data set file as a new data set named after the file, numbered as
+        /// duplicates are when another data set has that name. The checks of
         /// <see cref="CsvImportValidator"/> run from the coarsest to the finest, so the first one
         /// that fails names the fault most precisely; its description is thrown as a
         /// <see cref="DatasetValidationException"/>. A file without a header row takes the default
@@ -60,7 +61,8 @@ namespace Com.Norritor.Cake.CakeApp.IO
                     .ToList()
                 : new[] { "Time" }.Concat(topology.CompartmentNames).ToList();
 
-            var dataSet = new DataSet(model) { Name = Path.GetFileNameWithoutExtension(path) };
+            var name = Path.GetFileNameWithoutExtension(path);
+            var dataSet = new DataSet(model) { Name = model.Data.Any(x => x.Name == name) ? DataSet.UniqueName(model, name + " (", 2, ")") : name };
             foreach (var row in rows.Skip(hasHeader ? 1 : 0).Where(x => !x.All(IoUtils.IsNA)))
             {
                 var observation = new Observation(double.NaN, topology.CompartmentNames);

@@ -62,7 +62,7 @@ namespace Com.Norritor.Cake.CakeApp.Model
             return Name;
         }
 
-        private static string UniqueName(DataModel model, string prefix, int first, string suffix = "")
+        internal static string UniqueName(DataModel model, string prefix, int first, string suffix = "")
         {
             var number = first;
             while (model.Data.Any(x => x.Name == prefix + number + suffix))

@@ -25,9 +25,12 @@ namespace Com.Norritor.Cake.CakeApp.Tests.IO
         [Fact]
         public void AHeaderNamesTheColumnsThroughAliasesAndExportedNames()
         {
-            var dataSet = Read(ModelWithMetabolite(), "M1;T;p\r\n3;0;100\r\n;;\r\nNA;7;50.5\r\n");
+            var model = ModelWithMetabolite();
+            var dataSet = Read(model, "M1;T;p\r\n3;0;100\r\n;;\r\nNA;7;50.5\r\n");
+            model.Data.Add(dataSet);
 
             Assert.Equal("Soil A", dataSet.Name);
+            Assert.Equal("Soil A (2)", Read(model, "T,P\n0,100\n").Name);
             Assert.Equal(new[] { 0.0, 7.0 }, dataSet.Data.Select(x => x.Time));
             Assert.Equal(new[] { 100, 50.5 }, dataSet.Data.Select(x => x.GetValue("Parent")));
             Assert.Equal(new[] { 3, double.NaN }, dataSet.Data.Select(x => x.GetValue("A1")));
